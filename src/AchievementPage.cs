@@ -88,7 +88,7 @@ public class AchievementPage : SubPage, IRequestCallBack {
         string url = string.Empty;
         // With no data the URL stays empty and the call is still made with no parameters.
         if (achievementItem.achievementData != null) {
-            url = "https://game-server.example/api/user/get-achievement-reward";
+            url = DessertURL.USER_GET_ACHIEVEMENT_REWARD;
             data.Add("achievement_id", achievementItem.achievementData.id.ToString());
         }
         DessertRequest.Instance.CallAPI(url, data, this);
@@ -98,7 +98,7 @@ public class AchievementPage : SubPage, IRequestCallBack {
 
     public RequestCallbackResult ProcessRequestCallback (RequestQueueItem request, JSONNode jsonNode) {
         switch (request.url) {
-            case "https://game-server.example/api/user/get-achievement-reward":
+            case DessertURL.USER_GET_ACHIEVEMENT_REWARD:
             if (jsonNode["error_code"].AsInt == 0 && jsonNode["data"] != null) {
                 // The row is matched by type, not id, against the refreshed user list.
                 AchievementData achievementData = GameDataManager.Instance.userData.listAchievement.Find((AchievementData data) => {

@@ -75,7 +75,7 @@ public class BookPage : SubPage, IRequestCallBack {
 
     public RequestCallbackResult ProcessRequestCallback (RequestQueueItem request, JSONNode jsonNode) {
         switch (request.url) {
-            case "https://game-server.example/api/friend/assign-mission":
+            case DessertURL.FRIEND_ASSIGN_MISSION_API:
             if (jsonNode["error_code"].AsInt == 0 && jsonNode["data"]["friend_mission"] != null) {
             }
             break;

@@ -74,7 +74,7 @@ public class ClothPage : SubPage, IRequestCallBack {
             data.Add("staff_instance_id", _staffInstance.id.ToString());
             // Convert back to the zero-based unlocked-cloth list.
             data.Add("cloth_id", GameDataManager.Instance.userData.listUnlockCloth[_clothIndex - 1].ToString());
-            DessertRequest.Instance.CallAPI("https://game-server.example/api/staff/set-cloth", data, this);
+            DessertRequest.Instance.CallAPI(DessertURL.STAFF_SET_CLOTH, data, this);
             break;
 
             case "ButtonMore":
@@ -94,7 +94,7 @@ public class ClothPage : SubPage, IRequestCallBack {
 
     public RequestCallbackResult ProcessRequestCallback (RequestQueueItem request, JSONNode jsonNode) {
         switch (request.url) {
-            case "https://game-server.example/api/staff/set-cloth":
+            case DessertURL.STAFF_SET_CLOTH:
             // The page closes only after the server accepts the change.
             if (jsonNode["error_code"].AsInt == 0) {
                 if (parentPage.GetType() == typeof(StaffPage)) {

@@ -129,7 +129,7 @@ public class Customer : Unit
             isoBoxCollider.size = new Vector3(1, 1, 1.5f);
             isoBoxCollider.offset = new Vector3(0.5f, 0.5f, 0.75f);
         }
-        if (_type != CustomerType.None && _type != CustomerType.NoTable)
+        if (_type != CustomerType.Normal && _type != CustomerType.NoTable)
         {
             float extraPercent = 1;
             float extraPercent2 = 1;
@@ -436,7 +436,7 @@ public class Customer : Unit
 
     public void OnClick()
     {
-        if (type != CustomerType.None && type != CustomerType.NoTable)
+        if (type != CustomerType.Normal && type != CustomerType.NoTable)
         {
             Dictionary<string, string> param = new Dictionary<string, string>();
             string url = string.Empty;
@@ -446,7 +446,7 @@ public class Customer : Unit
             {
                 case CustomerType.Coin:
                     Singleton<GameDataManager>.Instance.userData.coin += collectItem.amount;
-                    url = "https://game.example/api/user/collect-customer-reward";
+                    url = DessertURL.USER_COLLECT_CUSTOMER_REWARD;
                     param.Add("amount",collectItem.amount.ToString());
                     param.Add("code", Dorretra.Util.Util.EncryptRJ128(Singleton<GameDataManager>.Instance.userData.genRewardCode, "YOUR_KEY_16CHARS", "YOUR_IV_16_CHARS"));
                     param.Add("hash",  Dorretra.Util.Util.MD5("SALT_PREFIX_1" + collectItem.amount.ToString() + Singleton<GameDataManager>.Instance.userData.genRewardCode + "SALT_SUFFIX"));
@@ -457,14 +457,14 @@ public class Customer : Unit
                     break;
                 case CustomerType.RealCoin:
                     Singleton<GameDataManager>.Instance.userData.realCoin += collectItem.amount;
-                    url = "https://game.example/api/user/collect-real-coin-reward";
+                    url = DessertURL.USER_COLLECT_REAL_COIN_REWARD;
                     toPos = mapController.mainScene.imageRealCoin.rectTransform.position;
                     mapController.mainScene.realCoinDelayTime = 1.5f;
                     audioClip = Singleton<AudioManager>.Instance.LoadAudioClip("AudioClips/SFX/sound_10", true);
                     break;
                 case CustomerType.Exp:
                     Singleton<GameDataManager>.Instance.userData.exp += collectItem.amount;
-                    url = "https://game.example/api/user/collect-customer-reward";
+                    url = DessertURL.USER_COLLECT_CUSTOMER_REWARD;
                     param.Add("amount",collectItem.amount.ToString());
                     param.Add("code", Dorretra.Util.Util.EncryptRJ128(Singleton<GameDataManager>.Instance.userData.genRewardCode, "YOUR_KEY_16CHARS", "YOUR_IV_16_CHARS"));
                     param.Add("hash",  Dorretra.Util.Util.MD5("SALT_PREFIX_2" + collectItem.amount.ToString() + Singleton<GameDataManager>.Instance.userData.genRewardCode + "SALT_SUFFIX"));
@@ -523,7 +523,7 @@ public class Customer : Unit
     void CompleteEvent (Spine.AnimationState state, int trackIndex, int loopCount)
     {
 		StaffData staffData = Singleton<GameDataManager>.Instance.GetStaffDataById(staffId);
-		int goodNum = staffData != null && staffData.grade >= StaffData.Grand.Senior? 2 : 1;
+		int goodNum = staffData != null && staffData.grade >= StaffData.Grade.kA? 2 : 1;
     	if (saBody.AnimationName.Contains(happy) && loopCount == goodNum && playClickAnimation)
 		{
 			aStatus = lastAStatus;

@@ -106,9 +106,9 @@ public class DailyLuckyDrawPage : SubPage, IRequestCallBack {
         else if (popup.GetType() == typeof(PopupRedirect)) {
             PopupRedirect popupRedirect = popup as PopupRedirect;
             if (button.name == "ButtonRedirect" && popupRedirect.redirectPage.Contains("payment") ) {
-                PageBase pageBase = OpenPage (PageManager.pageResourcesPath + "InAppPaymentPage", PageTransitionAniType.PlayTogether, false);
+                Page pageBase = OpenPage (PageManager.pageResourcesPath + "InAppPaymentPage", PageTransitionAniType.PlayTogether, false);
                 InAppPaymentPage inAppPaymentPage = pageBase as InAppPaymentPage;
-                inAppPaymentPage.displayTap = popupRedirect.redirectPage.Contains("gem") ? InAppPaymentPage.DisplayTab.gem : InAppPaymentPage.DisplayTab.kind;
+                inAppPaymentPage.displayTap = popupRedirect.redirectPage.Contains("gem") ? InAppPaymentPage.DisplayTab.REAL_COIN : InAppPaymentPage.DisplayTab.COIN;
             }
         }
     }
@@ -173,13 +173,13 @@ public class DailyLuckyDrawPage : SubPage, IRequestCallBack {
     public void ConfirmSpin () {
         // The request has no parameters; the server picks the result.
         Dictionary<string, string> data = new Dictionary<string, string>();
-        string url = "https://game-server.example/api/user/daily-lucky-draw";
+        string url = DessertURL.USER_DAILY_LUCKYDRAW;
         DessertRequest.Instance.CallAPI(url, data, this);
     }
 
     public RequestCallbackResult ProcessRequestCallback (RequestQueueItem request, JSONNode jsonNode) {
         switch (request.url) {
-            case "https://game-server.example/api/user/daily-lucky-draw":
+            case DessertURL.USER_DAILY_LUCKYDRAW:
             // The wheel moves only on success with a draw result present.
             if (jsonNode["error_code"].AsInt == 0 && jsonNode["data"]["draw_result"] != null) {
                 Rotate (jsonNode["data"]["draw_result"].AsInt);

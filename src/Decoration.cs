@@ -97,7 +97,7 @@ public class Decoration : IsoGameObject
 			if (_decorationInstance.collectTime > -1 && _collectItem == null && _remainTimeItem == null
 				&& Singleton<GameDataManager>.Instance.serverTime >= _decorationInstance.collectTime)
 			{
-				_collectItem = Instantiate(Singleton<AssetManager>.Instance.GetObjectByName("CollectItem")).GetComponent<CollectItem>();
+				_collectItem = ((GameObject)Instantiate(Singleton<AssetManager>.Instance.GetObjectByName("CollectItem"))).GetComponent<CollectItem>();
 				_collectItem.transform.SetParent(mapController.mainScene.inGameItemContainer, false);
 				// The bubble shows only the first drop item's icon and amount, so dropItemList
 				// must not be empty.
@@ -250,7 +250,7 @@ public class Decoration : IsoGameObject
 			// expired, Update shows the collect bubble instead.
 			if (_decorationInstance.collectTime > -1 && _decorationInstance.collectTime > Singleton<GameDataManager>.Instance.serverTime)
 			{
-				_remainTimeItem = Instantiate(Singleton<AssetManager>.Instance.GetObjectByName("DecorationRemainTimeItem")).GetComponent<DecorationRemainTimeItem>();
+				_remainTimeItem = ((GameObject)Instantiate(Singleton<AssetManager>.Instance.GetObjectByName("DecorationRemainTimeItem"))).GetComponent<DecorationRemainTimeItem>();
 				_remainTimeItem.transform.SetParent(mapController.mainScene.inGameItemContainer, false);
 				_remainTimeItem.UpdateContent(_decorationInstance.collectTime - Singleton<GameDataManager>.Instance.serverTime, mainIsoObj.transform);
 
@@ -313,15 +313,15 @@ public class Decoration : IsoGameObject
 				{
 					switch (dropItem.id)
 					{
-						case (int)CurrencyData.Type.kMoney:
+						case (int)CurrencyData.Type.kCoin:
 							animTarPos = main.imageCoin.rectTransform.position;
 							animSoundClip = AudioManager.Instance.LoadAudioClip("AudioClips/SFX/sound_8");
 							break;
-						case (int)CurrencyData.Type.kCoin:
-							animTarPos = main.imageCoin.rectTransform.position;
+						case (int)CurrencyData.Type.kRealCoin:
+							animTarPos = main.imageRealCoin.rectTransform.position;
 							animSoundClip = AudioManager.Instance.LoadAudioClip("AudioClips/SFX/sound_10");
 							break;
-						case (int)CurrencyData.Type.kCandyCell:
+						case (int)CurrencyData.Type.kExp:
 							animTarPos = main.imageExp.rectTransform.position;
 							animSoundClip = AudioManager.Instance.LoadAudioClip("AudioClips/SFX/sound_9");
 							break;
@@ -329,7 +329,7 @@ public class Decoration : IsoGameObject
 							break;
 					}
 					DessertAudio.Instance.PlayDefualtButtonClickSound();
-					main.PlayCollectItemAnimation(CurrencyData.GetSpriteByType((CurrencyData.Type)dropItem.id), animStartPos, animTarPos, dropItem.amount, 50, animSoundClip: animSoundClip, delay: accDelay);
+					main.PlayCollectItemAnimation(CurrencyData.GetSpriteByType((CurrencyData.Type)dropItem.id), animStartPos, animTarPos, dropItem.amount, 50, _audioClip: animSoundClip, delay: accDelay);
 					// Each reward animation starts 0.5 s after the previous one. The third starts
 					// at 1.0 s.
 					accDelay += 0.5f;
@@ -348,7 +348,7 @@ public class Decoration : IsoGameObject
 					{
 						RectTransform animTarget = itemData.storageType == ItemData.StorageType.kFridge ? mapController.mainScene.csFridge.rectTransform : mapController.mainScene.csInventory.rectTransform;
 						// Targets a point 120 units to the right of the storage button.
-						main.PlayCollectItemAnimation(itemData.spriteIcon, animStartPos, animTarget.position + new Vector3(120, 0), dropItem.amount, 100, animSoundClip: AudioManager.Instance.LoadAudioClip("AudioClips/SFX/sound_6"), delay: accDelay);
+						main.PlayCollectItemAnimation(itemData.spriteIcon, animStartPos, animTarget.position + new Vector3(120, 0), dropItem.amount, 100, _audioClip: AudioManager.Instance.LoadAudioClip("AudioClips/SFX/sound_6"), delay: accDelay);
 						accDelay += 0.5f;
 					}
 					else
@@ -376,7 +376,7 @@ public class Decoration : IsoGameObject
 				Dictionary<string, string> requestParam = new Dictionary<string, string>();
 				requestParam.Add("decoration_instance_id", _decorationInstance.id.ToString());
 
-				Singleton<DessertRequest>.Instance.CallAPI("https://game-server.example/api/decoration/collect-drop-item", requestParam, mapController.mainScene);
+				Singleton<DessertRequest>.Instance.CallAPI(DessertURL.DECORATION_COLLECT_DROP_ITEM, requestParam, mapController.mainScene);
 
 				// Setting -1 stops Update from creating a new bubble for this claim.
 				_decorationInstance.collectTime = -1;

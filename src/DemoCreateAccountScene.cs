@@ -48,14 +48,14 @@ public class DemoCreateAccountScene : MonoBehaviour, IRequestCallBack
 		// Every created account gets this fixed user name and language.
 		postData.Add("user_name", "Dorretra");
 		postData.Add("language", "zh-HK");
-		Singleton<DessertRequest>.Instance.CallAPI(URLManager.UserCreate, postData, this);
+		Singleton<DessertRequest>.Instance.CallAPI(DessertURL.USER_CREATE_API, postData, this);
 	}
 
 	private void Login()
 	{
 		Debug.Log("Begin Login");
 		Dictionary<string, string> postData = new Dictionary<string, string>();
-		Singleton<DessertRequest>.Instance.CallAPI(URLManager.UserLogin, postData, this);
+		Singleton<DessertRequest>.Instance.CallAPI(DessertURL.USER_LOGIN_API, postData, this);
 	}
 
 	private void UpdateContent()
@@ -89,10 +89,10 @@ public class DemoCreateAccountScene : MonoBehaviour, IRequestCallBack
 		DebugLog("ProcessRequestCallback(" + request.url + ") jsonNode:" + jsonNode.ToString());
 		switch (request.url)
 		{
-			case URLManager.ListGlobalData:
+			case DessertURL.LIST_GLOBAL_DATA:
 				if (jsonNode["error_code"].AsInt == 0)
 				{
-					SerializableGlobalData.UpdateItemData(Language.UseDefaultLanguage, jsonNode["data"]);
+					SerializableGlobalData.UpdateItemData(-1, jsonNode["data"]);
 					DebugLog("Update GLOBAL DATA Success");
 					UpdateContent();
 				}
@@ -101,7 +101,7 @@ public class DemoCreateAccountScene : MonoBehaviour, IRequestCallBack
 					DebugLog("ProcessRequestCallback error_code:" + jsonNode["error_code"].AsInt);
 				}
 				break;
-			case URLManager.UserCreate:
+			case DessertURL.USER_CREATE_API:
 				if (jsonNode["error_code"].AsInt == 0)
 				{
 					// The stored id is taken from GameDataManager.userData, not read from
@@ -116,7 +116,7 @@ public class DemoCreateAccountScene : MonoBehaviour, IRequestCallBack
 					DebugLog("ProcessRequestCallback error_code:" + jsonNode["error_code"].AsInt);
 				}
 				break;
-			case URLManager.UserLogin:
+			case DessertURL.USER_LOGIN_API:
 				if (jsonNode["error_code"].AsInt == 0)
 				{
 					DebugLog("Load Scene:" + loadSceneName);

@@ -127,6 +127,16 @@ public class DessertRequest : Request<DessertRequest>
     }
 
     /// <summary>
+    /// forceCallback: the listener also gets the answers with an error code, and no error popup is shown.
+    /// </summary>
+    public RequestQueueItem CallAPI(string url, Dictionary<string, string> parameters, IRequestCallBack callbackListener, bool forceCallback)
+    {
+        RequestQueueItem requestItem = CallAPI(url, parameters, callbackListener, true, true, true);
+        requestItem.forceCallback = forceCallback;
+        return requestItem;
+    }
+
+    /// <summary>
     /// Connection failures are checked first, so an api error code only gets a popup when the
     /// transport succeeded. Codes of zero or below show nothing.
     /// </summary>

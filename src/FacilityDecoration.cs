@@ -1,9 +1,7 @@
-using Common;
 using IsoTools.Physics;
 using SolneNo.Audio;
 using SolneNo.Localization;
 using SolneNo.UI_Page;
-using Project;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -143,7 +141,7 @@ public class FacilityDecoration : Decoration
 					isWorking = true;
 				}
 				// Edit mode overrides both Working and Finish with Running.
-				SetAnimatiorState((isWorking && !isEditMode) ? AnimatorState.Working : ((!isFinished || isEditMode) ? AnimatorState.Running : AnimatorState.Finish));
+				SetAnimatiorState((isWorking && !isEditMode) ? AnimatorState.Running : ((!isFinished || isEditMode) ? AnimatorState.Running : AnimatorState.Finish));
 			}
 			else
 			{
@@ -227,7 +225,7 @@ public class FacilityDecoration : Decoration
 				Dictionary<string, string> parameters = new Dictionary<string, string>();
 				parameters.Add("friend_game_user_id", Singleton<GameDataManager>.Instance.tempUserData.id.ToString());
 				parameters.Add("facility_instance_id", _facilityInstance.id.ToString());
-				Singleton<DessertRequest>.Instance.CallAPI("https://game.example/api/friend/help-facility", parameters, friendScene);
+				Singleton<DessertRequest>.Instance.CallAPI(DessertURL.FRIEND_HELP_FACILITY, parameters, friendScene);
 			}
 			if (collectItem != null)
 			{
@@ -282,7 +280,7 @@ public class FacilityDecoration : Decoration
 						_facilityInstance.CollectProduct();
 						Dictionary<string, string> parameters = new Dictionary<string, string>();
 						parameters.Add("facility_instance_id", _facilityInstance.id.ToString());
-						Singleton<DessertRequest>.Instance.CallAPI("https://game.example/api/facility/collect", parameters, mapController.mainScene);
+						Singleton<DessertRequest>.Instance.CallAPI(DessertURL.FACILITY_COLLECT_API, parameters, mapController.mainScene);
 					}
 					else
 					{

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using SolneNo.UI;
 using SolneNo.UI_Page;
 using UnityEngine.EventSystems;
 

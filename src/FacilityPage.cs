@@ -5,7 +5,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using SolneNo.UI_Page;
-using SolneNo.Setting.Display;
 using SolneNo.Localization;
 using Dorretra.Network;
 using SimpleJSON;
@@ -681,7 +680,7 @@ public class FacilityPage : SubPage, IRequestCallBack
         DessertAudio.Instance.PlayDefualtButtonClickSound();
         Dictionary<string, string> keyValue = new Dictionary<string, string>();
         keyValue.Add("menu_lv", _toggleIndex.ToString());
-        DessertRequest.Instance.CallAPI("https://dessert.example/api/facility/unlock-menu", keyValue, this, true, true, true);
+        DessertRequest.Instance.CallAPI(DessertURL.FACILITY_UNLOCK_MENU, keyValue, this, true, true, true);
 	}
 
 	public void OnOrder(FacilityItem facilityItem)
@@ -719,7 +718,7 @@ public class FacilityPage : SubPage, IRequestCallBack
 
                 GameDataManager.Instance.userData.ReduceItemByRecipe(recipeData);
 
-                DessertRequest.Instance.CallAPI("https://dessert.example/api/facility/produce", keyValue, this, false, true, false);
+                DessertRequest.Instance.CallAPI(DessertURL.FACILITY_PRODUCE_API, keyValue, this, false, true, false);
             }
         }
 	}
@@ -732,7 +731,7 @@ public class FacilityPage : SubPage, IRequestCallBack
 		_tempFacilityItem = facilityItem;
         Dictionary<string, string> keyValue = new Dictionary<string, string>();
         keyValue.Add("recipe_id", facilityItem.recipeData.id.ToString());
-        DessertRequest.Instance.CallAPI("https://dessert.example/api/facility/unlock-recipe", keyValue, this, true, true, true);
+        DessertRequest.Instance.CallAPI(DessertURL.FACILITY_UNLOCK_RECIPE, keyValue, this, true, true, true);
 	}
 
 	public void OnUpgradeRecipe(FacilityItem facilityItem)
@@ -761,7 +760,7 @@ public class FacilityPage : SubPage, IRequestCallBack
 	{
 		switch (request.url)
 		{
-			case "https://dessert.example/api/facility/produce":
+			case DessertURL.FACILITY_PRODUCE_API:
 				if (jsonNode["error_code"].AsInt == 0)
 				{
 					ClosePage();
@@ -775,7 +774,7 @@ public class FacilityPage : SubPage, IRequestCallBack
 					Debug.Log(request.url + " : " + request.apiErrorCode);
 				}
 				break;
-			case "https://dessert.example/api/facility/collect":
+			case DessertURL.FACILITY_COLLECT_API:
 				if (jsonNode["error_code"].AsInt == 0)
 				{
 					BackToMenu();
@@ -785,7 +784,7 @@ public class FacilityPage : SubPage, IRequestCallBack
 					Debug.Log(request.url + " : " + request.apiErrorCode);
 				}
 				break;
-			case "https://dessert.example/api/facility/instant-complete":
+			case DessertURL.FACILITY_INSTANT_COMPLETE_API:
 				if (jsonNode["error_code"].AsInt == 0)
 				{
 					ClosePage();
@@ -795,7 +794,7 @@ public class FacilityPage : SubPage, IRequestCallBack
 					Debug.Log(request.url + " : " + request.apiErrorCode);
 				}
 				break;
-			case "https://dessert.example/api/facility/drop":
+			case DessertURL.FACILITY_DROP:
 				if (jsonNode["error_code"].AsInt == 0)
 				{
 					BackToMenu();
@@ -805,7 +804,7 @@ public class FacilityPage : SubPage, IRequestCallBack
 					Debug.Log(request.url + " : " + request.apiErrorCode);
 				}
 				break;
-            case "https://dessert.example/api/facility/unlock-recipe":
+            case DessertURL.FACILITY_UNLOCK_RECIPE:
                 if (jsonNode["error_code"].AsInt == 0)
                 {
                     _tempFacilityItem.RefreshContent();
@@ -816,7 +815,7 @@ public class FacilityPage : SubPage, IRequestCallBack
                     Debug.Log(request.url + " : " + request.apiErrorCode);
                 }
                 break;
-			case "https://dessert.example/api/facility/upgrade-recipe":
+			case DessertURL.FACILITY_UPGRADE_RECIPE:
 				if (jsonNode["error_code"].AsInt == 0)
 				{
 					// The currency animation starts from the item's upgrade button, so the item
@@ -830,7 +829,7 @@ public class FacilityPage : SubPage, IRequestCallBack
 					Debug.Log(request.url + " : " + request.apiErrorCode);
 				}
 				break;
-            case "https://dessert.example/api/facility/unlock-menu":
+            case DessertURL.FACILITY_UNLOCK_MENU:
                 if (jsonNode["error_code"].AsInt == 0)
                 {
                     StartCoroutine(UpdateOrderContent());
@@ -872,7 +871,7 @@ public class FacilityPage : SubPage, IRequestCallBack
 			{
                 Dictionary<string, string> keyValue = new Dictionary<string, string>();
                 keyValue.Add("facility_instance_id", _facilityInstanceData.id.ToString());
-                DessertRequest.Instance.CallAPI("https://dessert.example/api/facility/collect", keyValue, this, false, true, false);
+                DessertRequest.Instance.CallAPI(DessertURL.FACILITY_COLLECT_API, keyValue, this, false, true, false);
 
                 (mainPage as MainScene).mapController.DoInventoryCollectEffect(_facilityInstanceData.productionData.itemId);
 
@@ -948,7 +947,7 @@ public class FacilityPage : SubPage, IRequestCallBack
                         {
                             Dictionary<string, string> keyValue = new Dictionary<string, string>();
                             keyValue.Add("recipe_id", _tempFacilityItem.recipeData.id.ToString());
-                            DessertRequest.Instance.CallAPI("https://dessert.example/api/facility/upgrade-recipe", keyValue, this, true, true, true);
+                            DessertRequest.Instance.CallAPI(DessertURL.FACILITY_UPGRADE_RECIPE, keyValue, this, true, true, true);
                         }
                         else
                         {
@@ -963,7 +962,7 @@ public class FacilityPage : SubPage, IRequestCallBack
                     {
                         Dictionary<string, string> keyValue = new Dictionary<string, string>();
                         keyValue.Add("facility_instance_id", _facilityInstanceData.id.ToString());
-                        DessertRequest.Instance.CallAPI("https://dessert.example/api/facility/drop", keyValue, this, true, true, true);
+                        DessertRequest.Instance.CallAPI(DessertURL.FACILITY_DROP, keyValue, this, true, true, true);
                     }
                     else if (popupYesNo.name == "instanceComplete")
                     {
@@ -972,7 +971,7 @@ public class FacilityPage : SubPage, IRequestCallBack
                             Dictionary<string, string> keyValue = new Dictionary<string, string>();
                             keyValue.Add("facility_instance_id", _facilityInstanceData.id.ToString());
                             keyValue.Add("real_coin", popupYesNo.price.ToString());
-                            DessertRequest.Instance.CallAPI("https://dessert.example/api/facility/instant-complete", keyValue, this, true, true, true);
+                            DessertRequest.Instance.CallAPI(DessertURL.FACILITY_INSTANT_COMPLETE_API, keyValue, this, true, true, true);
                         }
                         else
                         {
@@ -1001,7 +1000,7 @@ public class FacilityPage : SubPage, IRequestCallBack
 				if (popupRedirect.redirectPage.Contains("payment"))
 				{
 					InAppPaymentPage inAppPaymentPage = OpenPage(PageManager.pageResourcesPath + "InAppPaymentPage", PageTransitionAniType.PlayTogether, false) as InAppPaymentPage;
-                    inAppPaymentPage.displayTap = (popupRedirect.redirectPage.Contains("gem")) ? (InAppPaymentPage.DisplayTab.kGem) : (InAppPaymentPage.DisplayTab.kCoin);
+                    inAppPaymentPage.displayTap = (popupRedirect.redirectPage.Contains("gem")) ? (InAppPaymentPage.DisplayTab.REAL_COIN) : (InAppPaymentPage.DisplayTab.COIN);
 				}
 				else if (popupRedirect.redirectPage.Contains("inventory"))
 				{
@@ -1016,7 +1015,7 @@ public class FacilityPage : SubPage, IRequestCallBack
     /// </summary>
     public void OnRequestCompleteSetup(string url , Dictionary<string , string> parma)
     {
-        if (url == "https://dessert.example/api/facility/upgrade-recipe")
+        if (url == DessertURL.FACILITY_UPGRADE_RECIPE)
         {
             DessertAudio.Instance.PlaySound("sound_28", 1f, false, true, null);
         }

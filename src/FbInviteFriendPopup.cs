@@ -251,7 +251,7 @@ public class FbInviteFriendPopup : PopupPage, IRequestCallBack
             form.Add("fb_ids", toFbIds);
 
             Singleton<DessertRequest>.Instance.CallAPI(
-                "https://game-server.example/api/user/log-facebook-invite",
+                DessertURL.USER_LOG_FACEBOOK_INVITE,
                 form, this, true, true, true);
         }
     }
@@ -262,7 +262,7 @@ public class FbInviteFriendPopup : PopupPage, IRequestCallBack
     /// </summary>
     public RequestCallbackResult ProcessRequestCallback(RequestQueueItem request, JSONNode jsonNode)
     {
-        if (request.url == "https://game-server.example/api/user/log-facebook-invite")
+        if (request.url == DessertURL.USER_LOG_FACEBOOK_INVITE)
         {
             if (jsonNode["error_code"].AsInt == 0)
             {

@@ -82,6 +82,11 @@ public class FoodStreetDecoration : Decoration
 	public override void OnClick()
 	{
 		base.OnClick();
+		// As the food truck does: the page opens outside edit mode and visits, once the street's data has loaded.
+		if (!mainScene.mapController.isEditMode && !mainScene.mapController.isVisitScene && Singleton<GameDataManager>.Instance.userData.foodStreetData != null)
+		{
+			mainScene.OpenPage(SolneNo.UI_Page.PageManager.pageResourcesPath + "FoodStreetPage");
+		}
 	}
 
 	public void SetOnOffAnimatiorState(string state)

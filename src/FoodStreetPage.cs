@@ -125,7 +125,7 @@ public class FoodStreetPage : SubPage, IRequestCallBack {
 		data.Add("to_game_user_id", friendId.ToString());
 		data.Add("item_id", itemId.ToString());
 		data.Add("amount", amount.ToString());
-		Singleton<DessertRequest>.Instance.CallAPI("https://dessert.example/api/friend/assign-mission", data, this, true, true, true);
+		Singleton<DessertRequest>.Instance.CallAPI(DessertURL.FRIEND_ASSIGN_MISSION_API, data, this, true, true, true);
 	}
 
 	public void OnFoodStreetMissionItemCallback(Button button, FoodStreetMissionItem foodStreetMissionItem) {
@@ -140,7 +140,7 @@ public class FoodStreetPage : SubPage, IRequestCallBack {
 				// The first attempt never spends premium currency; "1" is sent only after the
 				// player confirms the paid popup.
 				data.Add("use_real_coin", "0");
-				Singleton<DessertRequest>.Instance.CallAPI("https://dessert.example/api/food-street/complete", data, this, true, true, true);
+				Singleton<DessertRequest>.Instance.CallAPI(DessertURL.FOOD_STREET_COMPLETE_API, data, this, true, true, true);
 			} else {
 				PopupYesNo popup = PageManager.OpenPopup(PageManager.popupResourcesPath + "PopupYesNo") as PopupYesNo;
 				popup.title = string.Format(Localization.Get("lblCurrencyNotEnough"), Localization.Get("lblMaterial"));//"食材不足"
@@ -155,7 +155,7 @@ public class FoodStreetPage : SubPage, IRequestCallBack {
 		} else if (button.name == "ButtonCancel") {
 			var data = new Dictionary<string, string>();
 			data.Add("index", foodStreetMissionItem.foodStreetMissionData.index.ToString());
-			Singleton<DessertRequest>.Instance.CallAPI("https://dessert.example/api/food-street/cancel", data, this, true, true, true);
+			Singleton<DessertRequest>.Instance.CallAPI(DessertURL.FOOD_STREET_CANCEL_API, data, this, true, true, true);
 		}
 	}
 
@@ -169,7 +169,7 @@ public class FoodStreetPage : SubPage, IRequestCallBack {
 					var data = new Dictionary<string, string>();
 					data.Add("index", popupYesNo.name);
 					data.Add("use_real_coin", "1");
-					Singleton<DessertRequest>.Instance.CallAPI("https://dessert.example/api/food-street/complete", data, this, true, true, true);
+					Singleton<DessertRequest>.Instance.CallAPI(DessertURL.FOOD_STREET_COMPLETE_API, data, this, true, true, true);
 				} else {
 					PopupRedirect popup2 = PageManager.OpenPopup(PageManager.popupResourcesPath + "PopupRedirect") as PopupRedirect;
 					popup2.title = string.Format(Localization.Get("lblCurrencyNotEnough"), CurrencyData.GetNameByType(CurrencyData.Type.kRealCoin));
@@ -184,7 +184,7 @@ public class FoodStreetPage : SubPage, IRequestCallBack {
 			// opens the coin tab.
 			if (button.name == "ButtonRedirect" && popupRedirect.redirectPage.Contains("payment")) {
 				InAppPaymentPage inAppPaymentPage = OpenPage(PageManager.pageResourcesPath + "InAppPaymentPage", PageTransitionAniType.PlayTogether, false) as InAppPaymentPage;
-				inAppPaymentPage.displayTap = popupRedirect.redirectPage.Contains("gem") ? InAppPaymentPage.DisplayTab.Gem : InAppPaymentPage.DisplayTab.Coin;
+				inAppPaymentPage.displayTap = popupRedirect.redirectPage.Contains("gem") ? InAppPaymentPage.DisplayTab.REAL_COIN : InAppPaymentPage.DisplayTab.COIN;
 			}
 		}
 	}
@@ -197,7 +197,7 @@ public class FoodStreetPage : SubPage, IRequestCallBack {
 	/// the main scene so coins and exp fly from this card.
 	/// </summary>
 	public void OnRequestCompleteSetup(string url, Dictionary<string, string> parma) {
-        if (url == "https://dessert.example/api/food-street/complete") {
+        if (url == DessertURL.FOOD_STREET_COMPLETE_API) {
             FoodStreetMissionItem foodStreetMissionItem;
             // If the index has no card, for example -1 or a card already removed, the handoff is
             // skipped.
@@ -215,25 +215,25 @@ public class FoodStreetPage : SubPage, IRequestCallBack {
 
     public RequestCallbackResult ProcessRequestCallback(RequestQueueItem request, JSONNode jsonNode) {
 		switch (request.url) {
-			case "https://dessert.example/api/friend/assign-mission":
+			case DessertURL.FRIEND_ASSIGN_MISSION_API:
 				if (jsonNode["error_code"].AsInt == 0) {
 					if (jsonNode["data"]["friend_mission"] != null) {
 					}
 				}
 				break;
-			case "https://dessert.example/api/food-street/complete":
+			case DessertURL.FOOD_STREET_COMPLETE_API:
 				if (jsonNode["error_code"].AsInt == 0) {
 					UpdateFoodStreetMissionItem();
 					UpdateTopContent();
 				}
 				break;
-			case "https://dessert.example/api/food-street/cancel":
+			case DessertURL.FOOD_STREET_CANCEL_API:
 				if (jsonNode["error_code"].AsInt == 0) {
 					UpdateFoodStreetMissionItem();
 					UpdateTopContent();
 				}
 				break;
-			case "https://dessert.example/api/food-street/claim-reward":
+			case DessertURL.FOOD_STREET_CLAIM_REWARD_API:
 				if (jsonNode["error_code"].AsInt == 0) {
 					UpdateTopContent();
 

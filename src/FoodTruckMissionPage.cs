@@ -518,7 +518,7 @@ public class FoodTruckMissionPage : SubPage, IRequestCallBack
         UpdateFoodTruckMissionDetail();
         CloseSubMissionTooltip();
 
-        Singleton<DessertRequest>.Instance.CallAPI("https://game-api.example/api/food-truck/refresh", null, this);
+        Singleton<DessertRequest>.Instance.CallAPI(DessertURL.FOOD_TRUCK_MISSION_REFRESH_API, null, this);
     }
 
     #endregion
@@ -531,7 +531,7 @@ public class FoodTruckMissionPage : SubPage, IRequestCallBack
     {
         switch (request.url)
         {
-            case "https://game-api.example/api/food-truck/refresh":
+            case DessertURL.FOOD_TRUCK_MISSION_REFRESH_API:
                 if (jsonNode["error_code"].AsInt == 0)
                 {
                     UpdateToggleContent();
@@ -548,13 +548,13 @@ public class FoodTruckMissionPage : SubPage, IRequestCallBack
                     }
                 }
                 break;
-            case "https://game-api.example/api/food-truck/start":
-            case "https://game-api.example/api/food-truck/drop":
-            case "https://game-api.example/api/food-truck/speed-up":
+            case DessertURL.FOOD_TRUCK_MISSION_START_API:
+            case DessertURL.FOOD_TRUCK_MISSION_DROP_API:
+            case DessertURL.FOOD_TRUCK_MISSION_SPEED_UP_API:
                 if (jsonNode["error_code"].AsInt == 0)
                     UpdateContent();
                 break;
-            case "https://game-api.example/api/food-truck/unlock":
+            case DessertURL.FOOD_TRUCK_UNLOCK_API:
                 if (jsonNode["error_code"].AsInt == 0)
                 {
                     UpdateToggleContent();
@@ -570,7 +570,7 @@ public class FoodTruckMissionPage : SubPage, IRequestCallBack
                     CloseSubMissionTooltip();
                 }
                 break;
-            case "https://game-api.example/api/food-truck/claim-food-truck":
+            case DessertURL.FOOD_TRUCK_MISSION_CLAIM_API:
                 if (jsonNode["error_code"].AsInt == 0)
                 {
                     // play anim
@@ -589,7 +589,7 @@ public class FoodTruckMissionPage : SubPage, IRequestCallBack
                     UpdateContent();
                 }
                 break;
-            case "https://game-api.example/api/food-truck/submission-complete":
+            case DessertURL.FOOD_TRUCK_SUB_MISSION_COMPLETE_API:
                 if (jsonNode["error_code"].AsInt == 0)
                 {
                     if (_subMissionData != null)
@@ -620,7 +620,7 @@ public class FoodTruckMissionPage : SubPage, IRequestCallBack
         if (_foodTruckMissionData != null)
         {
             var param = new Dictionary<string, string> { { "food_truck_instance_id", _foodTruckMissionData.id.ToString() } };
-            Singleton<DessertRequest>.Instance.CallAPI("https://game-api.example/api/food-truck/start", param, this);
+            Singleton<DessertRequest>.Instance.CallAPI(DessertURL.FOOD_TRUCK_MISSION_START_API, param, this);
         }
     }
 
@@ -658,7 +658,7 @@ public class FoodTruckMissionPage : SubPage, IRequestCallBack
             }
 
             var param = new Dictionary<string, string> { { "food_truck_instance_id", _foodTruckMissionData.id.ToString() } };
-            Singleton<DessertRequest>.Instance.CallAPI("https://game-api.example/api/food-truck/claim-food-truck", param, this);
+            Singleton<DessertRequest>.Instance.CallAPI(DessertURL.FOOD_TRUCK_MISSION_CLAIM_API, param, this);
         }
     }
 
@@ -744,28 +744,28 @@ public class FoodTruckMissionPage : SubPage, IRequestCallBack
                         // Relies on the mission data from when the popup opened; it is not
                         // rechecked for null here.
                         var param = new Dictionary<string, string> { { "food_truck_instance_id", _foodTruckMissionData.id.ToString() } };
-                        Singleton<DessertRequest>.Instance.CallAPI("https://game-api.example/api/food-truck/drop", param, this);
+                        Singleton<DessertRequest>.Instance.CallAPI(DessertURL.FOOD_TRUCK_MISSION_DROP_API, param, this);
                     }
                     break;
                 case "SpeedUpTruckPopup_ad":
                     if (button.name == "ButtonConfirm")
                     {
                         var param = new Dictionary<string, string> { { "food_truck_instance_id", _foodTruckMissionData.id.ToString() }, { "type", "ad" } };
-                        Singleton<DessertRequest>.Instance.CallAPI("https://game-api.example/api/food-truck/speed-up", param, this);
+                        Singleton<DessertRequest>.Instance.CallAPI(DessertURL.FOOD_TRUCK_MISSION_SPEED_UP_API, param, this);
                     }
                     break;
                 case "SpeedUpTruckPopup_real_coin":
                     if (button.name == "ButtonConfirm")
                     {
                         var param = new Dictionary<string, string> { { "food_truck_instance_id", _foodTruckMissionData.id.ToString() }, { "type", "real_coin" } };
-                        Singleton<DessertRequest>.Instance.CallAPI("https://game-api.example/api/food-truck/speed-up", param, this);
+                        Singleton<DessertRequest>.Instance.CallAPI(DessertURL.FOOD_TRUCK_MISSION_SPEED_UP_API, param, this);
                     }
                     break;
                 case "CompleteSubMissionPopup":
                     if (button.name == "ButtonConfirm")
                     {
                         var param = new Dictionary<string, string> { { "food_truck_submission_instance_id", _subMissionData.id.ToString() } };
-                        Singleton<DessertRequest>.Instance.CallAPI("https://game-api.example/api/food-truck/submission-complete", param, this);
+                        Singleton<DessertRequest>.Instance.CallAPI(DessertURL.FOOD_TRUCK_SUB_MISSION_COMPLETE_API, param, this);
                     }
                     break;
                 case "UnlockTruckPopup":
@@ -773,7 +773,7 @@ public class FoodTruckMissionPage : SubPage, IRequestCallBack
                     {
                         // The unlock request sends the unlock data's index under the "level" key.
                         var param = new Dictionary<string, string> { { "level", _foodTruckUnlockData.index.ToString() } };
-                        Singleton<DessertRequest>.Instance.CallAPI("https://game-api.example/api/food-truck/unlock", param, this);
+                        Singleton<DessertRequest>.Instance.CallAPI(DessertURL.FOOD_TRUCK_UNLOCK_API, param, this);
                     }
                     break;
                 default:

@@ -153,8 +153,8 @@ public class FridgePage : SubPage, IRequestCallBack
     {
         switch (request.url)
         {
-            case "https://game.example/api/user/lock-item":
-            case "https://game.example/api/user/unlock":
+            case DessertURL.USER_LOCK_ITEM_API:
+            case DessertURL.USER_UNLOCK_API:
                 if (jsonNode["error_code"].AsInt == 0)
                 {
                     StartCoroutine(UpdateContent());
@@ -199,7 +199,7 @@ public class FridgePage : SubPage, IRequestCallBack
                     Dictionary<string, string> infoMap = new Dictionary<string, string>();
                     infoMap.Add("use_real_coin", "0");
                     infoMap.Add("type", "1");
-                    Singleton<DessertRequest>.Instance.CallAPI("https://game.example/api/user/unlock", infoMap, this);
+                    Singleton<DessertRequest>.Instance.CallAPI(DessertURL.USER_UNLOCK_API, infoMap, this);
                 }
                 else//金幣不夠
                 {
@@ -225,7 +225,7 @@ public class FridgePage : SubPage, IRequestCallBack
                         Dictionary<string, string> infoMap = new Dictionary<string, string>();
                         infoMap.Add("use_real_coin", "1");
                         infoMap.Add("type", "1");
-                        Singleton<DessertRequest>.Instance.CallAPI("https://game.example/api/user/unlock", infoMap, this);
+                        Singleton<DessertRequest>.Instance.CallAPI(DessertURL.USER_UNLOCK_API, infoMap, this);
                     }
                     else//寶石不夠
                     {
@@ -248,7 +248,7 @@ public class FridgePage : SubPage, IRequestCallBack
                 if (popupRedirect.redirectPage.Contains("payment"))
                 {
                     InAppPaymentPage inAppPaymentPage = OpenPage(PageManager.pageResourcesPath + "InAppPaymentPage", PageTransitionAniType.PlayTogether, false) as InAppPaymentPage;
-                    inAppPaymentPage.displayTap = popupRedirect.redirectPage.Contains("gem") ? InAppPaymentPage.DisplayTab.Gem : InAppPaymentPage.DisplayTab.Coin;
+                    inAppPaymentPage.displayTap = popupRedirect.redirectPage.Contains("gem") ? InAppPaymentPage.DisplayTab.REAL_COIN : InAppPaymentPage.DisplayTab.COIN;
                 }
             }
         }

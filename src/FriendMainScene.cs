@@ -189,7 +189,7 @@ public class FriendMainScene : MainPage, IRequestCallBack {
                 }
 				Dictionary<string, string> dictGameUserAddFriendPostData = new Dictionary<string, string>();
                 dictGameUserAddFriendPostData.Add("to_game_user_id", Singleton<GameDataManager>.Instance.tempUserData.id.ToString());
-                Singleton<DessertRequest>.Instance.CallAPI(URLManager.FriendRequest, dictGameUserAddFriendPostData, this);
+                Singleton<DessertRequest>.Instance.CallAPI(DessertURL.FRIEND_REQUEST_API, dictGameUserAddFriendPostData, this);
                 break;
 			case "ButtonFriendMission":
 				if (Singleton<TutorialManager>.Instance.IsTutorial() && Singleton<TutorialManager>.Instance.tutorialStep == 10 && Singleton<TutorialManager>.Instance.CurrentStep() == 5) {
@@ -231,7 +231,7 @@ public class FriendMainScene : MainPage, IRequestCallBack {
                 dictFriendHelpFacilityPostData.Add("facility_count", helpNpcFacilityCount.ToString());
                 dictFriendHelpFacilityPostData.Add("rubbish_count", cleanRubbishCount.ToString());
                 dictFriendHelpFacilityPostData.Add("staff_count", helpStaffCount.ToString());
-				Singleton<DessertRequest>.Instance.CallAPI(URLManager.FriendLeaveNpcRoom, dictFriendHelpFacilityPostData, this);
+				Singleton<DessertRequest>.Instance.CallAPI(DessertURL.FRIEND_LEAVE_NPC_ROOM, dictFriendHelpFacilityPostData, this);
 			} else {
 				// For a friend, facility help is neither subtracted nor sent.
 				Singleton<GameDataManager>.Instance.tempFriendAction.rubbishCount -= cleanRubbishCount;
@@ -244,7 +244,7 @@ public class FriendMainScene : MainPage, IRequestCallBack {
                 dictFriendActionPostData.Add("friend_game_user_id", Singleton<GameDataManager>.Instance.tempUserData.id.ToString());
                 dictFriendActionPostData.Add("rubbish_count", cleanRubbishCount.ToString());
                 dictFriendActionPostData.Add("staff_count", helpStaffCount.ToString());
-				Singleton<DessertRequest>.Instance.CallAPI(URLManager.FriendLeaveRoom, dictFriendActionPostData, this);
+				Singleton<DessertRequest>.Instance.CallAPI(DessertURL.FRIEND_LEAVE_ROOM, dictFriendActionPostData, this);
 			}
 		} else {
 			Singleton<GameDataManager>.Instance.tempUserData = null;
@@ -255,13 +255,13 @@ public class FriendMainScene : MainPage, IRequestCallBack {
 
 	RequestCallbackResult IRequestCallBack.ProcessRequestCallback(RequestQueueItem request, JSONNode jsonNode) {
 		switch (request.url) {
-			case URLManager.FriendRequest:
+			case DessertURL.FRIEND_REQUEST_API:
                 if (jsonNode["error_code"].AsInt == 0) {
                     this.buttonAddFriend.gameObject.SetActive(false);
                 } else {
                 }
                 break;
-			case URLManager.FriendLeaveRoom:
+			case DessertURL.FRIEND_LEAVE_ROOM:
                 if (jsonNode["error_code"].AsInt == 0) {
 					// Stores the updated friend action under "fd_" plus the friend's id. This must
 					// happen before the temporary data is cleared below.
@@ -273,12 +273,12 @@ public class FriendMainScene : MainPage, IRequestCallBack {
                 } else {
                 }
                 break;
-			case URLManager.FriendHelpFacility:
+			case DessertURL.FRIEND_HELP_FACILITY:
 				if (jsonNode["error_code"].AsInt == 0) {
 				} else {
 				}
 				break;
-			case URLManager.FriendLeaveNpcRoom:
+			case DessertURL.FRIEND_LEAVE_NPC_ROOM:
                 if (jsonNode["error_code"].AsInt == 0) {
 					Singleton<GameDataManager>.Instance.tempUserData = null;
 					Singleton<GameDataManager>.Instance.tempFriendAction = null;

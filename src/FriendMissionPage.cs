@@ -88,11 +88,11 @@ public class FriendMissionPage : SubPage, IRequestCallBack {
         Dictionary<string, string> parma = new Dictionary<string, string>();
         switch (button.name) {
             case "ButtonRealCoin":
-                url = "https://game-server.example/api/friend/complete-mission";
+                url = DessertURL.FRIEND_COMPLETE_MISSION_API;
                 parma.Add("use_real_coin", "1");
                 break;
             case "ButtonComplete":
-                url = "https://game-server.example/api/friend/complete-mission";
+                url = DessertURL.FRIEND_COMPLETE_MISSION_API;
                 parma.Add("use_real_coin", "0");
                 break;
             case "ButtonGoto":
@@ -114,7 +114,7 @@ public class FriendMissionPage : SubPage, IRequestCallBack {
                 }
                 break;
             case "ButtonDropMission":
-                url = "https://game-server.example/api/friend/reject-mission";
+                url = DessertURL.FRIEND_REJECT_MISSION_API;
                 break;
         }
 
@@ -133,7 +133,7 @@ public class FriendMissionPage : SubPage, IRequestCallBack {
     public void OnRequestCompleteSetup(string url, Dictionary<string, string> parma) {
         // Sets the start points for the coin and friend point effects to the reward texts of the
         // clicked row, then forgets the row whatever the URL was.
-        if (url == "https://game-server.example/api/friend/complete-mission") {
+        if (url == DessertURL.FRIEND_COMPLETE_MISSION_API) {
             MainScene mainScene = mainPage as MainScene;
             mainScene.startCoinPos = _tempFriendMissionItem.textRewardCoin.GetComponent<RectTransform>().position;
             mainScene.startFriendPointPos = _tempFriendMissionItem.textRewardFriendPoint.GetComponent<RectTransform>().position;
@@ -148,7 +148,7 @@ public class FriendMissionPage : SubPage, IRequestCallBack {
     /// </summary>
     RequestCallbackResult IRequestCallBack.ProcessRequestCallback(RequestQueueItem request, JSONNode jsonNode) {
         switch (request.url) {
-            case "https://game-server.example/api/friend/complete-mission":
+            case DessertURL.FRIEND_COMPLETE_MISSION_API:
                 if (jsonNode["error_code"].AsInt == 0) {
                     UpdateContent();
                 }
@@ -156,7 +156,7 @@ public class FriendMissionPage : SubPage, IRequestCallBack {
                     Debug.Log("https://game-server.example/api/friend/complete-mission : " + request.apiErrorCode);
                 }
                 break;
-            case "https://game-server.example/api/friend/reject-mission":
+            case DessertURL.FRIEND_REJECT_MISSION_API:
                 if (jsonNode["error_code"].AsInt == 0) {
                     UpdateContent();
                 }

@@ -94,12 +94,12 @@ public class FriendMissionRequestPage : SubPage, IRequestCallBack {
         parma.Add("to_game_user_id", Singleton<GameDataManager>.Instance.tempUserData.id.ToString());
         parma.Add("item_id", itemId.ToString());
         parma.Add("amount", amount.ToString());
-        Singleton<DessertRequest>.Instance.CallAPI("https://game-server.example/api/friend/assign-mission", parma, this, true, true, true);       
+        Singleton<DessertRequest>.Instance.CallAPI(DessertURL.FRIEND_ASSIGN_MISSION_API, parma, this, true, true, true);       
     }
 
     RequestCallbackResult IRequestCallBack.ProcessRequestCallback(RequestQueueItem request, JSONNode jsonNode) {
         switch (request.url) {
-            case "https://game-server.example/api/friend/assign-mission":
+            case DessertURL.FRIEND_ASSIGN_MISSION_API:
                 // A success is only acted on when data is present; the new mission is stored
                 // locally so FriendItem greys this friend's mission icon, then the popup and the
                 // page are closed.

@@ -82,7 +82,7 @@ public class FriendPage : SolneNo.UI_Page.SubPage, Dorretra.Network.IRequestCall
         StartCoroutine(UpdateContent());
 
         Dictionary<string, string> dicParameters = new Dictionary<string, string>();
-        Singleton<DessertRequest>.Instance.CallAPI("https://game-api.example/api/friend/list", dicParameters, this);
+        Singleton<DessertRequest>.Instance.CallAPI(DessertURL.FRIEND_LIST_API, dicParameters, this);
         
         // Entering this page is itself a tutorial step: step 7 at sub-step 2, or step 9 at
         // sub-step 5. Step 9 also opens the Friends tab right away.
@@ -141,7 +141,7 @@ public class FriendPage : SolneNo.UI_Page.SubPage, Dorretra.Network.IRequestCall
                     Facebook.Unity.AccessToken accessToken = Facebook.Unity.AccessToken.CurrentAccessToken;
                     Dictionary<string, string> dicParameters = new Dictionary<string, string>();
                     dicParameters.Add("game_user_token", accessToken.UserId);
-                    Singleton<DessertRequest>.Instance.CallAPI("https://game-api.example/api/user/check-game-user-token", dicParameters, this);
+                    Singleton<DessertRequest>.Instance.CallAPI(DessertURL.CHECK_USER_TOKEN_API, dicParameters, this);
                 }
 
                 break;
@@ -457,7 +457,7 @@ public class FriendPage : SolneNo.UI_Page.SubPage, Dorretra.Network.IRequestCall
 
         Dictionary<string, string> dicParameters = new Dictionary<string, string>();
         dicParameters.Add("friend_game_user_id", friendItem.friendData.id.ToString());
-        Singleton<DessertRequest>.Instance.CallAPI("https://game-api.example/api/friend/get-friend-data", dicParameters, this);
+        Singleton<DessertRequest>.Instance.CallAPI(DessertURL.FRIEND_GET_FRIEND_DATA, dicParameters, this);
     }
 
     Dorretra.Network.RequestCallbackResult Dorretra.Network.IRequestCallBack.ProcessRequestCallback(Dorretra.Network.RequestQueueItem request, SimpleJSON.JSONNode jsonNode)
@@ -466,7 +466,7 @@ public class FriendPage : SolneNo.UI_Page.SubPage, Dorretra.Network.IRequestCall
         {
             // Replaces the stored friend list and the player's score, then switches to the Friends
             // tab. If that tab is already shown, the setter does not rebuild it.
-            case "https://game-api.example/api/friend/list":
+            case DessertURL.FRIEND_LIST_API:
                 {
                     int errorCode = jsonNode["error_code"].AsInt;
                     if (errorCode == 0)
@@ -489,7 +489,7 @@ public class FriendPage : SolneNo.UI_Page.SubPage, Dorretra.Network.IRequestCall
                 }
                 break;
 
-            case "https://game-api.example/api/friend/search":
+            case DessertURL.FRIEND_SEARCH_API:
                 {
                     int errorCode = jsonNode["error_code"].AsInt;
                     if (errorCode == 0)
@@ -512,7 +512,7 @@ public class FriendPage : SolneNo.UI_Page.SubPage, Dorretra.Network.IRequestCall
                 }
                 break;
 
-            case "https://game-api.example/api/friend/request":
+            case DessertURL.FRIEND_REQUEST_API:
                 {
                     int errorCode = jsonNode["error_code"].AsInt;
                     if (errorCode == 0)
@@ -528,7 +528,7 @@ public class FriendPage : SolneNo.UI_Page.SubPage, Dorretra.Network.IRequestCall
                 }
                 break;
 
-            case "https://game-api.example/api/friend/get-friend-data":
+            case DessertURL.FRIEND_GET_FRIEND_DATA:
                 {
                     int errorCode = jsonNode["error_code"].AsInt;
                     if (errorCode == 0)
@@ -552,7 +552,7 @@ public class FriendPage : SolneNo.UI_Page.SubPage, Dorretra.Network.IRequestCall
 
             // The result holds the id of the game user already bound to this Facebook user, or a
             // negative value if none is bound.
-            case "https://game-api.example/api/user/check-game-user-token":
+            case DessertURL.CHECK_USER_TOKEN_API:
                 {
                     int errorCode = jsonNode["error_code"].AsInt;
                     if ((errorCode == 0) && (jsonNode["data"] != null) && (jsonNode["data"]["result"] != null))
@@ -566,7 +566,7 @@ public class FriendPage : SolneNo.UI_Page.SubPage, Dorretra.Network.IRequestCall
                             Dictionary<string, string> dicParameters = new Dictionary<string, string>();
                             dicParameters.Add("game_user_token", Facebook.Unity.AccessToken.CurrentAccessToken.UserId);
                             dicParameters.Add("game_user_access_token", Facebook.Unity.AccessToken.CurrentAccessToken.TokenString);
-                            Singleton<DessertRequest>.Instance.CallAPI("https://game-api.example/api/user/update-game-user-token", dicParameters, this);
+                            Singleton<DessertRequest>.Instance.CallAPI(DessertURL.UPDATE_USER_TOKEN_API, dicParameters, this);
                         }
                         else if (checkResult != Singleton<GameDataManager>.Instance.userData.id)
                         {
@@ -615,11 +615,11 @@ public class FriendPage : SolneNo.UI_Page.SubPage, Dorretra.Network.IRequestCall
                 break;
 
             // After binding, rebuild the list so the link button is swapped for the invite button.
-            case "https://game-api.example/api/user/update-game-user-token":
+            case DessertURL.UPDATE_USER_TOKEN_API:
                 StartCoroutine(UpdateContent());
                 break;
 
-            case "https://game-api.example/api/user/log-facebook-invite":
+            case DessertURL.USER_LOG_FACEBOOK_INVITE:
                 {
                     int errorCode = jsonNode["error_code"].AsInt;
                     if (errorCode == 0)
@@ -642,7 +642,7 @@ public class FriendPage : SolneNo.UI_Page.SubPage, Dorretra.Network.IRequestCall
         Facebook.Unity.AccessToken accessToken = Facebook.Unity.AccessToken.CurrentAccessToken;
         Dictionary<string, string> dicParameters = new Dictionary<string, string>();
         dicParameters.Add("game_user_token", accessToken.UserId);
-        Singleton<DessertRequest>.Instance.CallAPI("https://game-api.example/api/user/check-game-user-token", dicParameters, this);
+        Singleton<DessertRequest>.Instance.CallAPI(DessertURL.CHECK_USER_TOKEN_API, dicParameters, this);
     }
 
     private void FacebookLoginFailed(string error)
@@ -699,7 +699,7 @@ public class FriendPage : SolneNo.UI_Page.SubPage, Dorretra.Network.IRequestCall
             Dictionary<string, string> dicParameters = new Dictionary<string, string>();
             dicParameters.Add("request_id", requestId);
             dicParameters.Add("fb_ids", fbIds);
-            Singleton<DessertRequest>.Instance.CallAPI("https://game-api.example/api/user/log-facebook-invite", dicParameters, this);
+            Singleton<DessertRequest>.Instance.CallAPI(DessertURL.USER_LOG_FACEBOOK_INVITE, dicParameters, this);
         }
 
         _inviteFbFriend = false;

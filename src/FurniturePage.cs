@@ -17,8 +17,8 @@ using UnityEngine.UI;
 /// </summary>
 public class FurniturePage : SolneNo.UI_Page.SubPage, Dorretra.Network.IRequestCallBack {
 
-    private const string DECORATION_BUY_URL = "https://dessert.example/api/decoration/buy";
-    private const string FACILITY_LEVELUP_URL = "https://dessert.example/api/facility/levelup";
+    private const string DECORATION_BUY_URL = DessertURL.DECORATION_BUY_API;
+    private const string FACILITY_LEVELUP_URL = DessertURL.FACILITY_LEVEL_UP;
 
     public GameObject furnitureItemGO;
 
@@ -526,7 +526,7 @@ public class FurniturePage : SolneNo.UI_Page.SubPage, Dorretra.Network.IRequestC
             // redirect string does nothing here.
             if(button.name == "ButtonRedirect" && popupRedirect.redirectPage.Contains("payment")) {
                 var inAppBillingPage = OpenPage(PageManager.pageResourcesPath + "InAppPaymentPage") as InAppPaymentPage;
-                inAppBillingPage.displayTap = popupRedirect.redirectPage.Contains("gem") ? InAppPaymentPage.DisplayTab.Gem : InAppPaymentPage.DisplayTab.Coin;
+                inAppBillingPage.displayTap = popupRedirect.redirectPage.Contains("gem") ? InAppPaymentPage.DisplayTab.REAL_COIN : InAppPaymentPage.DisplayTab.COIN;
             }
         }
     }

@@ -8,7 +8,6 @@ using SolneNo.UI_Page;
 using SimpleJSON;
 using SolneNo.Audio;
 using SolneNo.Localization;
-using Zalvitra;
 
 public class FurnitureShopPage : SubPage, IRequestCallBack
 {
@@ -189,7 +188,7 @@ public class FurnitureShopPage : SubPage, IRequestCallBack
         base.Start();
         // The scroll position is zero-based while StoreFilter starts at 1, so the saved filter is
         // shifted down by one to select the matching tab.
-        autoScrollRect.SetContent(listTypeGo, ((int)(GameDataManager.Instance.tempStoreFilter - 1)), 89, callback: OnScrollRectStopCallback);
+        autoScrollRect.SetContent(listTypeGo, ((int)(GameDataManager.Instance.tempStoreFilter - 1)), 89, onStopCallback: OnScrollRectStopCallback);
 
         // Opening the page during the shop tutorial moves it forward: step 2 simply advances, and
         // steps 7 and 11 first switch to the Table or Chair tab.
@@ -242,7 +241,7 @@ public class FurnitureShopPage : SubPage, IRequestCallBack
 
                 Dictionary<string, string> param = new Dictionary<string, string>();
                 param.Add("shop_score_id", shopScoreId);
-                DessertRequest.Instance.CallAPI(API.user_claim_shop_score_reward, param, this, forceCallback: true);
+                DessertRequest.Instance.CallAPI(DessertURL.USER_CLAIM_SHOP_SCORE_REWARD, param, this, forceCallback: true);
                 break;
             case "ButtonBack":
                 ClosePage();
@@ -448,7 +447,7 @@ public class FurnitureShopPage : SubPage, IRequestCallBack
             // The floor grows one axis at a time. A square 4x4 floor shows "4x5", and a 4x5 floor
             // shows "5x5".
             shopItemData1.desc = string.Format("擴展至{0}x{1}", userData.maxX + (userData.maxX == userData.maxY ? 0 : 1), userData.maxY + (userData.maxX == userData.maxY ? 1 : 0));
-            shopItemData1.SetIcon();
+            shopItemData1.SetIcon(null);
             shopItemData1.priceType = CurrencyData.Type.kCoin;
             shopItemData1.price = userData.roomUnlockRequire["coin"];
             // The coin expansion is gated by the required level, while the premium expansion sets
@@ -466,7 +465,7 @@ public class FurnitureShopPage : SubPage, IRequestCallBack
             shopItemData2.id = 1;
             shopItemData2.name = "擴展店面";
             shopItemData2.desc = string.Format("擴展至{0}x{1}", userData.maxX + (userData.maxX == userData.maxY ? 0 : 1), userData.maxY + (userData.maxX == userData.maxY ? 1 : 0));
-            shopItemData2.SetIcon();
+            shopItemData2.SetIcon(null);
             shopItemData2.priceType = CurrencyData.Type.kRealCoin;
             shopItemData2.price = userData.roomUnlockRequire["realCoin"];
             shopItemData2.unlockLv = 1;
@@ -824,7 +823,7 @@ public class FurnitureShopPage : SubPage, IRequestCallBack
                         {
                             Dictionary<string, string> param = new Dictionary<string, string>();
                             param.Add("is_real_coin", item.data.data.id.ToString());
-                            DessertRequest.Instance.CallAPI(API.user_expand, param, this, forceCallback: true);
+                            DessertRequest.Instance.CallAPI(DessertURL.USER_EXPAND_ROOM, param, this, forceCallback: true);
                         }
                     }
                     else if (item.data.filterType == StoreFilter.Facility)
@@ -961,7 +960,7 @@ public class FurnitureShopPage : SubPage, IRequestCallBack
 
                         Dictionary<string, string> param = new Dictionary<string, string>();
                         param.Add("facility_instance_ids", facilityInstance.id.ToString());
-                        DessertRequest.Instance.CallAPI(API.facility_sell, param, this, forceCallback: true);
+                        DessertRequest.Instance.CallAPI(DessertURL.FACILITY_SELL_API, param, this, forceCallback: true);
                     }
                     else if (_tempItem.data.data.GetType() == typeof(DecorationInstanceData))
                     {
@@ -971,7 +970,7 @@ public class FurnitureShopPage : SubPage, IRequestCallBack
 
                         Dictionary<string, string> param = new Dictionary<string, string>();
                         param.Add("decoration_instance_ids", decoInstance.id.ToString());
-                        DessertRequest.Instance.CallAPI(API.decoration_sell, param, this, forceCallback: true);
+                        DessertRequest.Instance.CallAPI(DessertURL.DECORATION_SELL_API, param, this, forceCallback: true);
                     }
                     PopupYesNo popupYesNo = popup as PopupYesNo;
                     (mainPage as MainScene).PlayReceiveCurrencyAnimation(CurrencyData.GetSpriteByType(CurrencyData.Type.kCoin), popupYesNo.imagePriceType.rectTransform.position, (mainPage as MainScene).imageCoin.rectTransform.position, price, AudioManager.Instance.LoadAudioClip("AudioClips/SFX/sound_6"), false, true);
@@ -988,7 +987,7 @@ public class FurnitureShopPage : SubPage, IRequestCallBack
                     param.Add("y", "1");
                     param.Add("rotation", "1");
                     param.Add("in_inventory", "1");
-                    DessertRequest.Instance.CallAPI(API.decoration_buy, param, this, forceCallback: true);
+                    DessertRequest.Instance.CallAPI(DessertURL.DECORATION_BUY_API, param, this, forceCallback: true);
                 }
             }
         }
@@ -1026,7 +1025,7 @@ public class FurnitureShopPage : SubPage, IRequestCallBack
                         (mainPage as MainScene).mapController.RemoveTempEditByInstanceId(facilityInventoryList[i].id);
                     }
                     param.Add("facility_instance_ids", removeIds);
-                    api = API.facility_sell;
+                    api = DessertURL.FACILITY_SELL_API;
                 }
                 else if (_tempItem.data.data.GetType() == typeof(DecorationInstanceData))
                 {
@@ -1049,7 +1048,7 @@ public class FurnitureShopPage : SubPage, IRequestCallBack
                         (mainPage as MainScene).mapController.RemoveTempEditByInstanceId(decoInventoryList[i].id);
                     }
                     param.Add("decoration_instance_ids", removeIds);
-                    api = API.decoration_sell;
+                    api = DessertURL.DECORATION_SELL_API;
                 }
                 DessertRequest.Instance.CallAPI(api, param, this, forceCallback: true);
                 (mainPage as MainScene).PlayReceiveCurrencyAnimation(CurrencyData.GetSpriteByType(CurrencyData.Type.kCoin), popupFurnitureSell.sellCost.currencyImage.rectTransform.position, (mainPage as MainScene).imageCoin.rectTransform.position, (int)popupFurnitureSell.sellCost.amount, AudioManager.Instance.LoadAudioClip("AudioClips/SFX/sound_6"), false, true);
@@ -1066,8 +1065,8 @@ public class FurnitureShopPage : SubPage, IRequestCallBack
             {
                 if (popupRedirect.redirectPage.Contains("payment"))
                 {
-                    InAppPaymentPage ipPage = OpenPage(PageManager.pageResourcesPath + "InAppPaymentPage", PageManager.togetherPageAnimations) as InAppPaymentPage;
-                    ipPage.displayTap = popupRedirect.redirectPage.Contains("gem") ? InAppPaymentPage.DisplayTab.Diamond : InAppPaymentPage.DisplayTab.Shell;
+                    InAppPaymentPage ipPage = OpenPage(PageManager.pageResourcesPath + "InAppPaymentPage", PageTransitionAniType.PlayTogether) as InAppPaymentPage;
+                    ipPage.displayTap = popupRedirect.redirectPage.Contains("gem") ? InAppPaymentPage.DisplayTab.REAL_COIN : InAppPaymentPage.DisplayTab.COIN;
                 }
             }
         }
@@ -1077,7 +1076,7 @@ public class FurnitureShopPage : SubPage, IRequestCallBack
     {
         switch (request.url)
         {
-            case API.user_expand:
+            case DessertURL.USER_EXPAND_ROOM:
                 if (jsonNode["error_code"].AsInt == 0)
                 {
                     // After a successful expansion the Main scene is reloaded so the larger floor
@@ -1086,14 +1085,14 @@ public class FurnitureShopPage : SubPage, IRequestCallBack
                 }
                 else
                 {
-                    Debug.Log(API.user_expand + " : " + request.apiErrorCode);
+                    Debug.Log(DessertURL.USER_EXPAND_ROOM + " : " + request.apiErrorCode);
                 }
                 break;
-            case API.user_claim_shop_score_reward:
+            case DessertURL.USER_CLAIM_SHOP_SCORE_REWARD:
                 // The score panel is refreshed whatever the result of the claim.
                 UpdateScoreReward();
                 break;
-            case API.facility_sell:
+            case DessertURL.FACILITY_SELL_API:
                 if (jsonNode["error_code"].AsInt == 0)
                 {
                     string debugSellStr = "FACILITY_SELL_API RemoveFacilityInstance:";
@@ -1113,7 +1112,7 @@ public class FurnitureShopPage : SubPage, IRequestCallBack
                     UpdateScoreReward();
                 }
                 break;
-            case API.decoration_sell:
+            case DessertURL.DECORATION_SELL_API:
                 if (jsonNode["error_code"].AsInt == 0)
                 {
                     string debugSellStr = "DECORATION_SELL_API RemoveDecorationInstance:";
@@ -1131,7 +1130,7 @@ public class FurnitureShopPage : SubPage, IRequestCallBack
                     UpdateScoreReward();
                 }
                 break;
-            case API.decoration_buy:
+            case DessertURL.DECORATION_BUY_API:
                 if (jsonNode["error_code"].AsInt == 0)
                 {
                     if (jsonNode["data"]["new_instance"] != null)

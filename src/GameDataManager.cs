@@ -361,12 +361,12 @@ public class GameDataManager : Singleton<GameDataManager> {
                 for (int i = 0; i < userData.listFoodTruckMission.Count; i++) {
                     FoodTruckMissionData data = userData.listFoodTruckMission [i];
                     if (data.status == "start" && Singleton<GameDataManager>.Instance.serverTime >= data.endAt) {
-                        Singleton<DessertRequest>.Instance.CallAPI ("https://api.cafe-game.example/api/food-truck/refresh", null, null, true, false, true);
+                        Singleton<DessertRequest>.Instance.CallAPI (DessertURL.FOOD_TRUCK_MISSION_REFRESH_API, null, null, true, false, true);
                         break;
                     }
                 }
             } else  {
-                Singleton<DessertRequest>.Instance.CallAPI ("https://api.cafe-game.example/api/food-truck/refresh", null, null, true, false, true);
+                Singleton<DessertRequest>.Instance.CallAPI (DessertURL.FOOD_TRUCK_MISSION_REFRESH_API, null, null, true, false, true);
             }
         }
     }
@@ -458,7 +458,7 @@ public class GameDataManager : Singleton<GameDataManager> {
     /// covers the rank wins, and a tier with to == -1 catches every rank that reaches it.
     /// </summary>
     public RankingRewardData GetRankReward(RankingPage.RankingType type, int rank) {
-        List<RankingRewardData> dataList = type == RankingPage.RankingType.kGlobal ? Singleton<GameDataManager>.Instance.listScoreRankingRewardData : Singleton<GameDataManager>.Instance.listFriendPointRankingRewardData;
+        List<RankingRewardData> dataList = type == RankingPage.RankingType.kScore ? Singleton<GameDataManager>.Instance.listScoreRankingRewardData : Singleton<GameDataManager>.Instance.listFriendPointRankingRewardData;
         int from = 1;
         foreach (RankingRewardData data in dataList) {
             int to = data.to;

@@ -366,8 +366,8 @@ public class InventoryPage : SubPage, Dorretra.Network.IRequestCallBack
     {
         switch (request.url)
         {
-            case "https://game-server.example/api/user/lock-item":
-            case "https://game-server.example/api/user/unlock":
+            case DessertURL.USER_LOCK_ITEM_API:
+            case DessertURL.USER_UNLOCK_API:
                 // Refreshes only on error_code 0. On failure the screen keeps the old numbers.
                 if (jsonNode["error_code"].AsInt == 0)
                 {
@@ -418,7 +418,7 @@ public class InventoryPage : SubPage, Dorretra.Network.IRequestCallBack
                     data.Add("lock_amount", (popupSelectItemAmount.amount * -1).ToString());
                 }
                 
-                Singleton<DessertRequest>.Instance.CallAPI("https://game-server.example/api/user/lock-item", data, this, true, true, true);
+                Singleton<DessertRequest>.Instance.CallAPI(DessertURL.USER_LOCK_ITEM_API, data, this, true, true, true);
             }
         }
         else if(popup.GetType() == typeof(PopupExpand))
@@ -456,7 +456,7 @@ public class InventoryPage : SubPage, Dorretra.Network.IRequestCallBack
                         Dictionary<string, string> data = new Dictionary<string, string>();
                         data.Add("use_real_coin", "0");
                         data.Add("type", "0");
-                        Singleton<DessertRequest>.Instance.CallAPI("https://game-server.example/api/user/unlock", data, this, true, true, true);
+                        Singleton<DessertRequest>.Instance.CallAPI(DessertURL.USER_UNLOCK_API, data, this, true, true, true);
                     }
                     else
                     {
@@ -483,7 +483,7 @@ public class InventoryPage : SubPage, Dorretra.Network.IRequestCallBack
                         Dictionary<string, string> data = new Dictionary<string, string>();
                         data.Add("use_real_coin", "1");
                         data.Add("type", "0");
-                        Singleton<DessertRequest>.Instance.CallAPI("https://game-server.example/api/user/unlock", data, this, true, true, true);
+                        Singleton<DessertRequest>.Instance.CallAPI(DessertURL.USER_UNLOCK_API, data, this, true, true, true);
                     }
                     else
                     {
@@ -506,7 +506,7 @@ public class InventoryPage : SubPage, Dorretra.Network.IRequestCallBack
                 if (popupRedirect.redirectPage.Contains("payment") == true)
                 {
                     InAppPaymentPage page = OpenPage(PageManager.pageResourcesPath + "InAppPaymentPage", PageTransitionAniType.PlayTogether, false) as InAppPaymentPage;
-                    page.displayTap = (popupRedirect.redirectPage.Contains("gem") == true) ? InAppPaymentPage.DisplayTab.kDiamond : InAppPaymentPage.DisplayTab.kCoin;
+                    page.displayTap = (popupRedirect.redirectPage.Contains("gem") == true) ? InAppPaymentPage.DisplayTab.REAL_COIN : InAppPaymentPage.DisplayTab.COIN;
                 }
             }
         }

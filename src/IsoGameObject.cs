@@ -189,7 +189,7 @@ public class IsoGameObject : MonoBehaviour
             return;
         }
         //3c執行發現，isEditMode & SetAnimatiorState順序不能顛倒.
-        SetAnimatiorState(isEditMode ? AnimatorState.Waiting : AnimatorState.Effect_Waiting);
+        SetAnimatiorState(isEditMode ? AnimatorState.Waiting : AnimatorState.Waiting);
         stopCheck = true;
     }
         #endregion
@@ -384,7 +384,7 @@ public class IsoGameObject : MonoBehaviour
 		public void SetAnimatiorState(AnimatorState state){
             // Repeating the current state or passing NONE does nothing; use FroceSetAnimatiorState
             // to reapply.
-            if (currentAnimatorState != state && state != AnimatorState.NONE)
+            if (currentAnimatorState != state && state != AnimatorState.None)
 			{
                 currentAnimatorState = state;
                 foreach (IsoObject item in isoObjList)

@@ -11,13 +11,9 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using Dorretra.UI;
 using Dorretra.Config;
-using Dorretra.Sound;
 using SimpleAnimation;
-using SolneNo.Image;
 using UnityEngine.Video;
-using SolneNo.Text;
 
 /// <summary>
 /// Start screen: checks server flags, then guest signup, Facebook sign-in or login before loading
@@ -112,7 +108,7 @@ public class LandingScene : MonoBehaviour, IRequestCallBack
 
         // The reply to this call runs Init, so Facebook setup and the tap-to-start state wait on
         // it.
-        DessertRequest.Instance.CallAPI("https://game-api.example/api/user/aaa", new Dictionary<string, string>(), this, false, false, true);
+        DessertRequest.Instance.CallAPI(DessertURL.CHECK_AAA, new Dictionary<string, string>(), this, false, false, true);
     }
 
     void Update()
@@ -207,7 +203,7 @@ public class LandingScene : MonoBehaviour, IRequestCallBack
                     }
                     else
                     {
-                        DessertRequest.Instance.CallAPI("https://game-api.example/api/user/login", new Dictionary<string, string>(), this, true, true, false);
+                        DessertRequest.Instance.CallAPI(DessertURL.USER_LOGIN_API, new Dictionary<string, string>(), this, true, true, false);
                     }
                 }
                 break;
@@ -253,7 +249,7 @@ public class LandingScene : MonoBehaviour, IRequestCallBack
                     Dictionary<string, string> parameters = new Dictionary<string, string>();
                     // Only the Facebook user id is sent to see if a game account already exists.
                     parameters.Add("game_user_token", accessToken.UserId);
-                    DessertRequest.Instance.CallAPI("https://game-api.example/api/user/check-game-user-token", parameters, this, true, true, false);
+                    DessertRequest.Instance.CallAPI(DessertURL.CHECK_USER_TOKEN_API, parameters, this, true, true, false);
                 }
                 break;
 
@@ -269,7 +265,7 @@ public class LandingScene : MonoBehaviour, IRequestCallBack
                 Dictionary<string, string> parameters = new Dictionary<string, string>();
                 parameters.Add("user_name", "Dorretra");
                 parameters.Add("language", LanguageConfig.ConvertLocalizationLanguageToLangCode(Localization.language));
-                DessertRequest.Instance.CallAPI("https://game-api.example/api/user/create", parameters, this, true, true, false);
+                DessertRequest.Instance.CallAPI(DessertURL.USER_CREATE_API, parameters, this, true, true, false);
             }
             else
             {
@@ -285,7 +281,7 @@ public class LandingScene : MonoBehaviour, IRequestCallBack
     {
         switch (request.url)
         {
-            case "https://game-api.example/api/user/aaa":
+            case DessertURL.CHECK_AAA:
                 // Facebook is disabled only when the server says so with facebook 0; a failed
                 // reply keeps it on.
                 if (jsonNode["error_code"].AsInt == 0
@@ -297,7 +293,7 @@ public class LandingScene : MonoBehaviour, IRequestCallBack
                 }
                 Init();
                 break;
-            case "https://game-api.example/api/user/check-game-user-token":
+            case DessertURL.CHECK_USER_TOKEN_API:
                 if (jsonNode["error_code"].AsInt == 0
                     && jsonNode["data"] != null
                     && jsonNode["data"]["result"] != null)
@@ -309,14 +305,14 @@ public class LandingScene : MonoBehaviour, IRequestCallBack
                         Dictionary<string, string> parameters = new Dictionary<string, string>();
                         parameters.Add("user_name", "Dorretra");
                         parameters.Add("language", LanguageConfig.ConvertLocalizationLanguageToLangCode(Localization.language));
-                        DessertRequest.Instance.CallAPI("https://game-api.example/api/user/create", parameters, this, true, true, false);
+                        DessertRequest.Instance.CallAPI(DessertURL.USER_CREATE_API, parameters, this, true, true, false);
                     }
                     else
                     {
                         Dictionary<string, string> parameters = new Dictionary<string, string>();
                         parameters.Add("game_user_token", AccessToken.CurrentAccessToken.UserId);
                         parameters.Add("game_user_access_token", AccessToken.CurrentAccessToken.TokenString);
-                        DessertRequest.Instance.CallAPI("https://game-api.example/api/user/transfer-device-facebook", parameters, this, true, true, false);
+                        DessertRequest.Instance.CallAPI(DessertURL.USER_TRANSFER_DEVICE_FACEBOOK_API, parameters, this, true, true, false);
                     }
                 }
                 else
@@ -330,19 +326,19 @@ public class LandingScene : MonoBehaviour, IRequestCallBack
                 }
                 break;
             // After the token is linked, log in normally.
-            case "https://game-api.example/api/user/update-game-user-token":
-                DessertRequest.Instance.CallAPI("https://game-api.example/api/user/login", new Dictionary<string, string>(), this, true, true, false);
+            case DessertURL.UPDATE_USER_TOKEN_API:
+                DessertRequest.Instance.CallAPI(DessertURL.USER_LOGIN_API, new Dictionary<string, string>(), this, true, true, false);
                 break;
-            case "https://game-api.example/api/user/transfer-device-facebook":
+            case DessertURL.USER_TRANSFER_DEVICE_FACEBOOK_API:
                 // The stored id is replaced with the moved account so later starts log into it.
                 PlayerPrefs.SetString(DorretraSDKConfig.USER_ID_PREF, GameDataManager.Instance.userData.id.ToString());
                 PlayerPrefs.Save();
 
                 // A moved account skips the tutorial.
                 TutorialManager.Instance.CompleteAllTutorial();
-                DessertRequest.Instance.CallAPI("https://game-api.example/api/user/login", new Dictionary<string, string>(), this, true, true, false);
+                DessertRequest.Instance.CallAPI(DessertURL.USER_LOGIN_API, new Dictionary<string, string>(), this, true, true, false);
                 break;
-            case "https://game-api.example/api/user/login":
+            case DessertURL.USER_LOGIN_API:
                 if (jsonNode["error_code"].AsInt == 0)
                 {
                     // Data of -1 means the stored account is not valid, so the create popup shows
@@ -366,7 +362,7 @@ public class LandingScene : MonoBehaviour, IRequestCallBack
                     //# do nothing. show error message on Init
                 }
                 break;
-            case "https://game-api.example/api/user/create":
+            case DessertURL.USER_CREATE_API:
                 if (jsonNode["error_code"].AsInt == 0)
                 {
                     // Saved before any linking so a failure later still keeps the new account.
@@ -381,11 +377,11 @@ public class LandingScene : MonoBehaviour, IRequestCallBack
                         Dictionary<string, string> parameters = new Dictionary<string, string>();
                         parameters.Add("game_user_token", accessToken.UserId);
                         parameters.Add("game_user_access_token", accessToken.TokenString);
-                        DessertRequest.Instance.CallAPI("https://game-api.example/api/user/update-game-user-token", parameters, this, true, true, false);
+                        DessertRequest.Instance.CallAPI(DessertURL.UPDATE_USER_TOKEN_API, parameters, this, true, true, false);
                     }
                     else
                     {
-                        DessertRequest.Instance.CallAPI("https://game-api.example/api/user/login", new Dictionary<string, string>(), this, true, true, false);
+                        DessertRequest.Instance.CallAPI(DessertURL.USER_LOGIN_API, new Dictionary<string, string>(), this, true, true, false);
                     }
                 }
                 else
@@ -463,7 +459,7 @@ public class LandingScene : MonoBehaviour, IRequestCallBack
                 AccessToken accessToken = AccessToken.CurrentAccessToken;
                 Dictionary<string, string> parameters = new Dictionary<string, string>();
                 parameters.Add("game_user_token", accessToken.UserId);
-                DessertRequest.Instance.CallAPI("https://game-api.example/api/user/check-game-user-token", parameters, this, true, true, false);
+                DessertRequest.Instance.CallAPI(DessertURL.CHECK_USER_TOKEN_API, parameters, this, true, true, false);
                 break;
         }
     }

@@ -247,7 +247,7 @@ public class LuckyDrawPage : SubPage, IRequestCallBack
                     Dictionary<string, string> param = new Dictionary<string, string>();
                     // This URL must match the case label in ProcessRequestCallback exactly, or the
                     // response is never handled.
-                    string url = "https://api.example/api/lucky-draw/gacha";
+                    string url = DessertURL.LUCKY_DRAW_GACHA;
                     param.Add("lucky_draw_id", currentLuckyDrawData.id.ToString());
 
                     // The draw id sent is the one in view when confirm is pressed, not the one
@@ -266,7 +266,7 @@ public class LuckyDrawPage : SubPage, IRequestCallBack
                 if (popupRedirect.redirectPage.Contains("payment"))
                 {
                     InAppPaymentPage paymentPage = OpenPage(PageManager.pageResourcesPath + "InAppPaymentPage", PageTransitionAniType.PlayTogether, false) as InAppPaymentPage;
-                    paymentPage.displayTap = popupRedirect.redirectPage.Contains("gem") ? InAppPaymentPage.DisplayTab.RealCoin : InAppPaymentPage.DisplayTab.Coin;
+                    paymentPage.displayTap = popupRedirect.redirectPage.Contains("gem") ? InAppPaymentPage.DisplayTab.REAL_COIN : InAppPaymentPage.DisplayTab.COIN;
                 }
             }
         }
@@ -287,7 +287,7 @@ public class LuckyDrawPage : SubPage, IRequestCallBack
     {
         switch (request.url)
         {
-            case "https://api.example/api/lucky-draw/gacha":
+            case DessertURL.LUCKY_DRAW_GACHA:
                 // A non-zero error_code or a missing data node shows nothing. Either way the queue
                 // is told to continue.
                 if (jsonNode["error_code"].AsInt == 0)

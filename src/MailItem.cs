@@ -189,7 +189,7 @@ public class MailItem : MonoBehaviour
         }
         else if (_friendData != null)
         {
-            if (_friendData.status == FriendData.FriendStatus.kUnknown)
+            if (_friendData.status == FriendData.FriendStatus.kAccept)
             {
                 buttonReject.gameObject.SetActive(false);
                 textTitle.text = string.Format(Localization.Get("lblAcceptFriend"), _friendData.name);

@@ -1,9 +1,6 @@
 using SolneNo.Audio;
 using SolneNo.Localization;
-using SolneNo.Net;
 using SolneNo.UI_Page;
-using SolneNo.UI_Page.Transition;
-using SolneNo.Util;
 using SimpleJSON;
 using System.Collections;
 using System.Collections.Generic;
@@ -85,7 +82,7 @@ public class MailPage : SubPage, IRequestCallBack
 
                         Dictionary<string, string> postDict = new Dictionary<string, string>();
                         postDict.Add("gift_id", strGiftId);
-                        Singleton<DessertRequest>.Instance.CallAPI("https://game-api.example/api/gift/claim", postDict, this);
+                        Singleton<DessertRequest>.Instance.CallAPI(DessertURL.GIFT_CLAIM_API, postDict, this);
 
                         // _tempMailItem is not set here, so the claim reply takes the rebuild
                         // branch instead of animating a single row.
@@ -233,22 +230,22 @@ public class MailPage : SubPage, IRequestCallBack
             // mission, then friend, then gift.
             if (mailItem.friendMissionData != null)
             {
-                url = "https://game-api.example/api/friend/cancel-mission";
+                url = DessertURL.FRIEND_CANCEL_MISSION_API;
                 postDict.Add("to_game_user_id", mailItem.friendMissionData.toUserId.ToString());
             }
             else if (mailItem.friendData != null)
             {
                 // Rejected friends go to confirm just as friendly requests do; kRequestTo rows go
                 // to reply, with the answer taken from the button name.
-                if (mailItem.friendData.status == FriendData.FriendStatus.kRequestFriendlyFrom
+                if (mailItem.friendData.status == FriendData.FriendStatus.kAccept
                     || mailItem.friendData.status == FriendData.FriendStatus.kReject)
                 {
-                    url = "https://game-api.example/api/friend/confirm";
+                    url = DessertURL.FRIEND_CONFIRM_API;
                     postDict.Add("to_game_user_id", mailItem.friendData.id.ToString());
                 }
                 else if (mailItem.friendData.status == FriendData.FriendStatus.kRequestTo)
                 {
-                    url = "https://game-api.example/api/friend/reply";
+                    url = DessertURL.FRIEND_REPLY_API;
                     postDict.Add("from_game_user_id", mailItem.friendData.id.ToString());
                     postDict.Add("answer", button.name.Contains("Accept") ? "1" : "0");
                 }
@@ -256,7 +253,7 @@ public class MailPage : SubPage, IRequestCallBack
             else
             {
                 //讀取giftData資料
-                url = "https://game-api.example/api/gift/claim";
+                url = DessertURL.GIFT_CLAIM_API;
                 postDict.Add("gift_id", mailItem.giftData.id.ToString());
 
                 if (mailItem.giftData.giftType == GiftData.GiftType.kItem)
@@ -312,7 +309,7 @@ public class MailPage : SubPage, IRequestCallBack
         // sending code.
         switch (request.url)
         {
-            case "https://game-api.example/api/friend/cancel-mission":
+            case DessertURL.FRIEND_CANCEL_MISSION_API:
                 {
                     if (jsonNode["error_code"].AsInt == 0)
                     {
@@ -329,7 +326,7 @@ public class MailPage : SubPage, IRequestCallBack
                     }
                     break;
                 }
-            case "https://game-api.example/api/friend/reply":
+            case DessertURL.FRIEND_REPLY_API:
                 {
                     if (jsonNode["error_code"].AsInt == 0)
                     {
@@ -347,7 +344,7 @@ public class MailPage : SubPage, IRequestCallBack
                     }
                     break;
                 }
-            case "https://game-api.example/api/friend/confirm":
+            case DessertURL.FRIEND_CONFIRM_API:
                 {
                     if (jsonNode["error_code"].AsInt == 0)
                     {
@@ -363,7 +360,7 @@ public class MailPage : SubPage, IRequestCallBack
                     }
                     break;
                 }
-            case "https://game-api.example/api/gift/claim":
+            case DessertURL.GIFT_CLAIM_API:
                 {
                     if (jsonNode["error_code"].AsInt == 0)
                     {

@@ -427,7 +427,7 @@ public class MainScene : MainPage, IRequestCallBack
 				Debug.LogError ("Can not find userId");
 				Debug.Break ();
 			}else{
-				Singleton<DessertRequest>.Instance.CallAPI ("https://api.game.example/api/user/login", new Dictionary<string,string>(), this, true, true, true);
+				Singleton<DessertRequest>.Instance.CallAPI (DessertURL.USER_LOGIN_API, new Dictionary<string,string>(), this, true, true, true);
 			}
 		}else{
 			SceneSetup ();
@@ -479,7 +479,7 @@ public class MainScene : MainPage, IRequestCallBack
 		// On resume, relogin runs. On pause, the server time is only remembered, for the 120-unit
 		// check in the relogin response.
 		if (pause == false) {
-			Singleton<DessertRequest> .Instance.CallAPI ("https://api.game.example/api/user/relogin", new Dictionary<string,string>(), this, false, true, false);
+			Singleton<DessertRequest> .Instance.CallAPI (DessertURL.USER_RELOGIN_API, new Dictionary<string,string>(), this, false, true, false);
 		} else {
 			lastServerTime = Singleton<GameDataManager>.Instance.serverTime;
 		}
@@ -678,7 +678,7 @@ public class MainScene : MainPage, IRequestCallBack
 		_isShowingAds = false;
 		switch (result) {
 		case ShowResult.Finished:
-			Singleton<DessertRequest>.Instance.CallAPI ("https://api.game.example/api/user/update-unity-ads", null, this, true, true, true);
+			Singleton<DessertRequest>.Instance.CallAPI (DessertURL.API_UPDATE_UNITY_ADS, null, this, true, true, true);
 			break;
 		case ShowResult.Skipped:
 		case ShowResult.Failed:
@@ -696,13 +696,13 @@ public class MainScene : MainPage, IRequestCallBack
 	RequestCallbackResult IRequestCallBack.ProcessRequestCallback (RequestQueueItem request, JSONNode jsonNode)
 	{
 		switch (request.url) {
-		case "https://api.game.example/api/user/list-global-data":
+		case DessertURL.LIST_GLOBAL_DATA:
 			if (jsonNode ["error_code"].AsInt == 0) {
 				SerializableGlobalData.UpdateItemData(-1, jsonNode ["data"]);
 			} else {
 			}
 			break;
-		case "https://api.game.example/api/user/login":
+		case DessertURL.USER_LOGIN_API:
 			if (jsonNode ["error_code"].AsInt == 0) {
 				// A data value of -1 means login found no user.
 				if (jsonNode ["data"].AsInt != -1) {
@@ -714,18 +714,18 @@ public class MainScene : MainPage, IRequestCallBack
 			} else {
 			}
 			break;
-		case "https://api.game.example/api/user/create":
+		case DessertURL.USER_CREATE_API:
 			if (jsonNode ["error_code"].AsInt == 0) {
 				// 設定UserId、因為API裡面的login要檢查UserId是不是-1
 				PlayerPrefs.SetString (DorretraSDKConfig.USER_ID_PREF, Singleton<GameDataManager>.Instance.userData.id.ToString ());
 				PlayerPrefs.Save ();
-				Singleton<DessertRequest>.Instance.CallAPI ("https://api.game.example/api/user/login", new Dictionary<string,string>(), this, true, true, true);
+				Singleton<DessertRequest>.Instance.CallAPI (DessertURL.USER_LOGIN_API, new Dictionary<string,string>(), this, true, true, true);
 			} else {
 			}	
 			break;
-		case "https://api.game.example/api/user/set-room-data":
+		case DessertURL.USER_SET_ROOM_DATA:
 			break;
-		case "https://api.game.example/api/user/batch-edit":
+		case DessertURL.USER_BATCH_EDIT:
 			if (jsonNode ["error_code"].AsInt == 0) {
 				if (_waitUpdateBatchEditAPI) {
 					_waitUpdateBatchEditAPI = false;
@@ -739,7 +739,7 @@ public class MainScene : MainPage, IRequestCallBack
 			} else {
 			}
 			break;
-		case "https://api.game.example/api/facility/buy":
+		case DessertURL.FACILITY_BUY_API:
 			if (jsonNode ["error_code"].AsInt == 0) {
 				if (jsonNode ["data"] ["new_instance"] != null) {
 					UserData userData = Singleton<GameDataManager>.Instance.userData;
@@ -750,7 +750,7 @@ public class MainScene : MainPage, IRequestCallBack
 			} else {
 			}	
 			break;
-		case "https://api.game.example/api/decoration/buy":
+		case DessertURL.DECORATION_BUY_API:
 			if (jsonNode ["error_code"].AsInt == 0) {
 				if (jsonNode ["data"] ["new_instance"] != null) {
 					UserData userData = Singleton<GameDataManager>.Instance.userData;
@@ -761,11 +761,11 @@ public class MainScene : MainPage, IRequestCallBack
 			} else {
 			}	
 			break;
-		case "https://api.game.example/api/decoration/edit":
-		case "https://api.game.example/api/facility/edit":
-		case "https://api.game.example/api/user/edit-special-facility":
+		case DessertURL.DECORATION_EDIT_API:
+		case DessertURL.FACILITY_EDIT_API:
+		case DessertURL.USER_EDIT_SPECIAL_FACILITY:
 			break;
-		case "https://api.game.example/api/supplier/collect":
+		case DessertURL.SUPPLIER_COLLECT_API:
 			if (jsonNode ["error_code"].AsInt == 0) {
 				if (jsonNode ["data"] ["supplier_slot_arr"] != null) {
 					Singleton<GameDataManager>.Instance.userData.UpdateSupplierInstance (jsonNode ["data"] ["supplier_slot_arr"]);
@@ -777,7 +777,7 @@ public class MainScene : MainPage, IRequestCallBack
 				Debug.Log ("https://api.game.example/api/supplier/collect : " + request.apiErrorCode);
 			}
 			break;
-		case "https://api.game.example/api/facility/collect":
+		case DessertURL.FACILITY_COLLECT_API:
 			if (jsonNode ["error_code"].AsInt == 0) {
 				if (jsonNode ["data"] ["production_data"] != null) {
 				}
@@ -788,60 +788,62 @@ public class MainScene : MainPage, IRequestCallBack
 				Debug.Log ("https://api.game.example/api/facility/collect : " + request.apiErrorCode);
 			}
 			break;
-		case "https://api.game.example/api/user/unlock":
+		case DessertURL.USER_UNLOCK_API:
 			if (jsonNode ["error_code"].AsInt == 0) {
 			} else {
 			}
 			break;
-		case "https://api.game.example/api/side-mission/start-time-limit-quest":
+		case DessertURL.SIDE_MISSION_START_TIME_LIMIT_QUEST:
 			if (jsonNode ["error_code"].AsInt == 0) {
 				mapController.unitController.NpcLeave (true);
 				MissionPage page = OpenPage (PageManager.pageResourcesPath + "MissionPage", PageTransitionAniType.PlayTogether) as MissionPage;
 				page.currMission = Singleton<GameDataManager>.Instance.userData.timeLimitMission;
 			}
 			break;
-		case "https://api.game.example/api/user/collect-customer-reward":
+		case DessertURL.USER_COLLECT_CUSTOMER_REWARD:
 			if (jsonNode ["error_code"].AsInt == 0) {
 				
 			} else {
 			}
 			break;
-		case "https://api.game.example/api/user/collect-real-coin-reward":
+		case DessertURL.USER_COLLECT_REAL_COIN_REWARD:
 			if (jsonNode ["error_code"].AsInt == 0) {
 				mapController.unitController.genRealCoin = false;
 			} else {
 			}
 			break;
-		case "https://api.game.example/api/user/hire-staff":
+		case DessertURL.USER_HIRE_STAFF:
 			if (jsonNode ["error_code"].AsInt == 0) {
 				mapController.unitController.RandomStaffResponse (true);
 				if (_tempPopup != null) {
 					_tempPopup.FadeOut ();
 				}
+				_tempPopup = null;
 			} else {
 			}
 			break;
-		case "https://api.game.example/api/user/reject-staff":
+		case DessertURL.USER_REJECT_STAFF:
 			if (jsonNode ["error_code"].AsInt == 0) {
 				mapController.unitController.RandomStaffResponse (false);
 				if (_tempPopup != null) {
 					_tempPopup.FadeOut ();
 				}
+				_tempPopup = null;
 			} else {
 			}
 			break;
-		case "https://api.game.example/api/user/edit-banner":
+		case DessertURL.USER_EDIT_BANNER:
 			if (jsonNode ["error_code"].AsInt == 0) {
 			} else {
 			}
 			break;
-		case "https://api.game.example/api/staff/collect":
+		case DessertURL.STAFF_COLLECT:
 			if (jsonNode ["error_code"].AsInt == 0) {
 				mapController.unitController.UpdateStaffInstance ();
 			} else {
 			}
 			break;
-		case "https://api.game.example/api/user/update-unity-ads":
+		case DessertURL.API_UPDATE_UNITY_ADS:
 			int code = jsonNode ["error_code"].AsInt;
 			if (code == 0) {
 				ConfirmMessagePopupPage popup = PageManager.OpenPopup (Singleton<DorretraConfigManager>.Instance.config.popupAPIError, 0.3f, PopupPage.PopupTag.Normal) as ConfirmMessagePopupPage;
@@ -855,7 +857,7 @@ public class MainScene : MainPage, IRequestCallBack
 			}
 			skipReloginReloadScene = false;
 			break;
-		case "https://api.game.example/api/user/claim-rating-reward":
+		case DessertURL.USER_CLAIM_RATING_REWARD:
 			int code2 = jsonNode ["error_code"].AsInt;
 			if (code2 == 0) {
 				ConfirmMessagePopupPage popup = PageManager.OpenPopup (Singleton<DorretraConfigManager>.Instance.config.popupAPIError, 0.3f, PopupPage.PopupTag.Normal) as ConfirmMessagePopupPage;
@@ -867,7 +869,7 @@ public class MainScene : MainPage, IRequestCallBack
 				popup.message = Localization.Get ("lbRatingRewardFailM");
 			}
 			break;
-		case "https://api.game.example/api/user/relogin":
+		case DessertURL.USER_RELOGIN_API:
 			if (jsonNode ["error_code"].AsInt == 0) {
 				// lastServerTime is recorded when the app pauses. A resume at least 120
 				// server-time units later reloads the whole Main scene. If the app was never
@@ -884,7 +886,7 @@ public class MainScene : MainPage, IRequestCallBack
 			} else {
 			}
 			break;
-		case "https://api.game.example/api/user/update-status":
+		case DessertURL.USER_UPDATE_STATUS_API:
 			if (jsonNode ["error_code"].AsInt == 0) {
 			} else {
 			}
@@ -1229,7 +1231,7 @@ public class MainScene : MainPage, IRequestCallBack
 						Dictionary<string, string> param = new Dictionary<string, string> ();
 						param.Add ("use_real_coin", "0");
 						param.Add ("type", "0");
-						Singleton<DessertRequest>.Instance.CallAPI ("https://api.game.example/api/user/unlock", param, this, true, true, true);
+						Singleton<DessertRequest>.Instance.CallAPI (DessertURL.USER_UNLOCK_API, param, this, true, true, true);
 					} else {
 						PopupRedirect prPopup = PageManager.OpenPopup (PageManager.popupResourcesPath + "PopupRedirect", 0.3f, PopupPage.PopupTag.Normal) as PopupRedirect;
 						prPopup.title = string.Format (Localization.Get ("lblCurrencyNotEnough"), CurrencyData.GetNameByType (CurrencyData.Type.kCoin));
@@ -1252,7 +1254,11 @@ public class MainScene : MainPage, IRequestCallBack
 				// 此時沒有做任何動作
 			}
 		} else if (popup.GetType () == typeof(PopupHireStaff)) {
-			// empty
+			// Hire or, after its confirmation, Refuse: the server answers and the visitor reacts.
+			Dictionary<string, string> param = new Dictionary<string, string> ();
+			param.Add ("staff_id", ((PopupHireStaff)popup).staffData.id.ToString ());
+			_tempPopup = popup;
+			Singleton<DessertRequest>.Instance.CallAPI (button.name.Contains ("Hire") ? DessertURL.USER_HIRE_STAFF : DessertURL.USER_REJECT_STAFF, param, this, true, true, true);
 		} else if (popup.GetType () == typeof(PopupYesNo)) {
 			if (this._tempPopup != null) {
 				if (this._tempPopup.GetType () == typeof(PopupNPCMission)) {
@@ -1268,7 +1274,7 @@ public class MainScene : MainPage, IRequestCallBack
 						Dictionary<string, string> param = new Dictionary<string, string> ();
 						param.Add ("use_real_coin", "1");
 						param.Add ("type", "0");
-						Singleton<DessertRequest>.Instance.CallAPI ("https://api.game.example/api/user/unlock", param, this, true, true, true);
+						Singleton<DessertRequest>.Instance.CallAPI (DessertURL.USER_UNLOCK_API, param, this, true, true, true);
 					} else {
 						PopupRedirect prPopup = PageManager.OpenPopup (PageManager.popupResourcesPath + "PopupRedirect", 0.3f, PopupPage.PopupTag.Normal) as PopupRedirect;
 						prPopup.title = string.Format (Localization.Get ("lblCurrencyNotEnough"), CurrencyData.GetNameByType (CurrencyData.Type.kRealCoin));
@@ -1547,14 +1553,14 @@ public class MainScene : MainPage, IRequestCallBack
 		if (tlm != null && tlm.status == "cd") {
 			Dictionary<string, string> param = new Dictionary<string, string> ();
 			param.Add ("time_limit_quest_instance_id", tlm.id.ToString ());
-			Singleton<DessertRequest>.Instance.CallAPI ("https://api.game.example/api/side-mission/start-time-limit-quest", param, this, false, false, true);
+			Singleton<DessertRequest>.Instance.CallAPI (DessertURL.SIDE_MISSION_START_TIME_LIMIT_QUEST, param, this, false, false, true);
 		}
 	}
 
 	public void CallClickCustomerAPI(int staffId){
 		Dictionary<string, string> param = new Dictionary<string, string> ();
 		param.Add ("target_id", staffId.ToString ());
-		Singleton<DessertRequest>.Instance.CallAPI ("https://api.game.example/api/user/click-customer", param, this, false, false, true);
+		Singleton<DessertRequest>.Instance.CallAPI (DessertURL.USER_CLICK_CUSTOMER, param, this, false, false, true);
 	}
 
 	public void OnAnimationCallback (string parma, GameObject gameObject)
@@ -1603,7 +1609,7 @@ public class MainScene : MainPage, IRequestCallBack
 	public void CheckSoldOut(){
 		List<ItemInstanceData> listInventory = Singleton<GameDataManager>.Instance.userData.GetInventoryItemInstanceWithoutStorage ();
 		if (listInventory.Count == 0) {
-			Singleton<DessertRequest>.Instance.CallAPI ("https://api.game.example/api/user/update-status", new Dictionary<string,string>(), this, false, true, false);
+			Singleton<DessertRequest>.Instance.CallAPI (DessertURL.USER_UPDATE_STATUS_API, new Dictionary<string,string>(), this, false, true, false);
 		}
 	}
 }

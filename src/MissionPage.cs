@@ -352,7 +352,7 @@ public class MissionPage : SubPage, IRequestCallBack
                     // ProcessRequestCallback sees a zero error_code.
                     if (currMission != null && currMission.IsFinish())
                     {
-                        string selectUrl = "https://game-api.example/api/main-mission/claim-main-mission";
+                        string selectUrl = DessertURL.MAIN_MISSION_CLAIM_MAIN;
                         Dictionary<string, string> form = new Dictionary<string, string>();
 
                         // Time-limit missions use their own endpoint and form key. Every other
@@ -362,14 +362,14 @@ public class MissionPage : SubPage, IRequestCallBack
                             case MissionData.MissionType.TimeLimitSideMission:
                                 {
                                     form.Add("time_limit_quest_instance_id", currMission.id.ToString());
-                                    selectUrl = "https://game-api.example/api/side-mission/claim-time-limit-quest";
+                                    selectUrl = DessertURL.SIDE_MISSION_CLAIM_TIME_LIMIT_QUEST;
 
                                     break;
                                 }
                             default:
                                 {
                                     form.Add("main_mission_instance_id", currMission.id.ToString());
-                                    selectUrl = "https://game-api.example/api/main-mission/claim-main-mission";
+                                    selectUrl = DessertURL.MAIN_MISSION_CLAIM_MAIN;
 
                                     break;
                                 }
@@ -581,9 +581,9 @@ public class MissionPage : SubPage, IRequestCallBack
 
                     switch (missionData.missionType)
                     {
-                        case MissionData.MissionType.Recipe:
-                        case MissionData.MissionType.Ingredient:
-                        case MissionData.MissionType.StepItem:
+                        case 1: // Recipe
+                        case 3: // Ingredient
+                        case 11: // StepItem
                             {
                                 if (!string.IsNullOrEmpty(missionData.requirement))
                                 {
@@ -619,7 +619,7 @@ public class MissionPage : SubPage, IRequestCallBack
                                 }
                                 break;
                             }
-                        case MissionData.MissionType.Purchase:
+                        case 2: // Purchase
                             {
                                 // If parsing fails, -1 is passed on as the highlight id.
                                 int itemId = -1;
@@ -635,7 +635,7 @@ public class MissionPage : SubPage, IRequestCallBack
                                 supplierPage.highlightMaterialId = itemId;
                                 break;
                             }
-                        case MissionData.MissionType.TransferItem:
+                        case 10: // TransferItem
                             {
                                 if (missionData.requirement == "fridge")
                                 {
@@ -647,14 +647,14 @@ public class MissionPage : SubPage, IRequestCallBack
                                 }
                                 break;
                             }
-                        case MissionData.MissionType.HelpFriend:
-                        case MissionData.MissionType.VisitFriend:
-                        case MissionData.MissionType.BeHelped:
+                        case 15: // HelpFriend
+                        case 16: // VisitFriend
+                        case 17: // BeHelped
                             {
                                 mainPage.OpenPage(PageManager.pageResourcesPath + "FriendPage");
                                 break;
                             }
-                        case MissionData.MissionType.Furniture:
+                        case 14: // Furniture
                             {
                                 FurnitureShopPage page = mainPage.OpenPage(PageManager.pageResourcesPath + "FurnitureShopPage") as FurnitureShopPage;
                                 // Any other requirement string leaves the shop's filter as it was.
@@ -678,19 +678,19 @@ public class MissionPage : SubPage, IRequestCallBack
                                 }
                                 break;
                             }
-                        case MissionData.MissionType.Feed:
+                        case 18: // Feed
                             {
                                 mainPage.OpenPage(PageManager.pageResourcesPath + "RankingPage");
                                 break;
                             }
-                        case MissionData.MissionType.SellItem:
-                        case MissionData.MissionType.GetItem:
-                        case MissionData.MissionType.AutoSellItem:
+                        case 19: // SellItem
+                        case 20: // GetItem
+                        case 21: // AutoSellItem
                             {
                                 mainPage.OpenPage(PageManager.pageResourcesPath + "TransactionPage");
                                 break;
                             }
-                        case MissionData.MissionType.FoodTruck:
+                        case 22: // FoodTruck
                             {
                                 mainPage.OpenPage(PageManager.pageResourcesPath + "FoodTruckMissionPage");
                                 break;
@@ -719,24 +719,24 @@ public class MissionPage : SubPage, IRequestCallBack
                             _willClosePage = someoneLeft;
                         }
 
-                        string selectUrl = "https://game-api.example/api/main-mission/claim-sub-mission";
+                        string selectUrl = DessertURL.MAIN_MISSION_CLAIM_SUB;
                         Dictionary<string, string> form = new Dictionary<string, string>();
                         // The endpoint and form key follow the parent mission's type, and the
                         // callback must list the same URLs.
                         if (missionData.parentMission.missionType == MissionData.MissionType.SideMission)
                         {
                             form.Add("side_mission_instance_id", missionData.id.ToString());
-                            selectUrl = "https://game-api.example/api/side-mission/claim-side-mission";
+                            selectUrl = DessertURL.SIDE_MISSION_CLAIM_SIDE_MISSION;
                         }
                         else if (missionData.parentMission.missionType == MissionData.MissionType.TimeLimitSideMission)
                         {
                             form.Add("time_limit_submission_instance_id", missionData.id.ToString());
-                            selectUrl = "https://game-api.example/api/side-mission/claim-time-limit-submission";
+                            selectUrl = DessertURL.SIDE_MISSION_CLAIM_TIME_LIMIT_SUBMISSION;
                         }
                         else
                         {
                             form.Add("sub_mission_instance_id", missionData.id.ToString());
-                            selectUrl = "https://game-api.example/api/main-mission/claim-sub-mission";
+                            selectUrl = DessertURL.MAIN_MISSION_CLAIM_SUB;
                         }
 
                         DessertRequest.Instance.CallAPI(selectUrl, form, this);
@@ -759,24 +759,24 @@ public class MissionPage : SubPage, IRequestCallBack
                 // open.
                 if (userData.realCoin >= popupYesNo.price)
                 {
-                    string url = "https://game-api.example/api/main-mission/real-coin-complete";
+                    string url = DessertURL.MAIN_MISSION_REAL_COIN_COMPLETE;
                     Dictionary<string, string> form = new Dictionary<string, string>();
                     // The parent-type routing mirrors the sub-mission claim, with its own
                     // endpoints.
                     if (_tempSubMission.parentMission.missionType == MissionData.MissionType.SideMission)
                     {
                         form.Add("side_mission_instance_id", _tempSubMission.id.ToString());
-                        url = "https://game-api.example/api/side-mission/real-coin-complete";
+                        url = DessertURL.SIDE_MISSION_REAL_COIN_COMPLETE;
                     }
                     else if (_tempSubMission.parentMission.missionType == MissionData.MissionType.TimeLimitSideMission)
                     {
                         form.Add("time_limit_submission_instance_id", _tempSubMission.id.ToString());
-                        url = "https://game-api.example/api/side-mission/real-coin-complete-time-limit-submission";
+                        url = DessertURL.SIDE_MISSION_TIME_LIMIT_SUBMISSION_REAL_COIN_COMPLETE;
                     }
                     else
                     {
                         form.Add("sub_mission_instance_id", _tempSubMission.id.ToString());
-                        url = "https://game-api.example/api/main-mission/real-coin-complete";
+                        url = DessertURL.MAIN_MISSION_REAL_COIN_COMPLETE;
                     }
 
                     DessertRequest.Instance.CallAPI(url, form, this);
@@ -801,7 +801,7 @@ public class MissionPage : SubPage, IRequestCallBack
                 if (popupRedirect.redirectPage.Contains("payment"))
                 {
                     InAppPaymentPage page = OpenPage(PageManager.pageResourcesPath + "InAppPaymentPage") as InAppPaymentPage;
-                    page.displayTap = popupRedirect.redirectPage.Contains("gem") ? InAppPaymentPage.DisplayTab.InGame : InAppPaymentPage.DisplayTab.RealMoney;
+                    page.displayTap = popupRedirect.redirectPage.Contains("gem") ? InAppPaymentPage.DisplayTab.REAL_COIN : InAppPaymentPage.DisplayTab.COIN;
                 }
             }
         }
@@ -814,9 +814,9 @@ public class MissionPage : SubPage, IRequestCallBack
     public void OnRequestCompleteSetup(string url, Dictionary<string, string> parma)
     {
         // The claim sound plays only for these three endpoints. Time-limit claims play none.
-        if (url == "https://game-api.example/api/main-mission/claim-main-mission" ||
-            url == "https://game-api.example/api/side-mission/claim-side-mission" ||
-            url == "https://game-api.example/api/main-mission/claim-sub-mission")
+        if (url == DessertURL.MAIN_MISSION_CLAIM_MAIN ||
+            url == DessertURL.SIDE_MISSION_CLAIM_SIDE_MISSION ||
+            url == DessertURL.MAIN_MISSION_CLAIM_SUB)
         {
             DessertAudio.Instance.PlaySound("sound_25", 1, false, true);
         }
@@ -826,7 +826,7 @@ public class MissionPage : SubPage, IRequestCallBack
     {
         switch (request.url)
         {
-            case "https://game-api.example/api/main-mission/claim-main-mission":
+            case DessertURL.MAIN_MISSION_CLAIM_MAIN:
                 {
                     // An error_code of 0 means success. Any other code leaves the page as it was.
                     if (jsonNode["error_code"].AsInt == 0)
@@ -839,7 +839,7 @@ public class MissionPage : SubPage, IRequestCallBack
                     }
                     break;
                 }
-            case "https://game-api.example/api/side-mission/claim-time-limit-quest":
+            case DessertURL.SIDE_MISSION_CLAIM_TIME_LIMIT_QUEST:
                 {
                     if (jsonNode["error_code"].AsInt == 0)
                     {
@@ -847,9 +847,9 @@ public class MissionPage : SubPage, IRequestCallBack
                     }
                     break;
                 }
-            case "https://game-api.example/api/main-mission/claim-sub-mission":
-            case "https://game-api.example/api/side-mission/claim-side-mission":
-            case "https://game-api.example/api/side-mission/claim-time-limit-submission":
+            case DessertURL.MAIN_MISSION_CLAIM_SUB:
+            case DessertURL.SIDE_MISSION_CLAIM_SIDE_MISSION:
+            case DessertURL.SIDE_MISSION_CLAIM_TIME_LIMIT_SUBMISSION:
                 {
                     if (jsonNode["error_code"].AsInt == 0)
                     {
@@ -866,9 +866,9 @@ public class MissionPage : SubPage, IRequestCallBack
                     }
                     break;
                 }
-            case "https://game-api.example/api/main-mission/real-coin-complete":
-            case "https://game-api.example/api/side-mission/real-coin-complete":
-            case "https://game-api.example/api/side-mission/real-coin-complete-time-limit-submission":
+            case DessertURL.MAIN_MISSION_REAL_COIN_COMPLETE:
+            case DessertURL.SIDE_MISSION_REAL_COIN_COMPLETE:
+            case DessertURL.SIDE_MISSION_TIME_LIMIT_SUBMISSION_REAL_COIN_COMPLETE:
                 {
                     if (jsonNode["error_code"].AsInt == 0)
                     {

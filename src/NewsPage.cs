@@ -108,7 +108,7 @@ public class NewsPage : SubPage
                     case "app_store":
                         // The rating reward request is sent when the store opens, without waiting
                         // for its reply.
-                        DessertRequest.Instance.CallAPI(DessertRequest.sUrlUserClaimRatingReward, new System.Collections.Generic.Dictionary<string, string>(), (MainScene)mainPage, true, true, true);
+                        DessertRequest.Instance.CallAPI(DessertURL.USER_CLAIM_RATING_REWARD, new System.Collections.Generic.Dictionary<string, string>(), (MainScene)mainPage, true, true, true);
                         Application.OpenURL(Dorretra.Util.Util.GetAppStoreUrl());
                         break;
                     default:

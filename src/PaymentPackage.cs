@@ -30,7 +30,7 @@ public class PaymentPackage : PaymentItem
         {
             GameObject contentObject = null;
 
-            if (content.type == GiftData.GiftType.kPlayerPoint)
+            if (content.type == GiftData.GiftType.kCurrency)
             {
                 // Only these five currency ids get an icon. Any other player-point id, and any
                 // other gift type apart from cloth, is skipped.

@@ -1,5 +1,4 @@
 using Dorretra.Network;
-using Dorretra.UI;
 using Dorretra.Util;
 using SolneNo.Localization;
 using SolneNo.UI_Page;
@@ -47,7 +46,7 @@ public class PopupAskRating : PopupPage
             case "ButtonConfirm":
                 // The reward claim is sent before the store is opened; its callback target is the
                 // current main page, cast to MainScene.
-                Singleton<DessertRequest>.Instance.CallAPI("https://game-server.example/api/user/claim-rating-reward", new Dictionary<string, string>(), (IRequestCallBack)(MainScene)Singleton<PageManager>.Instance.currMainPage, true, true, true);
+                Singleton<DessertRequest>.Instance.CallAPI(DessertURL.USER_CLAIM_RATING_REWARD, new Dictionary<string, string>(), (IRequestCallBack)(MainScene)Singleton<PageManager>.Instance.currMainPage, true, true, true);
                 Application.OpenURL(Util.GetAppStoreUrl());
                 break;
             default:

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using SolneNo.UI_Page;
-using SolneNo.Util;
 using DG.Tweening;
 using UnityEngine.UI;
 

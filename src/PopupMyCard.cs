@@ -85,7 +85,7 @@ public class PopupMyCard : PopupPage, IRequestCallBack
 					argsDictionary2.Add("payment_type", string.Empty);
 					argsDictionary2.Add("product_name", data.productType.ToString());
 					argsDictionary2.Add("amount", data.name);
-					Singleton<DessertRequest>.Instance.CallAPI("https://game.example/api/my-card/get-trade-seq", argsDictionary2, this, true, true, false);
+					Singleton<DessertRequest>.Instance.CallAPI(DessertURL.MYCARD_GET_TRADE_SEQ, argsDictionary2, this, true, true, false);
 				}
 				break;
 		}
@@ -95,7 +95,7 @@ public class PopupMyCard : PopupPage, IRequestCallBack
 	{
 		switch (request.url)
 		{
-			case "https://game.example/api/my-card/get-trade-seq":
+			case DessertURL.MYCARD_GET_TRADE_SEQ:
 				Debug.Log("PopupMyCard MYCARD_GET_TRADE_SEQ rawJson:" + request.rawJson);
 				if (jsonNode["error_code"].AsInt == 0 && jsonNode["data"] != null)
 				{

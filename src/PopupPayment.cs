@@ -57,7 +57,7 @@ public class PopupPayment : PopupPage
     /// </summary>
     public override void FadeIn(float duration)
     {
-        if (popupPageState != PageState.Forwarding)
+        if (popupPageState != PageState.Active)
         {
             return;
         }
@@ -509,7 +509,7 @@ public class PopupPayment : PopupPage
             return;
         }
 
-        if (popupPageState != PageState.Forwarding)
+        if (popupPageState != PageState.Active)
         {
             return;
         }

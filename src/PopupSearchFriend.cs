@@ -58,7 +58,7 @@ public class PopupSearchFriend : PopupPage
 		{
 			Dictionary<string, string> argsDictionary = new Dictionary<string, string> ();
 			argsDictionary.Add("search_string", inputField.text);
-			Singleton<DessertRequest>.Instance.CallAPI("https://game.example/api/friend/search", argsDictionary, friendPage, true, true, true);
+			Singleton<DessertRequest>.Instance.CallAPI(DessertURL.FRIEND_SEARCH_API, argsDictionary, friendPage, true, true, true);
 		}
 	}
 
@@ -69,7 +69,7 @@ public class PopupSearchFriend : PopupPage
 		case "ButtonVisit":
 			Dictionary<string, string> argsDictionary = new Dictionary<string, string> ();
 			argsDictionary.Add("friend_game_user_id", searchFriendItem.friendData.id.ToString());
-			Singleton<DessertRequest>.Instance.CallAPI("https://game.example/api/friend/get-friend-data", argsDictionary, friendPage, true, true, true);
+			Singleton<DessertRequest>.Instance.CallAPI(DessertURL.FRIEND_GET_FRIEND_DATA, argsDictionary, friendPage, true, true, true);
 			break;
 
 		case "ButtonAddFriend":
@@ -78,7 +78,7 @@ public class PopupSearchFriend : PopupPage
 			tempItem = searchFriendItem;
 			Dictionary<string, string> argsDictionary2 = new Dictionary<string, string> ();
 			argsDictionary2.Add("to_game_user_id", searchFriendItem.friendData.id.ToString());
-			Singleton<DessertRequest>.Instance.CallAPI("https://game.example/api/friend/request", argsDictionary2, friendPage, true, true, true);
+			Singleton<DessertRequest>.Instance.CallAPI(DessertURL.FRIEND_REQUEST_API, argsDictionary2, friendPage, true, true, true);
 			break;
 
 		default:

@@ -2,13 +2,9 @@ using System.Collections.Generic;
 using System.Linq;
 using DG.Tweening;
 using SolneNo;
-using SolneNo.FirebaseSystem;
 using SolneNo.UI_Page;
 using UnityEngine;
 using UnityEngine.UI;
-using GameDataInformation;
-using CustomLogSystem;
-using File = GameDataInformation.File;
 
 /// <summary>
 /// Trade setup dialog: choose goods from the fridge, stock or bag tab, then set an amount and a

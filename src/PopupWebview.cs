@@ -1,7 +1,4 @@
 using DG.Tweening;
-using SolneNo.FirebaseSystem;
-using SolneNo_GameRule;
-using CustomLogSystem;
 using SolneNo.UI_Page;
 using UnityEngine;
 using UnityEngine.UI;
@@ -44,7 +41,7 @@ public class PopupWebview : PopupPage
     {
         base.Update();
         // Loading waits for the Idle state, and the URL is cleared so it loads only once.
-        if(_url != null && _popupPageState == PopupPageState.Idle)
+        if(_url != null && _popupPageState == PageState.Active)
         {
             Debug.Log("load url");
             webView.LoadURL(_url);

@@ -1,9 +1,7 @@
 using SolneNo.UI_Page;
 using SolneNo;
-using SolneNo.FirebaseSystem;
 using UnityEngine;
 using UnityEngine.UI;
-using GameDataInformation;
 
 /// <summary>
 /// Yes/no dialog; the title, message, cost and currency sections are each shown only once a value

@@ -184,7 +184,7 @@ public class RankingItem : MonoBehaviour, IRequestCallBack
                 if (userId != -1)
                 {
                     dicParam.Add("friend_game_user_id", userId.ToString());
-                    DessertRequest.Instance.CallAPI(DessertRequest.sUrlFriendGetFrindData, dicParam, this);
+                    DessertRequest.Instance.CallAPI(DessertURL.FRIEND_GET_FRIEND_DATA, dicParam, this);
                 }
                 break;
             default:
@@ -196,7 +196,7 @@ public class RankingItem : MonoBehaviour, IRequestCallBack
     {
         switch (request.url)
         {
-            case DessertRequest.sUrlFriendGetFrindData:
+            case DessertURL.FRIEND_GET_FRIEND_DATA:
                 // Scene change only happens on error_code 0 with a friend_user present;
                 // friend_action is optional and, when absent, tempFriendAction keeps its previous
                 // value.

@@ -188,7 +188,7 @@ public class RankingPage : SubPage, IRequestCallBack
         Dictionary<string, string> jsonData = new Dictionary<string, string>();
 
         Singleton<DessertRequest>.Instance.CallAPI(
-            "https://dessert.example/api/user/list-ranking",
+            DessertURL.USER_LIST_RANKING,
             jsonData,
             this,
             true,
@@ -344,7 +344,7 @@ public class RankingPage : SubPage, IRequestCallBack
     {
         switch (request.url)
         {
-        case "https://dessert.example/api/user/list-ranking":
+        case DessertURL.USER_LIST_RANKING:
             {
                 // On a non-zero error code rankingData is kept as it was, so the old list and
                 // countdown stay on screen.

@@ -229,7 +229,7 @@ public class SettingsPage : SubPage, IRequestCallBack
                     jsonData.Add("language", convertedLangCode);
 
                     Singleton<DessertRequest>.Instance.CallAPI(
-                        "https://dessert.example/api/user/set-language",
+                        DessertURL.USER_SET_LANGUAGE,
                         jsonData,
                         this,
                         true,
@@ -264,7 +264,7 @@ public class SettingsPage : SubPage, IRequestCallBack
                     jsonData.Add("game_user_token", accessToken.UserId);
 
                     Singleton<DessertRequest>.Instance.CallAPI(
-                        "https://dessert.example/api/user/check-game-user-token",
+                        DessertURL.CHECK_USER_TOKEN_API,
                         jsonData,
                         this,
                         true,
@@ -302,7 +302,7 @@ public class SettingsPage : SubPage, IRequestCallBack
     {
         switch (request.url)
         {
-            case "https://dessert.example/api/user/check-game-user-token":
+            case DessertURL.CHECK_USER_TOKEN_API:
                 {
                     int errorCode = jsonNode["error_code"].AsInt;
                     // A missing data or result node is handled like an error: log out of Facebook
@@ -319,7 +319,7 @@ public class SettingsPage : SubPage, IRequestCallBack
                             jsonData.Add("game_user_access_token", AccessToken.CurrentAccessToken.TokenString);
 
                             Singleton<DessertRequest>.Instance.CallAPI(
-                                "https://dessert.example/api/user/update-game-user-token",
+                                DessertURL.UPDATE_USER_TOKEN_API,
                                 jsonData,
                                 this,
                                 true,
@@ -350,13 +350,13 @@ public class SettingsPage : SubPage, IRequestCallBack
                     }
                 }
                 break;
-            case "https://dessert.example/api/user/update-game-user-token":
+            case DessertURL.UPDATE_USER_TOKEN_API:
                 {
                     (mainPage as MainScene).skipReloginReloadScene = true;
                     UpdatePageContent();
                 }
                 break;
-            case "https://dessert.example/api/user/set-language":
+            case DessertURL.USER_SET_LANGUAGE:
                 {
                     int errorCode = jsonNode["error_code"].AsInt;
                     if (errorCode == 0)
@@ -386,7 +386,7 @@ public class SettingsPage : SubPage, IRequestCallBack
         jsonData.Add("game_user_token", accessToken.UserId);
 
         Singleton<DessertRequest>.Instance.CallAPI(
-            "https://dessert.example/api/user/check-game-user-token",
+            DessertURL.CHECK_USER_TOKEN_API,
             jsonData,
             this,
             true,
@@ -447,7 +447,7 @@ public class SettingsPage : SubPage, IRequestCallBack
             jsonData.Add("name", draftName);
 
             Singleton<DessertRequest>.Instance.CallAPI(
-                "https://dessert.example/api/user/edit-name",
+                DessertURL.USER_EDIT_NAME,
                 jsonData,
                 this,
                 true,

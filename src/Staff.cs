@@ -292,7 +292,7 @@ public class Staff : Unit
 
                     param.Add("index", this.collectItem.skillIndex.ToString());
 
-                    Singleton<DessertRequest>.Instance.CallAPI("https://dessert.example/api/staff/collect", param, this.mapController.mainScene);
+                    Singleton<DessertRequest>.Instance.CallAPI(DessertURL.STAFF_COLLECT, param, this.mapController.mainScene);
 
 
                     Vector3 destination = Vector3.zero;

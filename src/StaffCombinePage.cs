@@ -14,7 +14,7 @@ using Localization = SolneNo.Localization;
 /// </summary>
 public class StaffCombinePage : SubPage, IRequestCallBack
 {
-    private const string StaffCombineUrl = "https://game-api.example/api/staff/combine";
+    private const string StaffCombineUrl = DessertURL.STAFF_COMBINE;
 
     public GameObject staffCombineItem;
     public GameObject staffCombineResultItem;
@@ -339,8 +339,8 @@ public class StaffCombinePage : SubPage, IRequestCallBack
                 // Opens the gem tab only if the redirect key contains "gem"; otherwise it opens
                 // the coin tab, as with "payment_coin".
                 inAppPaymentPage.displayTap = popupRedirect.redirectPage.Contains("gem")
-                    ? InAppPaymentPage.DisplayTab.kGem :
-                    InAppPaymentPage.DisplayTab.kCoin;
+                    ? InAppPaymentPage.DisplayTab.REAL_COIN :
+                    InAppPaymentPage.DisplayTab.COIN;
             }
         }
     }

@@ -21,8 +21,8 @@ public class StaffInstanceData : BaseData
     public StaffInstanceData(JSONNode jsonNode) : base(jsonNode)
     {
         staffId = jsonNode["staff_id"].AsInt;
-        // Starts in the default outfit, which shares the staff id.
-        equippedClothId = staffId;
+        // The outfit the server names, else the default one, which shares the staff id.
+        equippedClothId = jsonNode["cloth_id"] != null ? jsonNode["cloth_id"].AsInt : staffId;
         exp = jsonNode["exp"].AsInt;
         for(int index =1; index <= 6; index++)
         {
@@ -79,7 +79,7 @@ public class StaffInstanceData : BaseData
             int itemId = pair.Key;
             int dropTime = pair.Value;
 
-            int currTime = Singleton<GameDataManager>.Instance.serverTime;
+            int currTime = (int)Singleton<GameDataManager>.Instance.serverTime;
             if (currTime >= dropTime)
             {
             }

@@ -5,8 +5,6 @@ using DG.Tweening;
 using SolneNo.Localization;
 using SolneNo.UI_Page;
 using Dorretra.Network;
-using SolneNo.Framework;
-using SolneNo.UI_Framework;
 using SimpleJSON;
 using Spine.Unity;
 using UnityEngine;
@@ -255,8 +253,8 @@ public class StaffPage : SubPage, IRequestCallBack
         
         // Only staff of bronze grade or higher have a poster to toggle to, and the panel always
         // opens on the animated character.
-        buttonShowArt.gameObject.SetActive(staffData.grade >= StaffGrade.kBronze && !showArt);
-        buttonShowSpine.gameObject.SetActive(staffData.grade >= StaffGrade.kBronze && showArt);
+        buttonShowArt.gameObject.SetActive(staffData.grade >= StaffData.Grade.kA && !showArt);
+        buttonShowSpine.gameObject.SetActive(staffData.grade >= StaffData.Grade.kA && showArt);
         
         // A slot id of -1 means off duty.
         buttonOnDuty.gameObject.SetActive(Singleton<GameDataManager>.Instance.userData.GetStaffSlotId(staffInstance) == -1);
@@ -298,7 +296,7 @@ public class StaffPage : SubPage, IRequestCallBack
                 // active staff count is below maxStaffCount.
                 postDataOnDuty.Add("slot_id", Singleton<GameDataManager>.Instance.userData.GetAvaiableStaffSlotId().ToString());
                 Singleton<DessertRequest>.Instance.CallAPI(
-                    "https://api.example/api/staff/set-active", postDataOnDuty, this, true, true, true);
+                    DessertURL.STAFF_SET_ACTIVE_API, postDataOnDuty, this, true, true, true);
                 if (Singleton<TutorialManager>.Instance.IsTutorial() && Singleton<TutorialManager>.Instance.tutorialStep == 5 && Singleton<TutorialManager>.Instance.CurrentStep() == 5)
                 {
                     Singleton<TutorialManager>.Instance.TutorialNext();
@@ -310,7 +308,7 @@ public class StaffPage : SubPage, IRequestCallBack
                 // only the slot distinguishes taking staff off duty.
                 postDataOffDuty.Add("slot_id", Singleton<GameDataManager>.Instance.userData.GetStaffSlotId(_staffItem.staffInstnaceData).ToString());
                 Singleton<DessertRequest>.Instance.CallAPI(
-                    "https://api.example/api/staff/set-active", postDataOffDuty, this, true, true, true);
+                    DessertURL.STAFF_SET_ACTIVE_API, postDataOffDuty, this, true, true, true);
                 break;
             case "ButtonBack":
                 if (Singleton<TutorialManager>.Instance.IsTutorial() && Singleton<TutorialManager>.Instance.tutorialStep == 5 && Singleton<TutorialManager>.Instance.CurrentStep() == 6)
@@ -360,7 +358,7 @@ public class StaffPage : SubPage, IRequestCallBack
                 Dictionary<string, string> postData = new Dictionary<string, string>();
                 postData.Add("staff_instance_id", _staffItem.staffInstnaceData.id.ToString());
                 Singleton<DessertRequest>.Instance.CallAPI(
-                    "https://api.example/api/staff/sell", postData, this, true, true, true);
+                    DessertURL.STAFF_SELL, postData, this, true, true, true);
                 break;
         }
     }
@@ -369,7 +367,7 @@ public class StaffPage : SubPage, IRequestCallBack
     {
         switch (request.url)
         {
-            case "https://api.example/api/staff/set-active":
+            case DessertURL.STAFF_SET_ACTIVE_API:
                 if (jsonNode["error_code"].AsInt == 0)
                 {
                     // Active state is re-read from user data instead of being toggled, so the row
@@ -379,7 +377,7 @@ public class StaffPage : SubPage, IRequestCallBack
                     textStaffActiveCount.text = Singleton<GameDataManager>.Instance.userData.dictActiveStaff.Count + "/" + Singleton<GameDataManager>.Instance.userData.maxStaffCount;
                 }
                 break;
-            case "https://api.example/api/staff/sell":
+            case DessertURL.STAFF_SELL:
                 if (jsonNode["error_code"].AsInt == 0)
                 {
                     StartCoroutine(DeleteStaffItem());

@@ -58,7 +58,7 @@ public class StoryPage : SubPage
         {
             // Below bronze grade the animated character is used. Bronze and above use the
             // illustration.
-            if (staffData.grade < StaffGrade.kBronze)
+            if (staffData.grade < StaffData.Grade.kA)
             {
                 uiCharacter.UpdateCharacter(staffData.id, staffData.id);
                 uiCharacter.gameObject.SetActive(true);

@@ -1,5 +1,4 @@
 using System;
-using Dorretra.Framework;
 using UnityEngine;
 using UnityEngine.UI;
 

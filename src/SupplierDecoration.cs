@@ -176,7 +176,7 @@ public class SupplierDecoration : Decoration {
         }
 
         // Normal when nothing is ready, Ready when a bubble was just made, and Idle in edit mode.
-        SetAnimatiorState((normalState && !this.isEditMode) ? AnimatorState.Normal : (readyState && !this.isEditMode) ? AnimatorState.Ready : AnimatorState.Idle);
+        SetAnimatiorState((normalState && !this.isEditMode) ? AnimatorState.Waiting : (readyState && !this.isEditMode) ? AnimatorState.Finish : AnimatorState.Waiting);
     }
 
     public override void SetDirection(DecorationDirection newDirection)

@@ -182,7 +182,7 @@ public class SupplierUnit : Unit
                  //update user data
                  Dictionary<string, string> param = new Dictionary<string, string>();
 
-                 Singleton<DessertRequest>.Instance.CallAPI("https://dessert.example/api/supplier/collect", param, this.mapController.mainScene);
+                 Singleton<DessertRequest>.Instance.CallAPI(DessertURL.SUPPLIER_COLLECT_API, param, this.mapController.mainScene);
 
                 //arm collect animation
                 this.mapController.mainScene.PlayCollectItemAnimation(this.collectItem, this.mapController.mainScene.csFridge.rectTransform.position + new Vector3(120, 0, 0), 100,

@@ -116,7 +116,7 @@ public class TransactionPage : SolneNo.UI_Page.SubPage, IRequestCallBack
 
 		Dictionary<string, string> parma = new Dictionary<string, string> ();
 		// The friend list response sets friendsTag to 1, which fills the user list the first time.
-		Singleton<DessertRequest>.Instance.CallAPI (DessertRequest.FriendGetList, parma, this);
+		Singleton<DessertRequest>.Instance.CallAPI (DessertURL.FRIEND_LIST_API, parma, this);
 	}
 
 	protected override void OnDestroy()
@@ -232,7 +232,7 @@ public class TransactionPage : SolneNo.UI_Page.SubPage, IRequestCallBack
 
 				Dictionary<string, string> parma = new Dictionary<string, string> ();
 				parma.Add ("game_user_token", accessToken.UserId);
-				Singleton<DessertRequest>.Instance.CallAPI (DessertRequest.UserCheckToken, parma, this);
+				Singleton<DessertRequest>.Instance.CallAPI (DessertURL.CHECK_USER_TOKEN_API, parma, this);
             }
 			break;
 		case "ButtonFriends":
@@ -260,7 +260,7 @@ public class TransactionPage : SolneNo.UI_Page.SubPage, IRequestCallBack
 			if (Singleton<GameDataManager>.Instance.userData.marketRefreshTime <= Singleton<GameDataManager>.Instance.serverTime) {
 				Dictionary<string, string> parma = new Dictionary<string, string> ();
 				parma.Add ("use_real_coin", "0");
-				Singleton<DessertRequest>.Instance.CallAPI (DessertRequest.MarketRefreshMarket, parma, this);
+				Singleton<DessertRequest>.Instance.CallAPI (DessertURL.MARKET_REFRESH_MARKET, parma, this);
 			} else {
 				if (Singleton<GameDataManager>.Instance.userData.realCoin < Singleton<GameDataManager>.Instance.marketRefreshPrice) {
 					PopupRedirect popup = PageManager.OpenPopup (PageManager.popupResourcesPath + "PopupRedirect", 0.3f, PopupPage.PopupTag.Normal) as PopupRedirect;
@@ -431,7 +431,7 @@ public class TransactionPage : SolneNo.UI_Page.SubPage, IRequestCallBack
 
 					Dictionary<string, string> parma = new Dictionary<string, string> ();
 					parma.Add ("index", tItem.marketSlotData.index.ToString ());
-					Singleton<DessertRequest>.Instance.CallAPI (DessertRequest.MarketCollectMoney, parma, this);
+					Singleton<DessertRequest>.Instance.CallAPI (DessertURL.MARKET_COLLECT_MONEY_API, parma, this);
 				}
 			} else {
 				// A slot with no server data is locked; the unlock cost is checked against real
@@ -489,7 +489,7 @@ public class TransactionPage : SolneNo.UI_Page.SubPage, IRequestCallBack
 				parma.Add ("item_id", instanceData.id.ToString ());
 				parma.Add ("amount", popup.amount.ToString ());
 				parma.Add ("price", popup.totalPrice.ToString ());
-				Singleton<DessertRequest>.Instance.CallAPI (DessertRequest.MarketSetItem, parma, this);
+				Singleton<DessertRequest>.Instance.CallAPI (DessertURL.MARKET_SET_ITEM_API, parma, this);
 			} else if (button.name == "ButtonBack") {
 				if ((Singleton<TutorialManager>.Instance.IsTutorial() && 
 					(Singleton<TutorialManager>.Instance.tutorialStep == 11 && Singleton<TutorialManager>.Instance.CurrentStep() == 7))) {
@@ -513,7 +513,7 @@ public class TransactionPage : SolneNo.UI_Page.SubPage, IRequestCallBack
 							Dictionary<string, string> parma = new Dictionary<string, string> ();
 							parma.Add ("shop_owner_id", _userId.ToString ());
 							parma.Add ("index", tempItem.marketSlotData.index.ToString ());
-							Singleton<DessertRequest>.Instance.CallAPI (DessertRequest.MarketBuyItem, parma, this);
+							Singleton<DessertRequest>.Instance.CallAPI (DessertURL.MARKET_BUY_ITEM_API, parma, this);
 						} else {
 							PopupRedirect pr = PageManager.OpenPopup (PageManager.popupResourcesPath + "PopupRedirect", 0.3f, PopupPage.PopupTag.Normal) as PopupRedirect;
 							pr.redirectText = Localization.Get ("btnRedirect_Chinese");
@@ -546,10 +546,10 @@ public class TransactionPage : SolneNo.UI_Page.SubPage, IRequestCallBack
 					if (popupPage.name == "refresh") {
 						Dictionary<string, string> parma = new Dictionary<string, string> ();
 						parma.Add ("use_real_coin", "1");
-						Singleton<DessertRequest>.Instance.CallAPI (DessertRequest.MarketRefreshMarket, parma, this);
+						Singleton<DessertRequest>.Instance.CallAPI (DessertURL.MARKET_REFRESH_MARKET, parma, this);
 					} else { //Buy unlock 
 						Dictionary<string, string> parma = new Dictionary<string, string> ();
-						Singleton<DessertRequest>.Instance.CallAPI (DessertRequest.MarketUnlockSlot, parma, this);
+						Singleton<DessertRequest>.Instance.CallAPI (DessertURL.MARKET_UNLOCK_SLOT_API, parma, this);
 					}
 				}
 			} else {
@@ -564,7 +564,7 @@ public class TransactionPage : SolneNo.UI_Page.SubPage, IRequestCallBack
 				// and "payment_coin" the coin tab.
 				if (popup.redirectPage.Contains ("payment")) {
 					InAppPaymentPage page = OpenPage (PageManager.pageResourcesPath + "InAppPaymentPage", PageTransitionAniType.PlayTogether, false) as InAppPaymentPage;
-					page.displayTap = popup.redirectPage.Contains ("gem") ? InAppPaymentPage.DisplayTab.Gem : InAppPaymentPage.DisplayTab.Coin;
+					page.displayTap = popup.redirectPage.Contains ("gem") ? InAppPaymentPage.DisplayTab.REAL_COIN : InAppPaymentPage.DisplayTab.COIN;
 				} else if (popup.redirectPage.Contains ("inventory")) {
 					OpenPage(PageManager.pageResourcesPath + "InventoryPage", PageTransitionAniType.PlayTogether, false);
 				} else if (popup.redirectPage.Contains ("fridge")) {
@@ -577,7 +577,7 @@ public class TransactionPage : SolneNo.UI_Page.SubPage, IRequestCallBack
 			if (popupPage.name == "already_sold") {
 				Dictionary<string, string> parma = new Dictionary<string, string> ();
 				parma.Add ("shop_owner_id", _userId.ToString ());
-				Singleton<DessertRequest>.Instance.CallAPI (DessertRequest.MarketList, parma, this);
+				Singleton<DessertRequest>.Instance.CallAPI (DessertURL.MARKET_LIST_API, parma, this);
 			}
 		}
 	}
@@ -603,7 +603,7 @@ public class TransactionPage : SolneNo.UI_Page.SubPage, IRequestCallBack
 
 		Dictionary<string, string> parma = new Dictionary<string, string> ();
 		parma.Add ("shop_owner_id", _userId.ToString());
-		Singleton<DessertRequest>.Instance.CallAPI (DessertRequest.MarketList, parma, this);
+		Singleton<DessertRequest>.Instance.CallAPI (DessertURL.MARKET_LIST_API, parma, this);
 	}
 
 	//===== Callback =====
@@ -611,7 +611,7 @@ public class TransactionPage : SolneNo.UI_Page.SubPage, IRequestCallBack
 	{
 		// This runs when the collect request completes and sets where the coin animation starts;
 		// _tempRt is the slot clicked to collect.
-		if (url == DessertRequest.MarketCollectMoney) {
+		if (url == DessertURL.MARKET_COLLECT_MONEY_API) {
 			MainScene mainScene = mainPage as MainScene;
 			mainScene.startCoinPos = _tempRt.position;
 
@@ -624,7 +624,7 @@ public class TransactionPage : SolneNo.UI_Page.SubPage, IRequestCallBack
 	RequestCallbackResult IRequestCallBack.ProcessRequestCallback (RequestQueueItem request, SimpleJSON.JSONNode jsonNode)
 	{
 		switch (request.url) {
-		case DessertRequest.FriendGetList:
+		case DessertURL.FRIEND_LIST_API:
 			if (jsonNode ["error_code"].AsInt == 0) {
 				if (jsonNode ["data"] != null) {
 					Singleton<GameDataManager>.Instance.userData.listFriend.Clear ();
@@ -640,16 +640,16 @@ public class TransactionPage : SolneNo.UI_Page.SubPage, IRequestCallBack
 				}
 			}
 			break;
-		case DessertRequest.MarketUnlockSlot:
-		case DessertRequest.MarketCollectMoney:
-		case DessertRequest.MarketSetItem:
+		case DessertURL.MARKET_UNLOCK_SLOT_API:
+		case DessertURL.MARKET_COLLECT_MONEY_API:
+		case DessertURL.MARKET_SET_ITEM_API:
 			if (jsonNode ["error_code"].AsInt == 0) {
 				// Unlocking, collecting and listing an item all act on one's own shop, so it is
 				// drawn again from myUserData.listMarketSlot.
 				SetContent (myUserData.listMarketSlot, myUserData.id);
 			}
 			break;
-		case DessertRequest.MarketList:
+		case DessertURL.MARKET_LIST_API:
 			if (jsonNode ["error_code"].AsInt == 0) {
 				if (jsonNode ["data"] != null) {
 					// A new list replaces the old one so slots no longer on the server do not stay
@@ -664,7 +664,7 @@ public class TransactionPage : SolneNo.UI_Page.SubPage, IRequestCallBack
 				}
 			}
 			break;
-		case DessertRequest.MarketBuyItem:
+		case DessertURL.MARKET_BUY_ITEM_API:
 			if (jsonNode ["error_code"].AsInt == 0) {
 				// A successful buy returns the seller's updated slots, which replace the shown
 				// list.
@@ -685,7 +685,7 @@ public class TransactionPage : SolneNo.UI_Page.SubPage, IRequestCallBack
 				popup.popupResultButton = OnPopupButtonClick;
 			}
 			break;
-		case DessertRequest.UserCheckToken:
+		case DessertURL.CHECK_USER_TOKEN_API:
 			if (jsonNode ["error_code"].AsInt == 0 && jsonNode ["data"] != null && jsonNode ["data"] ["result"] != null) {
 				int userId = jsonNode ["data"] ["result"].AsInt;
 				// A negative result means no game account is bound to this social id yet, so the
@@ -694,7 +694,7 @@ public class TransactionPage : SolneNo.UI_Page.SubPage, IRequestCallBack
 					Dictionary<string, string> parma = new Dictionary<string, string> ();
 					parma.Add ("game_user_token", AccessToken.CurrentAccessToken.UserId);
 					parma.Add ("game_user_access_token", AccessToken.CurrentAccessToken.TokenString);
-					Singleton<DessertRequest>.Instance.CallAPI (DessertRequest.UserUpdateToken, parma, this);
+					Singleton<DessertRequest>.Instance.CallAPI (DessertURL.UPDATE_USER_TOKEN_API, parma, this);
 				} else if (userId != Singleton<GameDataManager>.Instance.userData.id) {
 					ConfirmMessagePopupPage popup = PageManager.OpenPopup (Singleton<Dorretra.Config.DorretraConfigManager>.Instance.config.popupAPIError, 0.3f, PopupPage.PopupTag.Normal) as ConfirmMessagePopupPage;
 					popup.title = Localization.Get ("lblBindErrorT");
@@ -725,18 +725,18 @@ public class TransactionPage : SolneNo.UI_Page.SubPage, IRequestCallBack
 				((MainScene)mainPage).skipReloginReloadScene = false;
 			}
 			break;
-		case DessertRequest.UserUpdateToken:
+		case DessertURL.UPDATE_USER_TOKEN_API:
 			((MainScene)mainPage).skipReloginReloadScene = false;
 			StartCoroutine (UpdateTransactionContent ());
 			break;
-		case DessertRequest.UserLogFbInvite:
+		case DessertURL.USER_LOG_FACEBOOK_INVITE:
 			if (jsonNode["error_code"].AsInt == 0) {
 				StartCoroutine (UpdateTransactionContent ());
 			}
 
 			((MainScene)mainPage).skipReloginReloadScene = false;
 			break;
-		case DessertRequest.MarketRefreshMarket:
+		case DessertURL.MARKET_REFRESH_MARKET:
 			if (jsonNode ["error_code"].AsInt == 0) {
 				// After a market refresh the user list is rebuilt, giving a new set of shops to
 				// browse.
@@ -760,7 +760,7 @@ public class TransactionPage : SolneNo.UI_Page.SubPage, IRequestCallBack
 
 		Dictionary<string, string> parma = new Dictionary<string, string> ();
 		parma.Add ("game_user_token", accessToken.UserId);
-		Singleton<DessertRequest>.Instance.CallAPI (DessertRequest.UserCheckToken, parma, this);
+		Singleton<DessertRequest>.Instance.CallAPI (DessertURL.CHECK_USER_TOKEN_API, parma, this);
 	}
 
 	void FacebookLoginFailed(string error)
@@ -815,7 +815,7 @@ public class TransactionPage : SolneNo.UI_Page.SubPage, IRequestCallBack
 			Dictionary<string, string> parma = new Dictionary<string, string>();
 			parma.Add("request_id", requestId);
 			parma.Add("fb_ids", fbIds);
-			Singleton<DessertRequest>.Instance.CallAPI(DessertRequest.UserLogFbInvite, parma, this);
+			Singleton<DessertRequest>.Instance.CallAPI(DessertURL.USER_LOG_FACEBOOK_INVITE, parma, this);
 		}
 
 		// Cleared on every result, whether cancelled, failed or sent, so a later login does not

@@ -37,7 +37,7 @@ public class TutorialAddFriendPartOne : TutorialPanel
 			// finishing one.
 			if (currentStep == maxStep)
 			{
-				Singleton<TutorialManager>.Instance.FinishTutorialStep(TutorialManager.Tutorial_Order.Points.NINE);
+				Singleton<TutorialManager>.Instance.FinishTutorialStep((int)TutorialManager.TutorialStep.AddFriendPartOne);
 				_tm.needBlockInput = false;
 				Destroy(gameObject);
 			}

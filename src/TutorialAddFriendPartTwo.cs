@@ -30,7 +30,7 @@ public class TutorialAddFriendPartTwo : TutorialPanel
 			TutorialManager _tm = Singleton<TutorialManager>.Instance;
 			if (currentStep == maxStep)
 			{
-				Singleton<TutorialManager>.Instance.FinishTutorialStep(TutorialManager.Tutorial_Order.Points.TEN);
+				Singleton<TutorialManager>.Instance.FinishTutorialStep((int)TutorialManager.TutorialStep.AddFriendPartTwo);
 				_tm.needBlockInput = false;
 				Destroy(gameObject);
 			}

@@ -31,7 +31,7 @@ public class TutorialFriendRequestPartOne : TutorialPanel
 
 			if (currentStep == maxStep)
 			{
-				Singleton<TutorialManager>.Instance.FinishTutorialStep(TutorialManager.Tutorial_Order.Points.SIXTEEN);
+				Singleton<TutorialManager>.Instance.FinishTutorialStep((int)TutorialManager.TutorialStep.FriendRequestPartOne);
 				_tm.needBlockInput = false;
 				Destroy(gameObject);
 			}

@@ -98,7 +98,7 @@ public class TutorialFriendRequestPartTwo : TutorialPanel
 				// Unblocks input before recording the point, the reverse of the other tutorials'
 				// order.
 				_tm.needBlockInput = false;
-				Singleton<TutorialManager>.Instance.FinishTutorialStep(TutorialManager.Tutorial_Order.Points.SEVENTEEN);
+				Singleton<TutorialManager>.Instance.FinishTutorialStep((int)TutorialManager.TutorialStep.FriendRequestPartTwo);
 				Destroy(gameObject);
 			}
 			else

@@ -394,7 +394,7 @@ public class TutorialManager : Singleton<TutorialManager>, IRequestCallBack
         else
         {
             Dictionary<string, string> param = new Dictionary<string, string>();
-            string url = "https://game.example/api/tutorial/complete";
+            string url = DessertURL.TUTORIAL_COMLETE;
             param.Add("step", step.ToString());
             Singleton<DessertRequest>.Instance.CallAPI(url, param, this, true, true, true);
         }
@@ -405,7 +405,7 @@ public class TutorialManager : Singleton<TutorialManager>, IRequestCallBack
         switch (request.url)
         {
 
-            case "https://game.example/api/tutorial/complete":
+            case DessertURL.TUTORIAL_COMLETE:
                 // Every follow-up reaction depends on tutorialStep as updated with this response;
                 // on error nothing happens.
                 if (jsonNode["error_code"].AsInt == 0 && jsonNode["data"] != null)

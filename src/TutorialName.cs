@@ -70,7 +70,7 @@ public class TutorialName : TutorialPanel, IRequestCallBack
 		Dictionary<string, string> para = new Dictionary<string, string> ();
 		para.Add ("name",inputFieldName.text);
 		// The reply is not inspected; the callback below always returns Continue.
-		DessertRequest.Instance.CallAPI ("https://game.example/api/user/edit-name", para, this, true, true, true);
+		DessertRequest.Instance.CallAPI (DessertURL.USER_EDIT_NAME, para, this, true, true, true);
 		// currentStep is 5 after case 4 showed the confirm button; TutorialNext then reaches
 		// maxStep and destroys the panel, and stage 0 is recorded as finished.
 		if (TutorialManager.Instance.IsTutorial() && TutorialManager.Instance.tutorialStep == 0 && TutorialManager.Instance.CurrentStep () == 5) {

@@ -475,7 +475,7 @@ public class Unit : IsoGameObject {
         if (this.talkDialogItem == null) {
             StaffData staffDataById = Singleton<GameDataManager>.Instance.GetStaffDataById(this.staffId);
             System.Collections.Generic.List<string> list = new System.Collections.Generic.List<string>();
-            if (staffDataById != null && staffDataById.grade >= StaffGradeType.SG_A) {
+            if (staffDataById != null && staffDataById.grade >= StaffData.Grade.kA) {
                 list = SolneNo.Localization.Localization.GetList("npcTalk_" + this.staffId.ToString());
                 if (list.Count <= 0) {
                     list = SolneNo.Localization.Localization.GetList("npcTalk_normal");

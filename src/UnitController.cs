@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using SolneNo.Text;
 
 /// <summary>
 /// Spawns and tracks customers, staff and the mission NPC, and pairs waiting customers with free
@@ -41,6 +40,8 @@ public class UnitController : MonoBehaviour
     private float customerTimer = 0f;
     private float supplierTimer = 0f;
     private float foodStreetUnitTimer = 0f;
+    private float randomStaffTimer = 0f;
+    private float randomStaffInterval = 60f;
     private float spawnSpeedMin = 0.5f;
     private float spawnSpeedMax = 2.5f;
 
@@ -125,6 +126,17 @@ public class UnitController : MonoBehaviour
         else 
         {
             deltaTime += Time.unscaledDeltaTime;
+        }
+
+        // A staff candidate visits the player's own café every randomStaffInterval unscaled seconds, one at a time.
+        if (!mapController.isVisitScene && randomStaff == null && GameDataManager.Instance.userData != null)
+        {
+            randomStaffTimer += Time.unscaledDeltaTime;
+            if (randomStaffTimer >= randomStaffInterval)
+            {
+                randomStaffTimer = 0f;
+                CreateRandomStaff();
+            }
         }
 
         // Only the head of the queue is tried each frame, so customers are served in arrival
@@ -230,6 +242,14 @@ public class UnitController : MonoBehaviour
 
     private void CreateRandomStaff()
     {
+        if (randomStaff == null)
+        {
+            GameObject staffObj = Instantiate(AssetManager.Instance.GetObjectByName("Unit") as GameObject);
+            staffObj.transform.parent = mapController.sceneTransform;
+            randomStaff = staffObj.AddComponent<RandomStaff>();
+            // Comes down column -1 like the NPC and waits near the door for the hire answer.
+            randomStaff.Init(-1, 25, GameDataManager.Instance.RandomValidStaffData(), this, mapController.GetDoorNode());
+        }
     }
     #endregion
 

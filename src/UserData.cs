@@ -68,6 +68,7 @@ public class UserData : UserBaseData
     public List<AchievementData> listAchievement = new List<AchievementData>(); // 成就
 
     public NpcFriendActionData npcFriendActionData;
+    public FoodStreetData foodStreetData; // 美食街
 
     public UserData() : base()
     {
@@ -331,6 +332,11 @@ public class UserData : UserBaseData
         if (jsonNode["npc_friend_action"] != null)
         {
             npcFriendActionData = new NpcFriendActionData(jsonNode["npc_friend_action"]);
+        }
+
+        if (jsonNode["food_street"] != null)
+        {
+            foodStreetData = new FoodStreetData(jsonNode["food_street"]);
         }
     }
 
@@ -675,6 +681,11 @@ public class UserData : UserBaseData
         {
             npcFriendActionData = new NpcFriendActionData(jsonNode["npc_friend_action"]);
         }
+
+        if (jsonNode["food_street"] != null)
+        {
+            foodStreetData = new FoodStreetData(jsonNode["food_street"]);
+        }
     }
 
     /// <summary>
@@ -768,6 +779,7 @@ public class UserData : UserBaseData
 
         baseShopScore = data.baseShopScore;
         npcFriendActionData = data.npcFriendActionData;
+        foodStreetData = data.foodStreetData;
     }
 
     public FriendData GetFriendData(int friendID)

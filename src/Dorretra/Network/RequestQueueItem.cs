@@ -15,6 +15,7 @@ namespace Dorretra.Network
 		public bool showLoadingPopup;
 		public bool autoCloseLoadingPopup;
 		public bool showErrorPopup;
+		public bool forceCallback;
 
 		bool _isDone = false;
 		RequestCallbackResult _requestCallbackResult = RequestCallbackResult.Continue;
@@ -113,7 +114,7 @@ namespace Dorretra.Network
 				} else {
 					_apiErrorDescription = string.Empty;
 				}
-				if(apiErrorCode > 0)
+				if(apiErrorCode > 0 && !forceCallback)
 				{
 					_requestCallbackResult = RequestCallbackResult.Pending;
 				} else {

@@ -18,7 +18,7 @@ namespace SolneNo.UI_Page
         /// FadeIn and FadeOut use these states as a gate: a fade-in starts only from Active,
         /// buttons react only in Active, and nothing restarts once Destroying is set.
         /// </summary>
-        public enum PageState { Active = 0, FadeIn, FadeOut, Destroying }
+        public enum PageState { Active = 0, FadeIn, FadeOut, Destroying, None }
         public enum PopupTag { Normal = 0, Overlay, DoesNotGetDestroy, Overlay_DoesNotGetDestroy }
 
         public static float defualtFadeInDuration = 0.3f;

@@ -1,0 +1,332 @@
+// Stand-in for how Unity makes objects: loading Resources, building scenes and prefabs from their scripts' serialized fields, Instantiate.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text.Json.Nodes;
+
+namespace UnityEngine
+{
+    /// <summary>
+    /// Builds what the editor would have saved: a scene from its root script, a prefab from the script its
+    /// name or path names. Each serialized field that holds an engine object gets a new child object named
+    /// after the field, with the component its type asks for, filled the same way in turn.
+    /// </summary>
+    public static class Assets
+    {
+        static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
+        public static int ArrayLength = 6;
+        const int MaxDepth = 7;
+
+        static List<Type> scripts;
+        static IEnumerable<Type> Scripts()
+        {
+            if (scripts == null)
+                scripts = AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic).SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null); } })
+                    .Where(t => typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && !t.IsGenericTypeDefinition).ToList();
+            return scripts;
+        }
+        public static Type FindScript(string name)
+        {
+            string n = Simplify(name);
+            return Scripts().Where(t => Simplify(t.Name) == n).OrderBy(t => t.Assembly == typeof(Object).Assembly ? 1 : 0).FirstOrDefault();
+        }
+        static string Simplify(string s)
+        {
+            s = new string(s.Where(char.IsLetterOrDigit).ToArray()).ToLowerInvariant();
+            foreach (string w in new[] { "prefab", "template", "object" }) s = s.Replace(w, "");
+            return s;
+        }
+        static bool IsGame(Type t) { return t.Assembly != typeof(Object).Assembly; }
+        static bool Derives(Type t, string name) { for (Type b = t; b != null; b = b.BaseType) if (b.Name == name) return true; return false; }
+        static bool IsShared(Type t) { return Derives(t, "MainPage") || Derives(t, "Singleton`1"); }
+
+        // ---------- Resources
+        internal static Object Load(string path, Type type)
+        {
+            string key = path + "|" + type.Name;
+            Object o;
+            if (cache.TryGetValue(key, out o) && o != null) return o;
+            o = LoadNew(path, type);
+            if (o != null) { o.name = Path.GetFileName(path); cache[key] = o; }
+            return o;
+        }
+        static Object LoadNew(string path, Type type)
+        {
+            string file = null;
+            string dir = Path.GetDirectoryName(Path.Combine(Resources.Root, path));
+            if (Directory.Exists(dir))
+                file = Directory.GetFiles(dir, Path.GetFileName(path) + ".*").FirstOrDefault();
+            if (file != null)
+            {
+                string text = File.ReadAllText(file);
+                Type so = typeof(ScriptableObject).IsAssignableFrom(type) && type != typeof(ScriptableObject) ? type : null;
+                if (so == null && file.EndsWith(".json") && !typeof(TextAsset).IsAssignableFrom(type))
+                {
+                    JsonNode n = JsonNode.Parse(text);
+                    string tn = n is JsonObject && n["$type"] != null ? (string)n["$type"] : null;
+                    if (tn != null) so = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetTypes().FirstOrDefault(t => t.Name == tn)).FirstOrDefault(t => t != null);
+                }
+                if (so != null) return FromJson(JsonNode.Parse(text), so) as Object;
+                if (type.IsAssignableFrom(typeof(TextAsset))) return new TextAsset(text);
+                return null;
+            }
+            if (type == typeof(GameObject) || type == typeof(Object) || typeof(Component).IsAssignableFrom(type))
+            {
+                Type script = FindScript(Path.GetFileName(path));
+                if (script == null && typeof(Component).IsAssignableFrom(type) && type != typeof(Component)) script = type;
+                GameObject go = Prefab(Path.GetFileName(path), script);
+                return typeof(Component).IsAssignableFrom(type) ? (Object)go.GetComponent(type) : go;
+            }
+            return Placeholder(type);
+        }
+
+        /// <summary>A blank piece of art, sound or data of the asked type.</summary>
+        static Object Placeholder(Type type)
+        {
+            if (type == typeof(Object) || type == typeof(Sprite)) return new Sprite();
+            if (type == typeof(Texture) || type == typeof(Texture2D)) return new Texture2D(64, 64);
+            if (typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract) return ScriptableObject.CreateInstance(type);
+            if (typeof(Object).IsAssignableFrom(type) && !type.IsAbstract && !typeof(Component).IsAssignableFrom(type) && type != typeof(GameObject) && type.GetConstructor(Type.EmptyTypes) != null)
+                return (Object)Activator.CreateInstance(type);
+            return null;
+        }
+
+        /// <summary>Fills an object's public fields from JSON: values, lists, nested classes, and assets named by their Resources path.</summary>
+        public static object FromJson(JsonNode n, Type type)
+        {
+            if (n == null) return null;
+            if (type == typeof(string)) return n.ToString();
+            if (type.IsEnum) return Enum.Parse(type, n.ToString());
+            if (type.IsPrimitive || type == typeof(decimal)) return Convert.ChangeType(n.ToString(), type, System.Globalization.CultureInfo.InvariantCulture);
+            if (typeof(Object).IsAssignableFrom(type) && n is JsonValue) return Load(n.ToString(), type);
+            if (type.IsArray || (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)))
+            {
+                Type e = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
+                IList list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(e));
+                foreach (JsonNode x in n.AsArray()) list.Add(FromJson(x, e));
+                if (!type.IsArray) return list;
+                Array a = Array.CreateInstance(e, list.Count); list.CopyTo(a, 0); return a;
+            }
+            object o = typeof(ScriptableObject).IsAssignableFrom(type) ? ScriptableObject.CreateInstance(type) : Activator.CreateInstance(type);
+            foreach (KeyValuePair<string, JsonNode> kv in n.AsObject())
+            {
+                FieldInfo f = type.GetField(kv.Key, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                if (f != null) f.SetValue(o, FromJson(kv.Value, f.FieldType));
+            }
+            return o;
+        }
+
+        // ---------- building
+        class Context { public readonly List<Component> made = new List<Component>(); public bool scene; }
+
+        /// <summary>Builds a scene from its root script, with a camera, and wakes it as a loaded scene does.</summary>
+        public static GameObject BuildScene(Type rootScript)
+        {
+            GameObject cam = new GameObject("Main Camera");
+            cam.tag = "MainCamera";
+            cam.AddComponent<Camera>();
+            GameObject root = new GameObject(rootScript.Name);
+            root.isAsset = true;
+            Context ctx = new Context { scene = true };
+            Fill(root.AddComponent(rootScript), ctx, 0);
+            root.isAsset = false;
+            Wake(root);
+            return root;
+        }
+
+        /// <summary>A prefab: an object outside the scene that Instantiate copies.</summary>
+        public static GameObject Prefab(string name, Type script)
+        {
+            GameObject go = new GameObject(name);
+            go.isAsset = true;
+            if (script != null) Fill(go.AddComponent(script), new Context(), 0);
+            return go;
+        }
+
+        internal static void Wake(GameObject root)
+        {
+            List<Component> all = root.transform.AllDescendants(true).SelectMany(t => t.gameObject.components).ToList();
+            foreach (Component c in all) if (c is MonoBehaviour && !c.destroyed) Engine.Added(c);
+        }
+
+        static IEnumerable<FieldInfo> SerializedFields(Type t)
+        {
+            for (Type b = t; b != null && IsGame(b); b = b.BaseType)
+                foreach (FieldInfo f in b.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if ((f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && !f.IsNotSerialized && !f.IsDefined(typeof(HideInInspector), false) && !f.IsInitOnly)
+                        yield return f;
+        }
+
+        static void Fill(Component c, Context ctx, int depth)
+        {
+            ctx.made.Add(c);
+            if (!IsGame(c.GetType()) || depth >= MaxDepth) return;
+            foreach (FieldInfo f in SerializedFields(c.GetType()))
+            {
+                if (f.GetValue(c) != null && !(f.FieldType.IsArray && ((Array)f.GetValue(c)).Length == 0)) continue;
+                Type ft = f.FieldType;
+                Type et = ft.IsArray ? ft.GetElementType() : ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? ft.GetGenericArguments()[0] : null;
+                if (et != null)
+                {
+                    if (!typeof(Object).IsAssignableFrom(et)) continue;
+                    IList list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(et));
+                    for (int i = 0; i < ArrayLength; i++)
+                    {
+                        object v = Make(c, f.Name + i, f.Name, et, ctx, depth);
+                        if (v == null) break;
+                        list.Add(v);
+                    }
+                    if (ft.IsArray) { Array a = Array.CreateInstance(et, list.Count); list.CopyTo(a, 0); f.SetValue(c, a); }
+                    else f.SetValue(c, list);
+                }
+                else if (typeof(Object).IsAssignableFrom(ft))
+                    f.SetValue(c, Make(c, f.Name, f.Name, ft, ctx, depth));
+            }
+        }
+
+        static Type Concrete(Type t)
+        {
+            if (t == typeof(UI.Graphic) || t == typeof(UI.MaskableGraphic)) return typeof(UI.Image);
+            if (t == typeof(UI.Selectable)) return typeof(UI.Button);
+            if (t == typeof(Renderer)) return typeof(SpriteRenderer);
+            if (t.IsAbstract || t == typeof(Component) || t == typeof(Behaviour) || t == typeof(MonoBehaviour)) return null;
+            return t;
+        }
+
+        static object Make(Component owner, string name, string fieldName, Type t, Context ctx, int depth)
+        {
+            if (t == typeof(GameObject))
+            {
+                Type script = FindScript(fieldName);
+                if (script != null && script != owner.GetType() && IsGame(script) && !IsShared(script))
+                {
+                    if (fieldName.ToLowerInvariant().Contains("prefab")) return Load("Prefab/" + script.Name, typeof(GameObject));
+                    return Child(owner, name, script, ctx, depth).gameObject;
+                }
+                return Child(owner, name, null, ctx, depth).gameObject;
+            }
+            if (typeof(Component).IsAssignableFrom(t))
+            {
+                if (IsShared(t) || (IsGame(t) && t.IsAssignableFrom(ctx.made[0].GetType())))
+                    return ctx.scene ? ctx.made.FirstOrDefault(m => t.IsInstanceOfType(m)) : null;
+                Type ct = Concrete(t);
+                if (ct == null) return null;
+                if (IsGame(ct) && fieldName.ToLowerInvariant().Contains("prefab")) return Load("Prefab/" + ct.Name, ct);
+                return Child(owner, name, ct, ctx, depth);
+            }
+            if (t == typeof(Object)) return null;
+            return Placeholder(t);
+        }
+
+        static Component Child(Component owner, string name, Type script, Context ctx, int depth)
+        {
+            GameObject go = new GameObject(name);
+            go.transform.SetParent(owner.transform, false);
+            if (script == null || script == typeof(Transform) || script == typeof(RectTransform)) return go.transform;
+            if (Derives(script, "Page") || Derives(script, "PopupPage")) go.SetActive(false);
+            Component c = go.AddComponent(script);
+            Fill(c, ctx, depth + 1);
+            return c;
+        }
+    }
+
+    /// <summary>Object.Instantiate: copies a hierarchy and its serialized fields, pointing references inside the copy at the copies.</summary>
+    static class Cloner
+    {
+        static readonly HashSet<Type> engineBases = new HashSet<Type> { typeof(Object), typeof(Component), typeof(GameObject), typeof(MonoBehaviour), typeof(Transform) };
+
+        internal static Object Instantiate(Object original, Transform parent)
+        {
+            if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
+            GameObject src = original as GameObject ?? (original as Component)?.gameObject;
+            if (src == null)
+            {
+                Object copy = (Object)typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(original, null);
+                copy.name = original.name + "(Clone)";
+                return copy;
+            }
+            Dictionary<Object, Object> map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
+            GameObject root = CopyTree(src, map);
+            root.name = src.name + "(Clone)";
+            foreach (KeyValuePair<Object, Object> kv in map.ToList())
+                if (kv.Key is Component) CopyFields((Component)kv.Key, (Component)kv.Value, map);
+            if (parent != null) root.transform.SetParent(parent, false);
+            root.isAsset = false;
+            Assets.Wake(root);
+            return original is Component ? map[original] : root;
+        }
+
+        static GameObject CopyTree(GameObject src, Dictionary<Object, Object> map)
+        {
+            GameObject go = new GameObject(src.name);
+            go.isAsset = true;
+            go.tag = src.tag; go.layer = src.layer;
+            if (!src.activeSelf) go.SetActive(false);
+            map[src] = go;
+            map[src.transform] = go.transform;
+            foreach (Component c in src.components.Skip(1))
+            {
+                if (c.destroyed) continue;
+                Component n = (Component)Activator.CreateInstance(c.GetType());
+                n.gameObject = go;
+                go.components.Add(n);
+                map[c] = n;
+            }
+            foreach (Transform child in src.transform.children.ToList())
+            {
+                GameObject cg = CopyTree(child.gameObject, map);
+                cg.transform._parent = go.transform;
+                go.transform.children.Add(cg.transform);
+                Engine.RemoveRoot(cg);
+                cg.isAsset = false;
+            }
+            return go;
+        }
+
+        static void CopyFields(Component from, Component to, Dictionary<Object, Object> map)
+        {
+            bool game = from.GetType().Assembly != typeof(Object).Assembly;
+            for (Type t = from.GetType(); t != null && !engineBases.Contains(t); t = t.BaseType)
+            {
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    bool serialized = (f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && !f.IsNotSerialized;
+                    if (f.IsInitOnly || (game && t.Assembly != typeof(Object).Assembly && !serialized)) continue;
+                    if (typeof(Events.UnityEventBase).IsAssignableFrom(f.FieldType) || typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
+                    f.SetValue(to, Remap(f.GetValue(from), map));
+                }
+            }
+            if (from is Transform)
+            {
+                Transform a = (Transform)from, b = (Transform)to;
+                b.localPosition = a.localPosition; b.localRotation = a.localRotation; b.localScale = a.localScale;
+                RectTransform ra = a as RectTransform, rb = b as RectTransform;
+                rb.anchorMin = ra.anchorMin; rb.anchorMax = ra.anchorMax; rb.pivot = ra.pivot; rb.sizeDelta = ra.sizeDelta;
+            }
+            UI.Toggle tg = to as UI.Toggle;
+            if (tg != null && tg.group != null) { UI.ToggleGroup g = tg.group; tg.group = null; tg.group = g; }
+        }
+
+        static object Remap(object v, Dictionary<Object, Object> map)
+        {
+            Object o = v as Object;
+            if (o != null) { Object m; return map.TryGetValue(o, out m) ? m : o; }
+            if (v is Array)
+            {
+                Array a = (Array)((Array)v).Clone();
+                for (int i = 0; i < a.Length; i++) a.SetValue(Remap(a.GetValue(i), map), i);
+                return a;
+            }
+            if (v is IList && v.GetType().IsGenericType && v.GetType().GetGenericTypeDefinition() == typeof(List<>))
+            {
+                IList l = (IList)Activator.CreateInstance(v.GetType());
+                foreach (object x in (IList)v) l.Add(Remap(x, map));
+                return l;
+            }
+            return v;
+        }
+    }
+}

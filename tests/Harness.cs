@@ -1,0 +1,35 @@
+using System;
+using System.IO;
+using System.Text.Json.Nodes;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>Starts the game server's stand-in once, and a new Player with its own PlayerPrefs file for each test.</summary>
+public static class Harness
+{
+    static string server;
+
+    public static Player Start(string scene = "Opening", string prefsFile = null)
+    {
+        if (server == null) { server = Player.StartServer(); Environment.SetEnvironmentVariable("GAME_SERVER", server); }
+        Environment.SetEnvironmentVariable("PLAYER_PREFS", prefsFile ?? Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid() + ".json"));
+        Environment.SetEnvironmentVariable("PERSISTENT_DATA", Path.Combine(Path.GetTempPath(), "data-" + Guid.NewGuid()));
+        return new Player(scene);
+    }
+
+    /// <summary>Runs commands, one a line, and returns all they printed.</summary>
+    public static string Run(this Player p, string commands)
+    {
+        string all = "";
+        foreach (string line in commands.Split('\n')) all += p.Execute(line);
+        return all;
+    }
+
+    /// <summary>The stored user, as the server holds it now.</summary>
+    public static JsonObject ServerUser()
+    {
+        lock (GameServer.Store.Lock) return GameServer.Store.FindPlayer(int.Parse(PlayerPrefs.GetString(Dorretra.Config.DorretraSDKConfig.USER_ID_PREF))).User;
+    }
+}
