@@ -121,8 +121,44 @@ public class FoodStreetMissionItem : MonoBehaviour {
 		SimpleBroadcastEvent.eventOnReLoginUpdate -= ReLoginUpdate;
 	}
 
+	/// <summary>
+	/// A mission that starts later shows only the countdown to it; an open one shows its score,
+	/// rewards and each required item against the free stock, and can be served only when all are held.
+	/// </summary>
 	private IEnumerator UpdateFoodStreetMissionContent() {
 		yield return 0;
+
+		remainTime = (float)(_foodStreetMissionData.startAt - Singleton<GameDataManager>.Instance.serverTime);
+		showNextMission = remainTime > 0;
+		imagePaper.gameObject.SetActive(!showNextMission);
+		buttonCancel.gameObject.SetActive(!showNextMission);
+		textNextMissionTime.gameObject.SetActive(showNextMission);
+		if (showNextMission) {
+			yield break;
+		}
+
+		textScore.text = _foodStreetMissionData.score.ToString();
+		textReward.text = _foodStreetMissionData.rewardCoin.ToString();
+		textExp.text = _foodStreetMissionData.rewardExp.ToString();
+		rewardExp = _foodStreetMissionData.rewardExp;
+
+		foreach (Transform child in requirementContent) {
+			Destroy(child.gameObject);
+		}
+		_dicRequire.Clear();
+		canServe = true;
+		foreach (KeyValuePair<int, int> pair in _foodStreetMissionData.missionItemsDic) {
+			ItemInstanceData itemInstance = Singleton<GameDataManager>.Instance.userData.GetItemInstanceDataByItemId(pair.Key);
+			int amount = itemInstance != null ? itemInstance.amount : 0;
+			FoodStreetMissionRequireItem requireItem = Instantiate(foodStreetMissionRequireItemGO).GetComponent<FoodStreetMissionRequireItem>();
+			requireItem.transform.SetParent(requirementContent, false);
+			requireItem.UpdateContent(pair.Key, pair.Value, amount);
+			requireItem.callback = OnInviteFriend;
+			_dicRequire.Add(pair.Key, requireItem);
+			if (amount < pair.Value) {
+				canServe = false;
+			}
+		}
 	}
 
 	public void OnInviteFriend(int itemId) {

@@ -44,7 +44,16 @@ public class FoodStreetMissionRequireItem : MonoBehaviour {
 		GetComponent<RectTransform>().localScale = Vector3.one;
 	}
 
+	/// <summary>
+	/// Shows held against required, e.g. "1" and "/2"; a missing amount can be asked of a friend.
+	/// </summary>
 	public void UpdateContent(int _itemId, int _requireAmount, int _amount) {
+		itemId = _itemId;
+		imageIcon.sprite = Singleton<GameDataManager>.Instance.GetItemDataById(itemId).spriteIcon;
+		textCurrent.text = _amount.ToString();
+		textRequire.text = "/" + _requireAmount;
+		imageStroke.gameObject.SetActive(_amount >= _requireAmount);
+		buttonInviteFriend.gameObject.SetActive(_amount < _requireAmount);
 	}
 
 	public void InviteFriend() {

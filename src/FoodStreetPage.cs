@@ -66,6 +66,7 @@ public class FoodStreetPage : SubPage, IRequestCallBack {
 		// Subscribed in Start and removed in OnDestroy, so reward positions are only captured
 		// while this page is alive.
 		SimpleBroadcastEvent.eventOnRequestCompleteSetup += OnRequestCompleteSetup;
+		StartCoroutine(UpdateContent());
 	}
 
 	protected override void OnDestroy() {
@@ -75,6 +76,14 @@ public class FoodStreetPage : SubPage, IRequestCallBack {
 
 	protected override void Update() {
 		base.Update();
+		// The street's closing countdown, e.g. "6d 23:59:58"; it stops at zero.
+		FoodStreetData data = Singleton<GameDataManager>.Instance.userData.foodStreetData;
+		if (needCheckRemainTime && data != null) {
+			float remain = Mathf.Max(0, data.remainTime);
+			needCheckRemainTime = remain > 0;
+			TimeSpan timeSpan = TimeSpan.FromSeconds(remain);
+			textTime.text = timeSpan.Days + "d " + new DateTime(timeSpan.Ticks).ToString("HH:mm:ss");
+		}
 	}
 
 	public override void PageBtnClick(Button button) {
@@ -107,17 +116,59 @@ public class FoodStreetPage : SubPage, IRequestCallBack {
 		popup.message = message;
 	}
 
+	/// <summary>
+	/// Shows the chest's rewards; confirming claims them once the score has reached the goal.
+	/// </summary>
 	public void OnClickReward() {
+		PopupFoodStreetReward popup = PageManager.OpenPopup(PageManager.popupResourcesPath + "PopupFoodStreetReward") as PopupFoodStreetReward;
+		popup.popupResultButton = OnRewardPopupButtonClick;
+	}
+
+	public void OnRewardPopupButtonClick(PopupPage popup, Button button) {
+		FoodStreetData data = Singleton<GameDataManager>.Instance.userData.foodStreetData;
+		if (button.name == "ButtonConfirm" && data.currentScores >= data.maxScores && !data.isRewarded) {
+			Singleton<DessertRequest>.Instance.CallAPI(DessertURL.FOOD_STREET_CLAIM_REWARD_API, new Dictionary<string, string>(), this, true, true, true);
+		}
 	}
 
 	public void OnScrollRectChanged(Vector2 pos) {
 	}
 
+	/// <summary>
+	/// One card per mission, in index order, under content.
+	/// </summary>
 	private IEnumerator UpdateContent() {
+		foreach (Transform child in content) {
+			Destroy(child.gameObject);
+		}
+		dicFoodStreetMissionItem.Clear();
 		yield return 0;
+
+		FoodStreetData data = Singleton<GameDataManager>.Instance.userData.foodStreetData;
+		List<int> indexes = new List<int>(data.dicFoodStreetMissionData.Keys);
+		indexes.Sort();
+		foreach (int index in indexes) {
+			FoodStreetMissionItem item = Instantiate(foodStreetMissionItemGO).GetComponent<FoodStreetMissionItem>();
+			item.transform.SetParent(content, false);
+			item.buttonCallback = OnFoodStreetMissionItemCallback;
+			item.inviteFriendCallback = OnInviteFriendCallback;
+			item.foodStreetMissionData = data.dicFoodStreetMissionData[index];
+			dicFoodStreetMissionItem.Add(index, item);
+		}
+		UpdateTopContent();
 	}
 
+	/// <summary>
+	/// Missions done out of the limit, the score towards the chest, and the chest (open once claimed).
+	/// </summary>
 	public void UpdateTopContent() {
+		FoodStreetData data = Singleton<GameDataManager>.Instance.userData.foodStreetData;
+		textMissionCount.text = data.completedCount + "/" + data.missionlimit;
+		textScore.text = data.currentScores + "/" + data.maxScores;
+		sliderScoreBar.maxValue = data.maxScores;
+		sliderScoreBar.value = Mathf.Min(data.currentScores, data.maxScores);
+		buttonReward.interactable = !data.isRewarded;
+		imageReward.sprite = data.isRewarded ? spriteRewardOpen : spriteRewardClose;
 	}
 
 	public void OnInviteFriendCallback(int friendId, int itemId, int amount) {
@@ -189,7 +240,21 @@ public class FoodStreetPage : SubPage, IRequestCallBack {
 		}
 	}
 
+	/// <summary>
+	/// The served or cancelled card swaps to the mission that replaces it; the others are drawn again
+	/// with the stock left.
+	/// </summary>
 	private void UpdateFoodStreetMissionItem() {
+		Dictionary<int, FoodStreetMissionData> missions = Singleton<GameDataManager>.Instance.userData.foodStreetData.dicFoodStreetMissionData;
+		foreach (KeyValuePair<int, FoodStreetMissionItem> pair in dicFoodStreetMissionItem) {
+			FoodStreetMissionData missionData;
+			missions.TryGetValue(pair.Key, out missionData);
+			if (pair.Key == currentMissionIndex) {
+				pair.Value.MissionAnimation(missionData);
+			} else {
+				pair.Value.foodStreetMissionData = missionData;
+			}
+		}
 	}
 
 	/// <summary>

@@ -63,13 +63,42 @@ public class PopupFoodStreetInviteFriend : PopupPage
         base.Update();
     }
 
+    /// <summary>
+    /// The item asked for and one row per friend to pick from.
+    /// </summary>
     private IEnumerator UpdateContent()
     {
         yield return 0;
+
+        imageIcon.sprite = _itemData.spriteIcon;
+        textAmount.text = "X" + amount.ToString();
+        foreach (FriendItem item in listFriendItem)
+        {
+            Destroy(item.gameObject);
+        }
+        listFriendItem.Clear();
+        foreach (FriendData friendData in Singleton<GameDataManager>.Instance.userData.listFriend)
+        {
+            FriendItem friendItem = Instantiate(friendItemGo).GetComponent<FriendItem>();
+            friendItem.UpdateContent(friendData, -1, false);
+            friendItem.callback = OnFriendButtonClick;
+            friendItem.transform.SetParent(friendContent, false);
+            listFriendItem.Add(friendItem);
+        }
+        noFriendMsg.gameObject.SetActive(listFriendItem.Count == 0);
     }
 
+    /// <summary>
+    /// Marks the tapped friend as the one to ask and allows confirming.
+    /// </summary>
     private void OnFriendButtonClick(FriendItem friendItem, Button button)
     {
+        selectedFriendData = friendItem.friendData;
+        foreach (FriendItem item in listFriendItem)
+        {
+            item.imageSelected.gameObject.SetActive(item == friendItem);
+        }
+        buttonConfirm.interactable = true;
     }
 
     public override void ButtonClick(Button button)

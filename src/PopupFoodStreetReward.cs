@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using SolneNo.Localization;
 using SolneNo.UI_Page;
 using UnityEngine;
@@ -26,8 +27,21 @@ public class PopupFoodStreetReward : PopupPage
         base.Update();
     }
 
+    /// <summary>
+    /// Fills the reward slots placed under rewardContent with the chest's rewards; spare slots hide.
+    /// </summary>
     public override void UpdateContent()
     {
+        List<RewardData> rewards = Singleton<GameDataManager>.Instance.userData.foodStreetData.listRewardData;
+        RewardItem[] slots = rewardContent.GetComponentsInChildren<RewardItem>(true);
+        for (int i = 0; i < slots.Length; i++)
+        {
+            slots[i].gameObject.SetActive(i < rewards.Count);
+            if (i < rewards.Count)
+            {
+                slots[i].rewardData = rewards[i];
+            }
+        }
     }
 
     public override void ButtonClick(Button button)

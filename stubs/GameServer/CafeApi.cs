@@ -245,22 +245,33 @@ namespace GameServer
         static void Edit(Player p, string kind, int id, int x, int y, int rotation, int inInventory)
         {
             JsonObject inst = Instance(p, kind, id);
-            bool wasStored = Store.I(inst["in_inventory"]) == 1;
             JsonObject next = new JsonObject { ["x"] = x, ["y"] = y, ["rotation"] = rotation, ["in_inventory"] = inInventory == 0 ? 0 : 1 };
-            if (inInventory == 0)
-            {
-                CheckPlace(p, next);
-                if (kind == "facility" && wasStored && FacilityLimit(p) != -1 && PlacedFacilities(p) >= FacilityLimit(p)) throw new ApiError(ApiError.Conflict, "facility limit reached");
-            }
+            if (inInventory == 0) CheckPlace(p, next);
             else if (kind == "facility" && inst["item_id"] != null) throw new ApiError(ApiError.Conflict, "a facility is still cooking");
             foreach (KeyValuePair<string, JsonNode> kv in next.ToList()) inst[kv.Key] = kv.Value.DeepClone();
+        }
+
+        /// <summary>Runs the edits; when one fails, or more facilities stand than the limit allows, the player is left as before.</summary>
+        static void Guarded(Player p, Action edits)
+        {
+            JsonObject backup = (JsonObject)p.User.DeepClone();
+            try
+            {
+                edits();
+                if (FacilityLimit(p) != -1 && PlacedFacilities(p) > FacilityLimit(p)) throw new ApiError(ApiError.Conflict, "facility limit reached");
+            }
+            catch (ApiError)
+            {
+                p.User = backup;
+                throw;
+            }
         }
 
         static JsonNode EditOne(Ctx ctx, string kind)
         {
             Player p = Store.GetPlayer(ctx);
             int id = ctx.Int(kind + "_instance_id", ctx.Int("id", -1));
-            Edit(p, kind, id, ctx.Int("x"), ctx.Int("y"), ctx.Int("rotation", 1), ctx.Int("in_inventory", 0));
+            Guarded(p, () => Edit(p, kind, id, ctx.Int("x"), ctx.Int("y"), ctx.Int("rotation", 1), ctx.Int("in_inventory", 0)));
             return Answer(p, kind + "_instance_arr");
         }
 
@@ -312,33 +323,23 @@ namespace GameServer
             }
         }
 
-        /// <summary>Everything edit mode changed, in one call: facility_arr and decoration_arr ([{id, x, y, rotation, in_inventory}]),
-        /// special_facility_arr ([{type, x, y, rotation}]), floor_data, wall_data_l, wall_data_r and carpet_id. All or nothing.</summary>
+        /// <summary>What edit mode changed, in one call: edit_data is [{type: facility|decoration, instance_id, x, y, rotation, in_inventory}]
+        /// (a fixed station as {type: inventory|fridge|supplier|menu, x, y, rotation}). All or nothing.</summary>
         static JsonNode BatchEdit(Ctx ctx)
         {
             Player p = Store.GetPlayer(ctx);
-            JsonObject backup = (JsonObject)p.User.DeepClone();
-            try
+            JsonArray edits = ctx.Json("edit_data") as JsonArray ?? throw new ApiError(ApiError.BadParam, "edit_data is not a list");
+            Guarded(p, () =>
             {
-                foreach (string kind in new[] { "facility", "decoration" })
-                    if (ctx.Has(kind + "_arr"))
-                        foreach (JsonNode e in ctx.Json(kind + "_arr") as JsonArray ?? new JsonArray())
-                            Edit(p, kind, Store.I(e["id"] ?? e[kind + "_instance_id"]), Store.I(e["x"]), Store.I(e["y"]), e["rotation"] == null ? 1 : Store.I(e["rotation"]), Store.I(e["in_inventory"]));
-                if (ctx.Has("special_facility_arr"))
-                    foreach (JsonNode e in ctx.Json("special_facility_arr") as JsonArray ?? new JsonArray())
-                        EditSpecial(p, Store.S(e["type"]), Store.I(e["x"]), Store.I(e["y"]), e["rotation"] == null ? 1 : Store.I(e["rotation"]));
-                SetRoom(p, ctx.Str("floor_data"), ctx.Str("wall_data_l"), ctx.Str("wall_data_r"));
-                if (ctx.Has("carpet_id")) EditCarpet(p, ctx.Int("carpet_id"));
-                if (PlacedFacilities(p) > FacilityLimit(p) && FacilityLimit(p) != -1) throw new ApiError(ApiError.Conflict, "facility limit reached");
-            }
-            catch (ApiError)
-            {
-                p.User = backup;
-                throw;
-            }
-            List<string> keys = new List<string> { "facility_instance_arr", "decoration_instance_arr", "room_data", "carpet_id" };
-            keys.AddRange(Specials.SelectMany(s => new[] { s + "_x", s + "_y", s + "_rotation" }));
-            return Answer(p, keys.ToArray());
+                foreach (JsonNode e in edits)
+                {
+                    string type = Store.S(e["type"]);
+                    int rotation = e["rotation"] == null ? 1 : Store.I(e["rotation"]);
+                    if (type == "facility" || type == "decoration") Edit(p, type, Store.I(e["instance_id"]), Store.I(e["x"]), Store.I(e["y"]), rotation, Store.I(e["in_inventory"]));
+                    else EditSpecial(p, type, Store.I(e["x"]), Store.I(e["y"]), rotation);
+                }
+            });
+            return Answer(p, new[] { "facility_instance_arr", "decoration_instance_arr" }.Concat(Specials.SelectMany(s => new[] { s + "_x", s + "_y", s + "_rotation" })).ToArray());
         }
 
         // ---------- room and shop score ----------

@@ -281,13 +281,14 @@ namespace GameServer
             return data;
         }
 
-        /// <summary>Buys the supplier's offer (supplier_info key supplier_index) into the empty slot idx for its coins and items.</summary>
+        /// <summary>Buys the supplier's offer of material item_id into the empty slot index for its coins and items.</summary>
         static JsonNode SupplierProduce(Ctx ctx)
         {
             Player p = Store.GetPlayer(ctx);
-            JsonObject s = Slot(p, ctx.Int("idx"));
-            JsonNode offer = Store.Data["supplier_info"]?[ctx.Int("supplier_index").ToString()];
-            if (offer == null) throw new ApiError(ApiError.NotFound, "no supplier offer " + ctx.Str("supplier_index"));
+            JsonObject s = Slot(p, ctx.Int("index"));
+            int itemId = ctx.Int("item_id");
+            JsonNode offer = (Store.Data["supplier_info"] as JsonObject ?? new JsonObject()).Select(kv => kv.Value).FirstOrDefault(o => Store.I(o["id"]) == itemId);
+            if (offer == null) throw new ApiError(ApiError.NotFound, "the supplier has no " + itemId);
             if (Producing(s)) throw new ApiError(ApiError.Conflict, "supplier slot is busy");
             Dictionary<int, int> req = new Dictionary<int, int>();
             foreach (KeyValuePair<string, JsonNode> kv in offer["require_item_ids"] as JsonObject ?? new JsonObject()) req[int.Parse(kv.Key)] = Store.I(kv.Value);
@@ -300,11 +301,11 @@ namespace GameServer
             return SlotUpdate(p, "coin", "item_instance_arr", "supplier_slot_arr");
         }
 
-        /// <summary>Moves finished deliveries into the fridge: slot idx, or every finished slot when idx is absent; stops at a full fridge.</summary>
+        /// <summary>Moves finished deliveries into the fridge: slot index, or every finished slot when index is absent; stops at a full fridge.</summary>
         static JsonNode SupplierCollect(Ctx ctx)
         {
             Player p = Store.GetPlayer(ctx);
-            List<JsonObject> slots = ctx.Has("idx") ? new List<JsonObject> { Slot(p, ctx.Int("idx")) }
+            List<JsonObject> slots = ctx.Has("index") ? new List<JsonObject> { Slot(p, ctx.Int("index")) }
                 : Store.UserArr(p, "supplier_slot_arr").OfType<JsonObject>().Where(x => Producing(x) && Remain(x) == 0).ToList();
             if (slots.Count == 0 || slots.Any(x => !Producing(x) || Remain(x) > 0)) throw new ApiError(ApiError.Conflict, "nothing to collect");
             foreach (JsonObject s in slots)
@@ -321,7 +322,7 @@ namespace GameServer
         static JsonNode SupplierInstantComplete(Ctx ctx)
         {
             Player p = Store.GetPlayer(ctx);
-            JsonObject s = Slot(p, ctx.Int("idx"));
+            JsonObject s = Slot(p, ctx.Int("index"));
             if (!Producing(s) || Remain(s) == 0) throw new ApiError(ApiError.Conflict, "nothing to speed up");
             Store.SpendCoins(p, "real_coin", InstantCost(s));
             s["collect_time"] = Store.Now;
@@ -334,7 +335,7 @@ namespace GameServer
             Player p = Store.GetPlayer(ctx);
             JsonArray slots = Store.UserArr(p, "supplier_slot_arr");
             int idx = slots.Count + 1;
-            if (ctx.Has("idx") && ctx.Int("idx") != idx) throw new ApiError(ApiError.Conflict, "slots open in order");
+            if (ctx.Has("index") && ctx.Int("index") != idx) throw new ApiError(ApiError.Conflict, "slots open in order");
             JsonNode price = Store.Data["supplier_slot_unlock_price_list"]?[idx.ToString()];
             if (idx > Store.I(Store.Data["login_data"]?["max_supplier_slot"]) || price == null) throw new ApiError(ApiError.Conflict, "no more supplier slots");
             Store.SpendCoins(p, "real_coin", Store.I(price));

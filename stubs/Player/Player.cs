@@ -55,7 +55,7 @@ public class Player
                 case "wait": Engine.Run(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture)); break;
                 case "scene":
                     Write("scene: " + Engine.activeScene);
-                    foreach (Component c in Live().SelectMany(g => g.GetComponents<Component>()).Where(c => IsA(c.GetType(), "Page")))
+                    foreach (Component c in Live().SelectMany(g => g.GetComponents<Component>()).Where(c => IsA(c.GetType(), "Page") || IsA(c.GetType(), "PopupPage")))
                         Write((IsA(c.GetType(), "PopupPage") ? "popup: " : "page: ") + c.GetType().Name + " at " + PathOf(c.transform));
                     break;
                 case "texts":

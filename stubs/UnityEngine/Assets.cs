@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Reflection.Emit;
 using System.Text.Json.Nodes;
 
 namespace UnityEngine
@@ -76,8 +77,11 @@ namespace UnityEngine
             if (type == typeof(GameObject) || type == typeof(Object) || typeof(Component).IsAssignableFrom(type))
             {
                 Type script = FindScript(Path.GetFileName(path));
+                // A base script (Unit for Staff and Customer) is not the prefab's own: its users add the role.
+                if (script != null && type == typeof(GameObject) && Scripts().Any(t => t.BaseType == script)) script = null;
                 if (script == null && typeof(Component).IsAssignableFrom(type) && type != typeof(Component)) script = type;
                 GameObject go = Prefab(Path.GetFileName(path), script);
+                go.lazy = script == null;
                 return typeof(Component).IsAssignableFrom(type) ? (Object)go.GetComponent(type) : go;
             }
             return Placeholder(type);
@@ -130,6 +134,7 @@ namespace UnityEngine
             cam.AddComponent<Camera>();
             GameObject root = new GameObject(rootScript.Name);
             root.isAsset = true;
+            root.built = true;
             Context ctx = new Context { scene = true };
             Fill(root.AddComponent(rootScript), ctx, 0);
             root.isAsset = false;
@@ -142,6 +147,7 @@ namespace UnityEngine
         {
             GameObject go = new GameObject(name);
             go.isAsset = true;
+            go.built = true;
             if (script != null) Fill(go.AddComponent(script), new Context(), 0);
             return go;
         }
@@ -150,6 +156,66 @@ namespace UnityEngine
         {
             List<Component> all = root.transform.AllDescendants(true).SelectMany(t => t.gameObject.components).ToList();
             foreach (Component c in all) if (c is MonoBehaviour && !c.destroyed) Engine.Added(c);
+        }
+
+        /// <summary>
+        /// Fields the game's code fills itself: assigned by a method (not the constructor, Awake, Start or OnEnable), or a list it adds to or clears.
+        /// The editor leaves those empty, so the builder does too.
+        /// </summary>
+        static HashSet<FieldInfo> setByCode;
+        static readonly Dictionary<short, OpCode> opcodes = typeof(OpCodes).GetFields(BindingFlags.Public | BindingFlags.Static)
+            .Select(f => (OpCode)f.GetValue(null)).GroupBy(o => o.Value).ToDictionary(g => g.Key, g => g.First());
+        static bool SetByCode(FieldInfo f)
+        {
+            if (setByCode == null)
+            {
+                setByCode = new HashSet<FieldInfo>();
+                foreach (Type t in Scripts().Select(x => x.Assembly).Distinct().Where(a => a != typeof(Object).Assembly).SelectMany(a => a.GetTypes()))
+                    foreach (MethodBase m in t.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                        Scan(m);
+            }
+            return setByCode.Contains(f);
+        }
+        static void Scan(MethodBase m)
+        {
+            byte[] il;
+            try { il = m.GetMethodBody() == null ? null : m.GetMethodBody().GetILAsByteArray(); } catch { return; }
+            if (il == null) return;
+            FieldInfo lastList = null; int since = 99;
+            for (int i = 0; i < il.Length;)
+            {
+                short v = il[i] == 0xFE ? (short)(0xFE00 | il[i + 1]) : il[i];
+                OpCode op;
+                if (!opcodes.TryGetValue(v, out op)) return;
+                i += op.Size;
+                int token = op.OperandType == OperandType.InlineNone ? 0 : il.Length >= i + 4 ? BitConverter.ToInt32(il, i) : 0;
+                since++;
+                try
+                {
+                    if (op == OpCodes.Stfld || op == OpCodes.Ldfld)
+                    {
+                        FieldInfo f = m.Module.ResolveField(token, m.DeclaringType.IsGenericType ? m.DeclaringType.GetGenericArguments() : null, null);
+                        // Awake, Start and OnEnable only fill what the inspector left empty, or cache it.
+                        if (op == OpCodes.Stfld) { if (!new[] { "Awake", "Start", "OnEnable" }.Contains(m.Name)) setByCode.Add(f); }
+                        else if (f.FieldType.IsGenericType) { lastList = f; since = 0; }
+                    }
+                    else if ((op == OpCodes.Callvirt || op == OpCodes.Call) && lastList != null && since < 6)
+                    {
+                        MethodBase c = m.Module.ResolveMethod(token);
+                        if (c.DeclaringType == lastList.FieldType && new[] { "Add", "Clear", "Insert", "AddRange" }.Contains(c.Name)) setByCode.Add(lastList);
+                    }
+                }
+                catch (Exception) { }
+                switch (op.OperandType)
+                {
+                    case OperandType.InlineNone: break;
+                    case OperandType.ShortInlineBrTarget: case OperandType.ShortInlineI: case OperandType.ShortInlineVar: i += 1; break;
+                    case OperandType.InlineVar: i += 2; break;
+                    case OperandType.InlineI8: case OperandType.InlineR: i += 8; break;
+                    case OperandType.InlineSwitch: i += 4 + 4 * BitConverter.ToInt32(il, i); break;
+                    default: i += 4; break;
+                }
+            }
         }
 
         static IEnumerable<FieldInfo> SerializedFields(Type t)
@@ -163,15 +229,25 @@ namespace UnityEngine
         static void Fill(Component c, Context ctx, int depth)
         {
             ctx.made.Add(c);
-            if (!IsGame(c.GetType()) || depth >= MaxDepth) return;
+            if (depth >= MaxDepth) return;
+            if (!IsGame(c.GetType()))
+            {
+                // An engine widget's own references (a scroll view's content, an input field's text) are always set in a scene.
+                foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+                    if (typeof(Component).IsAssignableFrom(f.FieldType) && f.GetValue(c) == null && Concrete(f.FieldType) != null)
+                        f.SetValue(c, Child(c, f.Name, Concrete(f.FieldType), ctx, depth));
+                return;
+            }
             foreach (FieldInfo f in SerializedFields(c.GetType()))
             {
-                if (f.GetValue(c) != null && !(f.FieldType.IsArray && ((Array)f.GetValue(c)).Length == 0)) continue;
                 Type ft = f.FieldType;
+                object now = f.GetValue(c);
+                if (now == null && FillPlain(ft, 0) is object plain) { f.SetValue(c, plain); continue; }
+                if (SetByCode(f) || (now != null && !(now is ICollection && ((ICollection)now).Count == 0))) continue;
                 Type et = ft.IsArray ? ft.GetElementType() : ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? ft.GetGenericArguments()[0] : null;
                 if (et != null)
                 {
-                    if (!typeof(Object).IsAssignableFrom(et)) continue;
+                    if (!typeof(Object).IsAssignableFrom(et)) { if (now == null) f.SetValue(c, ft.IsArray ? (object)Array.CreateInstance(et, 0) : Activator.CreateInstance(ft)); continue; }
                     IList list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(et));
                     for (int i = 0; i < ArrayLength; i++)
                     {
@@ -185,6 +261,17 @@ namespace UnityEngine
                 else if (typeof(Object).IsAssignableFrom(ft))
                     f.SetValue(c, Make(c, f.Name, f.Name, ft, ctx, depth));
             }
+        }
+
+        /// <summary>What the editor saves for a plain serialized value: "" for a string, a new object for a [Serializable] class.</summary>
+        static object FillPlain(Type t, int depth)
+        {
+            if (t == typeof(string)) return "";
+            if (depth > 3 || !t.IsClass || t.IsAbstract || !t.IsSerializable || typeof(Object).IsAssignableFrom(t) || typeof(IEnumerable).IsAssignableFrom(t) || typeof(Delegate).IsAssignableFrom(t) || t.GetConstructor(Type.EmptyTypes) == null) return null;
+            object o = Activator.CreateInstance(t);
+            foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public))
+                if (f.GetValue(o) == null && FillPlain(f.FieldType, depth + 1) is object v) f.SetValue(o, v);
+            return o;
         }
 
         static Type Concrete(Type t)
@@ -223,7 +310,7 @@ namespace UnityEngine
 
         static Component Child(Component owner, string name, Type script, Context ctx, int depth)
         {
-            GameObject go = new GameObject(name);
+            GameObject go = new GameObject(name) { built = true };
             go.transform.SetParent(owner.transform, false);
             if (script == null || script == typeof(Transform) || script == typeof(RectTransform)) return go.transform;
             if (Derives(script, "Page") || Derives(script, "PopupPage")) go.SetActive(false);
@@ -263,7 +350,7 @@ namespace UnityEngine
         {
             GameObject go = new GameObject(src.name);
             go.isAsset = true;
-            go.tag = src.tag; go.layer = src.layer;
+            go.tag = src.tag; go.layer = src.layer; go.built = src.built; go.lazy = src.lazy;
             if (!src.activeSelf) go.SetActive(false);
             map[src] = go;
             map[src.transform] = go.transform;

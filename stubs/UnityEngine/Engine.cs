@@ -218,6 +218,7 @@ namespace UnityEngine
         }
         public static void Step()
         {
+            WWW.Settle();
             Time.Advance(FrameTime);
             foreach (MonoBehaviour b in Live())
                 if (!b.started && b.awoken && !b.destroyed && b.isActiveAndEnabled) { b.started = true; Call(b, "Start", null); }

@@ -69,6 +69,8 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         internal bool keepOnLoad;
         internal bool isAsset;
+        /// <summary>Made by the scene or prefab builder: its children and components are what the editor would have saved.</summary>
+        internal bool built, lazy;
         internal Func<GameObject> recipe;
         bool _active = true;
         public string tag = "Untagged";
@@ -113,7 +115,14 @@ namespace UnityEngine
             return c;
         }
         public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
-        public Component GetComponent(Type type) { return components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed); }
+        public Component GetComponent(Type type)
+        {
+            Component c = components.FirstOrDefault(x => type.IsInstanceOfType(x) && !x.destroyed);
+            // A child the scene holds but no field names: it has whatever its users ask of it.
+            // An engine component (an Image, a Button) on a built object is assumed to be there, as the editor would have it.
+            if (c == null && (lazy || (built && type.Assembly == typeof(Object).Assembly)) && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !destroyed) c = AddComponent(type);
+            return c;
+        }
         public Component GetComponent(string type) { return components.FirstOrDefault(c => c.GetType().Name == type && !c.destroyed); }
         public T[] GetComponents<T>() { return components.Where(c => c is T && !c.destroyed).Cast<T>().ToArray(); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return transform.GetComponentInChildren<T>(includeInactive); }
@@ -149,7 +158,9 @@ namespace UnityEngine
         public T GetComponentInChildren<T>(bool includeInactive = false) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
-            return transform.AllDescendants(includeInactive).SelectMany(t => t.gameObject.components).Where(c => c is T && !c.destroyed).Cast<T>().ToArray();
+            T[] found = transform.AllDescendants(includeInactive).SelectMany(t => t.gameObject.components).Where(c => c is T && !c.destroyed).Cast<T>().ToArray();
+            if (found.Length == 0 && gameObject.lazy && gameObject.GetComponent(typeof(T)) is T own) found = new[] { own };
+            return found;
         }
         public T GetComponentInParent<T>()
         {
@@ -229,7 +240,15 @@ namespace UnityEngine
             Transform t = this;
             foreach (string part in path.Split('/'))
             {
-                t = t.children.FirstOrDefault(c => c.name == part && !c.destroyed);
+                Transform next = t.children.FirstOrDefault(c => c.name == part && !c.destroyed);
+                if (next == null && t.gameObject.built)
+                {
+                    // The scene or prefab the builder made holds every child its scripts look up by name.
+                    GameObject g = new GameObject(part) { built = true, lazy = true };
+                    g.transform.SetParent(t, false);
+                    next = g.transform;
+                }
+                t = next;
                 if (t == null) return null;
             }
             return t;

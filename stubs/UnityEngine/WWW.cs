@@ -44,6 +44,16 @@ namespace UnityEngine
         {
             this.url = url;
             task = Run(url, form);
+            lock (inflight) inflight.Add(task);
+        }
+
+        static readonly List<Task> inflight = new List<Task>();
+        /// <summary>The frame waits for the requests in flight (the server is on this machine), so a run does not depend on the clock.</summary>
+        internal static void Settle()
+        {
+            Task[] all;
+            lock (inflight) { all = inflight.ToArray(); inflight.Clear(); }
+            Task.WaitAll(all, TimeSpan.FromSeconds(30));
         }
         public static WWW LoadFromCacheOrDownload(string url, int version) { return new WWW(url); }
         public static WWW LoadFromCacheOrDownload(string url, int version, uint crc) { return new WWW(url); }

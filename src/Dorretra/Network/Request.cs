@@ -563,6 +563,7 @@ namespace Dorretra.Network
 				Debug.Log("UpdateNotificationToken called");
 				Dictionary<string, string> parameters = new Dictionary<string, string>();
 				parameters.Add ("push_token", _pushToken);
+				parameters.Add ("user_id", userID);
 				CallAPI (updatePushTokenAPI, parameters, null,  false, true, true);
 			}
 		}

@@ -6,6 +6,7 @@ using UnityEngine.SceneManagement;
 using SimpleJSON;
 using SolneNo.AssetBundles2;
 using SolneNo.Localization;
+using Dorretra.Network;
 
 /// <summary>
 /// Loads scenes through the Loading scene and hands out the game's shared assets. A scene change
@@ -13,7 +14,7 @@ using SolneNo.Localization;
 /// the progress the Loading scene shows moves toward the real progress at most
 /// progressPerSecond, so the bar fills smoothly and the scene opens when it is full.
 /// </summary>
-public class AssetManager : Singleton<AssetManager>
+public class AssetManager : Singleton<AssetManager>, IRequestCallBack
 {
 	public const string sSceneLoading = "Loading";
 	public const string sSceneMain = "Main";
@@ -64,6 +65,22 @@ public class AssetManager : Singleton<AssetManager>
 		{
 			_versions[key] = versionNode[key].AsInt;
 		}
+
+		// Game data older than the server's, or none yet, is fetched again before the next scene needs it.
+		int version;
+		if (_versions.TryGetValue("global_data", out version) && (SerializableGlobalData.Instance == null || SerializableGlobalData.Instance.version != version))
+		{
+			DessertRequest.Instance.CallAPI(DessertURL.LIST_GLOBAL_DATA, new Dictionary<string, string>(), this, false, true, true);
+		}
+	}
+
+	RequestCallbackResult IRequestCallBack.ProcessRequestCallback(RequestQueueItem request, JSONNode jsonNode)
+	{
+		if (request.url == DessertURL.LIST_GLOBAL_DATA)
+		{
+			SerializableGlobalData.UpdateItemData(_versions["global_data"], jsonNode["data"]);
+		}
+		return RequestCallbackResult.Continue;
 	}
 
 	/// <summary>
@@ -105,6 +122,10 @@ public class AssetManager : Singleton<AssetManager>
 
 		// The scene loads in the background and opens once the shown progress is full; a held
 		// back scene load reports 0.9 when it is ready.
+		while (DessertRequest.Instance.queueRequestList.Count > 0)
+		{
+			yield return null;
+		}
 		AsyncOperation operation = SceneManager.LoadSceneAsync(sceneName);
 		operation.allowSceneActivation = false;
 		while (_shownProgress < 1f)
