@@ -382,6 +382,7 @@ public class UserBaseData : BaseData
 	/// </summary>
 	public virtual void UpdateUserData(UserBaseData data)
 	{
+		this.id = data.id;
 		this.idPrefix = data.idPrefix;
 		this.level = data.level;
 		this.carpetId = data.carpetId;

@@ -1,0 +1,79 @@
+using System.Linq;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Jobs 1 to 3: the intro, the account on the landing screen, the loading screen.</summary>
+public class StartTests
+{
+    const string NewGuest = "wait 1\ncall LandingScene.OnButtonClick ImageBg\nwait 1\ncall LandingScene.OnButtonClick ButtonNewAC\nwait 1\ncall PopupYesNo.OutputButtonClick ButtonConfirm";
+
+    [Fact]
+    public void IntroEndsOrIsSkippedByATap()
+    {
+        Player p = Harness.Start("Opening");
+        Assert.Contains("VideoEnd", p.Run("wait 3"));
+        Assert.Contains("scene: Landing", p.Run("scene"));
+
+        p = Harness.Start("Opening");
+        Assert.Contains("VideoSkip", p.Run("click OpeningController/videoPlayer"));
+        Assert.Contains("scene: Landing", p.Run("scene"));
+    }
+
+    [Fact]
+    public void GuestSignsUpThenLogsStraightInWithTheStoredAccount()
+    {
+        string prefs = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.Guid.NewGuid() + ".json");
+        Player p = Harness.Start("Landing", prefs);
+        string loading = p.Run(NewGuest + "\nwait 0.3\ntexts\nwait 0.5\ntexts");
+        int[] percents = Regex.Matches(loading, @"Loading (\d+)%").Select(m => int.Parse(m.Groups[1].Value)).ToArray();
+        Assert.True(percents.Length == 2 && percents[0] < percents[1], loading);
+        Assert.Contains("LoadingScene/tipText: ", loading);
+
+        string main = p.Run("wait 3\nscene\ntexts");
+        Assert.Contains("scene: Main", main);
+        Assert.Contains("MainScene/rcCoin: 1,000", main);
+        string id = PlayerPrefs.GetString(Dorretra.Config.DorretraSDKConfig.USER_ID_PREF);
+        System.Text.Json.Nodes.JsonObject user = Harness.ServerUser();
+        UserData held = GameDataManager.Instance.userData;
+        Assert.Equal(("Dorretra", (int)user["coin"], (int)user["level"]), (held.name, held.coin, held.level));
+        Assert.Equal(user["item_instance_arr"].AsArray().Count, held.dicItemInstance.Count);
+
+        p = Harness.Start("Landing", prefs);
+        Assert.Contains("scene: Main", p.Run("wait 1\ncall LandingScene.OnButtonClick ImageBg\nwait 4\nscene"));
+        Assert.Equal(id, PlayerPrefs.GetString(Dorretra.Config.DorretraSDKConfig.USER_ID_PREF));
+    }
+
+    [Fact]
+    public void FacebookSignInMakesAnAccountLinkedToIt()
+    {
+        Player p = Harness.Start("Landing");
+        string log = p.Run("wait 1\ncall LandingScene.OnButtonClick ImageBg\nwait 1\ncall LandingScene.OnButtonClick ButtonFacebook\nwait 5\nscene");
+        Assert.Contains("scene: Main", log);
+        Assert.NotEqual("", (string)Harness.ServerUser()["fb_id"]);
+    }
+
+    [Fact]
+    public void DebugPanelChangesTheStoredUserId()
+    {
+        Player p = Harness.Start("Landing");
+        p.Run("wait 1\ncall LandingScene.DebugButtonClick BtnChange\ntype textInputUserId 42\ncall LandingScene.DebugButtonClick BtnUpdatePlayerPrefs");
+        Assert.Equal("42", PlayerPrefs.GetString(Dorretra.Config.DorretraSDKConfig.USER_ID_PREF));
+        Assert.Contains("LandingScene/textUserId: 42", p.Run("texts"));
+    }
+
+    [Fact]
+    public void AnErrorCodeHoldsTheRequestAndShowsTheErrorPopup()
+    {
+        Player p = Harness.Start("Landing");
+        PlayerPrefs.SetString(Dorretra.Config.DorretraSDKConfig.USER_ID_PREF, "1");
+        GameServer.Program.Maintenance = true;
+        string log;
+        try { log = p.Run("wait 1\ncall LandingScene.OnButtonClick ImageBg\nwait 1\nscene\ntexts"); }
+        finally { GameServer.Program.Maintenance = false; }
+        Assert.Contains("popup: ConfirmMessagePopupPage", log);
+        Assert.Contains("textTitle: " + SolneNo.Localization.Localization.Get("lbMaintenance"), log);
+        Assert.Single(DessertRequest.Instance.queueRequestList);
+        Assert.Equal(Dorretra.Network.RequestCallbackResult.Pending, DessertRequest.Instance.currRequestItem.requestCallbackResult);
+    }
+}
