@@ -19,6 +19,24 @@ public static class Harness
         return new Player(scene);
     }
 
+    public const string NewGuest = "wait 1\ncall LandingScene.OnButtonClick ImageBg\nwait 1\ncall LandingScene.OnButtonClick ButtonNewAC\nwait 1\ncall PopupYesNo.OutputButtonClick ButtonConfirm\nwait 4";
+
+    /// <summary>
+    /// A new guest in the Main scene. With tutorialDone, the server holds the tutorial as finished
+    /// (the test's own setting) and the game has logged in again, as a returning player does.
+    /// </summary>
+    public static Player InMain(bool tutorialDone = true, string prefsFile = null)
+    {
+        prefsFile = prefsFile ?? Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid() + ".json");
+        Player p = Start("Landing", prefsFile);
+        p.Run(NewGuest);
+        if (!tutorialDone) return p;
+        lock (GameServer.Store.Lock) ServerUser()["tutorial_step"] = (int)TutorialManager.TutorialStep.End;
+        p = Start("Landing", prefsFile);
+        p.Run("wait 1\ncall LandingScene.OnButtonClick ImageBg\nwait 4");
+        return p;
+    }
+
     /// <summary>Runs commands, one a line, and returns all they printed.</summary>
     public static string Run(this Player p, string commands)
     {

@@ -6,8 +6,6 @@ using Xunit;
 /// <summary>Jobs 1 to 3: the intro, the account on the landing screen, the loading screen.</summary>
 public class StartTests
 {
-    const string NewGuest = "wait 1\ncall LandingScene.OnButtonClick ImageBg\nwait 1\ncall LandingScene.OnButtonClick ButtonNewAC\nwait 1\ncall PopupYesNo.OutputButtonClick ButtonConfirm";
-
     [Fact]
     public void IntroEndsOrIsSkippedByATap()
     {
@@ -25,7 +23,7 @@ public class StartTests
     {
         string prefs = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.Guid.NewGuid() + ".json");
         Player p = Harness.Start("Landing", prefs);
-        string loading = p.Run(NewGuest + "\nwait 0.3\ntexts\nwait 0.5\ntexts");
+        string loading = p.Run(Harness.NewGuest.Replace("\nwait 4", "") + "\nwait 0.3\ntexts\nwait 0.5\ntexts");
         int[] percents = Regex.Matches(loading, @"Loading (\d+)%").Select(m => int.Parse(m.Groups[1].Value)).ToArray();
         Assert.True(percents.Length == 2 && percents[0] < percents[1], loading);
         Assert.Contains("LoadingScene/tipText: ", loading);
