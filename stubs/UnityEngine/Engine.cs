@@ -58,7 +58,6 @@ namespace UnityEngine
         public static string activeScene = "";
         /// <summary>Builds a scene's root objects from its name; set by the Player.</summary>
         public static Func<string, GameObject> SceneFactory;
-        public static event Action<string> SceneLoaded;
 
         public static IEnumerable<GameObject> Roots() { return roots.Where(g => !g.destroyed && !g.isAsset).ToList(); }
         public static IEnumerable<GameObject> AllObjects() { return Roots().SelectMany(r => r.transform.AllDescendants(true)).Select(t => t.gameObject).ToList(); }
@@ -250,7 +249,6 @@ namespace UnityEngine
             foreach (GameObject g in roots.ToList()) if (!g.keepOnLoad && !g.isAsset) Destroy(g);
             activeScene = name;
             if (SceneFactory != null) SceneFactory(name);
-            if (SceneLoaded != null) SceneLoaded(name);
             UnityEngine.SceneManagement.SceneManager.RaiseLoaded(name);
         }
     }

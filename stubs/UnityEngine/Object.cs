@@ -71,7 +71,6 @@ namespace UnityEngine
         internal bool isAsset;
         /// <summary>Made by the scene or prefab builder: its children and components are what the editor would have saved.</summary>
         internal bool built, lazy;
-        internal Func<GameObject> recipe;
         bool _active = true;
         public string tag = "Untagged";
         public int layer;
@@ -192,8 +191,13 @@ namespace UnityEngine
     {
         internal bool awoken, started, enabledCalled;
         public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
-        public Coroutine StartCoroutine(string methodName) { return StartCoroutine((IEnumerator)Engine.Call(this, methodName, null)); }
-        public Coroutine StartCoroutine(string methodName, object value) { return StartCoroutine((IEnumerator)Engine.Call(this, methodName, value)); }
+        public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
+        public Coroutine StartCoroutine(string methodName, object value)
+        {
+            Coroutine co = StartCoroutine((IEnumerator)Engine.Call(this, methodName, value));
+            if (co != null) co.method = methodName;
+            return co;
+        }
         public void StopCoroutine(Coroutine routine) { Engine.StopCoroutine(this, routine, null, null); }
         public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutine(this, null, routine, null); }
         public void StopCoroutine(string methodName) { Engine.StopCoroutine(this, null, null, methodName); }

@@ -181,7 +181,6 @@ namespace UnityEngine
         public int priority;
         public bool isDone { get { return done == null || done(); } }
         public float progress { get { return getProgress != null ? getProgress() : isDone ? 1f : 0f; } }
-        public event Action<AsyncOperation> completed;
     }
 
     public partial class ResourceRequest : AsyncOperation
