@@ -358,7 +358,6 @@ public class Customer : Unit
         if (currentStatus != Enum.GetValues(typeof(CustomerStatus)).Cast<CustomerStatus>().Last())
         {
             currentStatus = (CustomerStatus)((int)currentStatus + 1);
-            Debug.Log("DBG customer " + GetInstanceID() + " -> " + currentStatus + " at " + posX + "," + posY + " type " + type);
             switch (currentStatus)
             {
                 case CustomerStatus.WalkToChair:

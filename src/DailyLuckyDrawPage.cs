@@ -54,6 +54,7 @@ public class DailyLuckyDrawPage : SubPage, IRequestCallBack {
 
     protected override void Start() {
         base.Start();
+        StartCoroutine(UpdateContent());
     }
 
     protected override void OnDestroy() {
@@ -90,9 +91,47 @@ public class DailyLuckyDrawPage : SubPage, IRequestCallBack {
     // Content function
     IEnumerator UpdateContent(bool updateWithoutItemIcon = false) {
         yield return 0;
+
+        GameDataManager gameData = Singleton<GameDataManager>.Instance;
+        // Each wheel slot shows the prize of the same index; its id is what the server's result names.
+        if (!updateWithoutItemIcon) {
+            for (int i = 0; i < listItemIcon.Count && i < gameData.listDailyLuckyDraw.Count; i++) {
+                DailyLuckyDrawData data = gameData.listDailyLuckyDraw[i];
+                listItemIcon[i].id = data.id;
+                listItemIcon[i].rewardData = new RewardData(data.rewardType, data.itemId, data.amount);
+            }
+        }
+
+        // The free spins of the day come first; then the paid button with its gem price shows.
+        textFreeSpinTimes.text = gameData.dailyLuckyDrawFreeTimes.ToString();
+        buttonFreeSpin.gameObject.SetActive(gameData.dailyLuckyDrawFreeTimes > 0);
+        buttonSpin.gameObject.SetActive(gameData.dailyLuckyDrawFreeTimes <= 0);
+        textPrice.text = gameData.dailyLuckyDrawPrice.ToString();
     }
 
     public void OnSpinButtonClick() {
+        GameDataManager gameData = Singleton<GameDataManager>.Instance;
+        if (gameData.dailyLuckyDrawFreeTimes > 0) {
+            ConfirmSpin();
+            return;
+        }
+
+        // A paid spin is confirmed first, as a lucky draw is; without enough gems the payment page is offered.
+        int myAmount = gameData.userData.realCoin;
+        if (myAmount >= gameData.dailyLuckyDrawPrice) {
+            PopupYesNo popup = PageManager.OpenPopup(PageManager.popupResourcesPath + "PopupYesNo", 0.3f) as PopupYesNo;
+            popup.title = Localization.Get("lblLuckyDrawConsume");
+            popup.price = gameData.dailyLuckyDrawPrice;
+            popup.priceType = CurrencyData.Type.kRealCoin;
+            popup.SetCurrencyMessage(myAmount, myAmount - gameData.dailyLuckyDrawPrice);
+            popup.popupResultButton = OnPopupButtonClick;
+        } else {
+            PopupRedirect popup = PageManager.OpenPopup(PageManager.popupResourcesPath + "PopupRedirect", 0.3f) as PopupRedirect;
+            popup.title = string.Format(Localization.Get("lblCurrencyNotEnough"), CurrencyData.GetNameByType(CurrencyData.Type.kRealCoin));
+            popup.message = string.Empty;
+            popup.redirectPage = "payment_gem";
+            popup.popupResultButton = OnPopupButtonClick;
+        }
     }
 
     public void OnPopupButtonClick (PopupPage popup, Button button) {

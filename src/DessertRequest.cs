@@ -483,6 +483,28 @@ public class DessertRequest : Request<DessertRequest>
         }
 
 
+        if (jsonNode["daily_lucky_draw"] != null)
+        {
+            Singleton<GameDataManager>.Instance.dailyLuckyDrawFreeTimes = jsonNode["daily_lucky_draw"]["free_times"].AsInt;
+            Singleton<GameDataManager>.Instance.dailyLuckyDrawPrice = jsonNode["daily_lucky_draw"]["price"].AsInt;
+            Singleton<GameDataManager>.Instance.listDailyLuckyDraw.Clear();
+
+            foreach (JSONNode jsonData in jsonNode["daily_lucky_draw"]["arr"].AsArray)
+            {
+                Singleton<GameDataManager>.Instance.listDailyLuckyDraw.Add(new DailyLuckyDrawData(jsonData));
+            }
+        }
+
+        if (jsonNode["daily_login_arr"] != null)
+        {
+            Singleton<GameDataManager>.Instance.listDailyLogin.Clear();
+
+            foreach (JSONNode jsonData in jsonNode["daily_login_arr"].AsArray)
+            {
+                Singleton<GameDataManager>.Instance.listDailyLogin.Add(new DailyLoginData(jsonData));
+            }
+        }
+
         // Full user data is rebuilt before "user_update" is applied, so a response with both
         // applies the update on top of the new data.
         if (jsonNode["user"] != null)

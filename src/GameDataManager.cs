@@ -50,6 +50,10 @@ public class GameDataManager : Singleton<GameDataManager> {
     public List<NewsData> listNews = new List<NewsData>();
     public List<RewardData> listAdvertisementReward = new List<RewardData> ();
     public List<LuckyDrawData> listLuckyDraw = new List<LuckyDrawData>();
+    public List<DailyLuckyDrawData> listDailyLuckyDraw = new List<DailyLuckyDrawData>();
+    public int dailyLuckyDrawFreeTimes;
+    public int dailyLuckyDrawPrice;
+    public List<DailyLoginData> listDailyLogin = new List<DailyLoginData>();
     public Dictionary<int, FoodTruckUnlockData> dictFoodTruckUnlockData = new Dictionary<int, FoodTruckUnlockData>();
     public Dictionary<int, int> dictFacilityLimit = new Dictionary<int, int>();
 

@@ -234,6 +234,27 @@ public class MainScene : MainPage, IRequestCallBack
 			PopupIncome page = PageManager.OpenPopup(PageManager.popupResourcesPath + "PopupIncome", 0.3f, PopupPage.PopupTag.Normal) as PopupIncome;
 			page.SetContent (Singleton<GameDataManager> .Instance.listSoldItem, Singleton<GameDataManager>.Instance.offlineIncome);
 		}
+		if (!tutorial) {
+			ShowDailyLogin ();
+		}
+	}
+
+	/// <summary>
+	/// Opens the login calendar for the first campaign whose streak day has a reward, unless the page already
+	/// showed it today. A page already open (the news) goes first: it comes after the last news closes.
+	/// </summary>
+	public void ShowDailyLogin(){
+		if (childPage != null) {
+			return;
+		}
+		foreach (DailyLoginData dd in Singleton<GameDataManager>.Instance.listDailyLogin) {
+			bool shownToday = PlayerPrefs.GetInt ("DailyLoginNotShowTodayDate_" + dd.id) == DateTime.Now.Day && PlayerPrefs.GetInt ("DailyLoginNotShowToday_" + dd.id) == 1;
+			if (dd.show && !shownToday) {
+				DailyLoginPage page = OpenPage (PageManager.pageResourcesPath + "DailyLoginPage", PageTransitionAniType.PlayTogether) as DailyLoginPage;
+				page.dailyLoginData = dd;
+				return;
+			}
+		}
 	}
 
 	/// <summary>
@@ -1185,6 +1206,7 @@ public class MainScene : MainPage, IRequestCallBack
 				ShowNextNews ();
 			});
 		} else if (subPage.GetType () == typeof(NewsPage) && Singleton<GameDataManager> .Instance.showedNews) {
+			ShowDailyLogin ();
 			if (Singleton<GameDataManager> .Instance.listSoldItem.Count > 0 && Singleton<GameDataManager>.Instance.offlineIncome != 0) {
 				PopupIncome page = PageManager.OpenPopup(PageManager.popupResourcesPath + "PopupIncome", 0.3f, PopupPage.PopupTag.Normal) as PopupIncome;
 				page.SetContent (Singleton<GameDataManager> .Instance.listSoldItem, Singleton<GameDataManager>.Instance.offlineIncome);

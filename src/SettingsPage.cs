@@ -291,7 +291,7 @@ public class SettingsPage : SubPage, IRequestCallBack
             case "ButtonRedeemCode":
                 // Only the language named "english" (in any case) gets the English page; every
                 // other language opens the default one.
-                Application.OpenURL(Localization.language.ToLower () == "english" ? 
+                (PageManager.OpenPopup(PageManager.popupResourcesPath + "PopupWebview", 0.3f) as PopupWebview).url = (Localization.language.ToLower () == "english" ? 
                     "https://dessert.example/redeemcode/en" : 
                     "https://dessert.example/redeemcode/");
                 break;

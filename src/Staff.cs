@@ -134,7 +134,6 @@ public class Staff : Unit
         {
 
             this.currentStatus = (StaffStatus)(((int)this.currentStatus) + 1);
-            Debug.Log("DBG staff -> " + currentStatus + " at " + posX + "," + posY);
 
 
             switch (this.currentStatus) {

@@ -117,7 +117,6 @@ public class Unit : IsoGameObject {
         this.aStatus = AnimationStatus.Walk;
         this.pathArray = pathArray;
         this.pathIndex = 0;
-        UnityEngine.Debug.Log("DBG startwalk " + GetType().Name + " " + posX + "," + posY + " -> " + targetNode.x + "," + targetNode.y + " len " + pathArray.Length);
         base.StartCoroutine("FollowPathWalk");
     }
     /// <summary>
@@ -238,7 +237,6 @@ public class Unit : IsoGameObject {
             yield break;
         }
         Waypoint currentWaypoint = this.pathArray[0];
-        UnityEngine.Debug.Log("DBG walk " + GetType().Name + " path " + pathArray.Length + " from " + mainIsoObj.position + " to " + pathArray[pathArray.Length-1].pos + " speed " + speed);
         this.ChangeDirection(currentWaypoint.direction);
         while (true) {
             if (!this.freeze && !this.playClickAnimation) {

@@ -7,7 +7,7 @@ using Xunit;
 /// <summary>Jobs 4 to 6: the café runs, the map in edit mode, the furniture shop.</summary>
 public class CafeTests
 {
-    /// <summary>A guest past the tutorial, in Main, with the server's user changed first (as a returning player logs in again).</summary>
+    /// <summary>A guest past the tutorial, in Main with the news closed, the server's user changed first (a returning player).</summary>
     static Player Returning(System.Action<JsonObject> change)
     {
         string prefs = Path.Combine(Path.GetTempPath(), "prefs-" + System.Guid.NewGuid() + ".json");
@@ -15,35 +15,64 @@ public class CafeTests
         lock (GameServer.Store.Lock) { JsonObject u = Harness.ServerUser(); u["tutorial_step"] = (int)TutorialManager.TutorialStep.End; change(u); }
         Player p = Harness.Start("Landing", prefs);
         p.Run("wait 1\ncall LandingScene.OnButtonClick ImageBg\nwait 4");
+        for (int i = 0; i < 8; i++) p.Run(Object.FindObjectsOfType<NewsPage>().Length > 0 ? "call NewsPage.PageBtnClick ButtonBack\nwait 1" : "wait 1");
         return p;
     }
 
-    /// <summary>The click path of a live object: its path, with #N when others share it.</summary>
-    static string ClickPath(GameObject g)
+    [Fact]
+    public void OfflineSalesThenCustomersBuyTheRestAndTheServerHoldsTheSales()
     {
-        string path = Player.PathOf(g.transform);
-        int n = Engine.AllObjects().Where(o => o.activeInHierarchy && Player.PathOf(o.transform) == path).ToList().IndexOf(g);
-        return n == 0 ? path : path + "#" + n;
+        Player p = Returning(u =>
+        {
+            u["item_instance_arr"] = JsonNode.Parse("[{\"id\":2001,\"amount\":6,\"lock_amount\":0}]");
+            u["last_income_time"] = GameServer.Store.Now - 120;
+        });
+        string log = p.Run("texts");
+        Assert.Contains("PopupIncome(Clone)/textSoldItemCount: x4", log);
+        Assert.Contains("PopupIncome(Clone)/textIncome: 128", log);
+        int coin = (int)Harness.ServerUser()["coin"];
+        for (int i = 0; i < 10 && (int)Harness.ServerUser()["item_instance_arr"][0]["amount"] > 0; i++) log = p.Run("wait 60\ntexts");
+        JsonObject user = Harness.ServerUser();
+        Assert.Equal(0, (int)user["item_instance_arr"][0]["amount"]);
+        Assert.Equal(coin + 2 * 32, (int)user["coin"]);
+        Assert.Contains("MainScene/rcCoin: " + ((int)user["coin"]).ToString("N0"), log);
     }
 
     [Fact]
-    public void CustomersAreServedAndARewardCustomerPaysWhenTapped()
+    public void AStoredTableIsPlacedTurnedAndSavedAndTheNextLoginShowsIt()
     {
-        Player p = Returning(u => u["item_instance_arr"] = JsonNode.Parse("[{\"id\":2001,\"amount\":30,\"lock_amount\":0}]"));
-        CollectItem reward = null;
-        for (int i = 0; i < 12 && reward == null; i++)
+        Player p = Returning(u => u["decoration_instance_arr"].AsArray().Add(JsonNode.Parse("{\"id\":90,\"decoration_id\":101,\"x\":5,\"y\":4,\"rotation\":1,\"in_inventory\":1}")));
+        p.Run("call MainScene.PageBtnClick ButtonFurniture\nwait 2\ncall FurnitureShopPage.PageBtnClick ButtonShowInventory\ncall FurnitureShopPage.OnScrollRectStopCallback 2\nwait 2"
+            + "\ncall FurnitureShopItem.ButtonClicked ButtonPlace\ncall EditButton.EditBtnClick Rotate\ncall EditButton.EditBtnClick Drop\ncall MainScene.PageBtnClick ButtonEndEditMode\nwait 2");
+        JsonObject table = (JsonObject)Harness.ServerUser()["decoration_instance_arr"].AsArray().First(d => (int)d["id"] == 90);
+        Assert.Equal((5, 4, 0), ((int)table["x"], (int)table["y"], (int)table["in_inventory"]));
+        Assert.NotEqual(1, (int)table["rotation"]);
+        p = Harness.Start("Landing", PlayerPrefs.FilePath);
+        p.Run("wait 1\ncall LandingScene.OnButtonClick ImageBg\nwait 4");
+        DecorationInstanceData held = GameDataManager.Instance.userData.listDecorationInstance.First(d => d.id == 90);
+        Assert.Equal((5, 4, false, (int)table["rotation"]), (held.x, held.y, held.isInventory, (int)held.direction));
+        Assert.Equal(2, p.Run("find Table_101").Split('\n').Count(l => l == "IsoWorld/Table_101"));
+    }
+
+    [Fact]
+    public void TheShopScoreIsClaimedAnOvenBoughtUntilTheCoinsRunOutAndTheRoomExpanded()
+    {
+        Player p = Returning(u =>
         {
-            p.Run("wait 60");
-            reward = Object.FindObjectsOfType<CollectItem>().FirstOrDefault(c => c.parentTransform != null && c.parentTransform.GetComponentInParent<Customer>() != null);
-        }
-        Assert.NotNull(reward);
-        int amount = reward.amount, exp = (int)Harness.ServerUser()["exp"], coin = (int)Harness.ServerUser()["coin"];
-        bool isExp = reward.imageItemSprite == CurrencyData.GetSpriteByType(CurrencyData.Type.kExp);
-        string log = p.Run("click " + ClickPath(reward.parentTransform.GetComponentInParent<Customer>().gameObject) + "\nwait 2\ntexts");
-        JsonObject user = Harness.ServerUser();
-        Assert.True((int)user["item_instance_arr"][0]["amount"] < 30);
-        if (isExp) Assert.Equal(exp + amount, (int)user["exp"]);
-        else Assert.True((int)user["coin"] >= coin + amount);
-        Assert.Contains("MainScene/rcCoin: " + ((int)user["coin"]).ToString("N0"), log);
+            u["coin"] = 600;
+            u["facility_instance_arr"].AsArray().Add(JsonNode.Parse("{\"id\":91,\"facility_id\":3,\"x\":5,\"y\":0,\"rotation\":1,\"in_inventory\":0}"));
+        });
+        string log = p.Run("call MainScene.PageBtnClick ButtonFurniture\nwait 2\ncall FurnitureShopPage.PageBtnClick ButtonClaimReward\nwait 1\ntexts");
+        Assert.Contains("/nameText: Oven", log);
+        Assert.Contains("/buyCurrencyUI/TextAmount: 500", log);
+        Assert.Contains("scoreProgressText: 65/120", log);
+        Assert.Equal(25, (int)Harness.ServerUser()["real_coin"]);
+        p.Run("call FurnitureShopItem.ButtonClicked ButtonBuy\ncall EditButton.EditBtnClick Drop\nwait 1\ncall MainScene.PageBtnClick ButtonFurniture\nwait 2");
+        Assert.Equal(3, Harness.ServerUser()["facility_instance_arr"].AsArray().Count);
+        Assert.Equal(100, (int)Harness.ServerUser()["coin"]);
+        Assert.Contains("popup: PopupRedirect", p.Run("call FurnitureShopItem.ButtonClicked ButtonBuy\nwait 1\nscene"));
+        p.Run("call PopupRedirect.OutputButtonClick ButtonClose\ncall FurnitureShopPage.OnScrollRectStopCallback 10\nwait 2\ncall FurnitureShopItem#1.ButtonClicked ButtonBuy\nwait 5");
+        Assert.Equal((9, 5), ((int)Harness.ServerUser()["room_data"]["size_y"], (int)Harness.ServerUser()["real_coin"]));
+        Assert.Contains("scene: Main", p.Run("scene"));
     }
 }

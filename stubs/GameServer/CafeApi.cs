@@ -299,7 +299,8 @@ namespace GameServer
             return d != null && Store.S(d["type"]) == type && Store.UserArr(p, "decoration_instance_arr").Any(n => Store.I(n["decoration_id"]) == decorationId);
         }
 
-        /// <summary>Floor tiles (x * size_y + y) and wall pieces, comma separated: every id must be the room's default (1) or a floor / wallpaper owned.</summary>
+        /// <summary>Floor tiles (x * size_y + y) and wall pieces, comma separated, by tile id (a floor's id % 10000, a wallpaper's % 20000):
+        /// each must be the room's default (1) or one of a floor / wallpaper owned.</summary>
         static void SetRoom(Player p, string floor, string wallL, string wallR)
         {
             JsonObject room = (JsonObject)p.User["room_data"];
@@ -320,7 +321,7 @@ namespace GameServer
             foreach (string s in ids.Distinct())
             {
                 int id;
-                if (!int.TryParse(s, out id) || (id != 1 && !Owns(p, id, type))) throw new ApiError(ApiError.BadParam, key + ": " + s + " is not a " + type + " owned");
+                if (!int.TryParse(s, out id) || (id != 1 && !Store.UserArr(p, "decoration_instance_arr").Any(n => Owns(p, Store.I(n["decoration_id"]), type) && Store.I(n["decoration_id"]) % (type == "floor" ? 10000 : 20000) == id))) throw new ApiError(ApiError.BadParam, key + ": " + s + " is not a " + type + " owned");
             }
         }
 

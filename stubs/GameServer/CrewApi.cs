@@ -88,6 +88,7 @@ namespace GameServer
             if ((start != -1 && Store.Now < start) || (end != -1 && Store.Now > end)) throw new ApiError(ApiError.BadParam, "this staff does not visit now");
             if (Store.UserArr(p, "staff_instance_arr").Count >= Store.I(Store.Data["crew_max_staff"])) throw new ApiError(ApiError.Conflict, "the staff list is full");
             Store.AddStaff(p, Store.I(staff["id"]));
+            Count(p, staff);
             return Answer(p);
         }
 
@@ -189,6 +190,24 @@ namespace GameServer
         }
 
         // ---------- missions ----------
+        /// <summary>A new staff counts for the open sub-missions of kind 6 (that staff) and 7 (one of its features).</summary>
+        static void Count(Player p, JsonObject staff)
+        {
+            JsonObject quest = p.User["time_limit_quest"] as JsonObject;
+            IEnumerable<JsonNode> subs = Store.UserArr(p, "main_mission_arr").SelectMany(m => (m["sub_mission_arr"] as JsonArray ?? new JsonArray()).ToList())
+                .Concat(Store.UserArr(p, "side_mission_arr"))
+                .Concat(quest != null && Store.S(quest["status"]) == "start" ? (quest["sub_mission_arr"] as JsonArray ?? new JsonArray()).ToList() : new List<JsonNode>());
+            foreach (JsonNode s in subs.ToList())
+            {
+                string req = Store.S(s["requirement"]) ?? "";
+                int kind = Store.I(s["mission_type"]);
+                if (req.Length == 0 || Store.I(s["is_claim"]) == 1 || Store.I(s["progress"]) >= Store.I(s["requirement_amount"])) continue;
+                if (kind == 6 ? req == Store.S(staff["id"]) : kind == 7 && (staff["staff_feature"] as JsonObject ?? new JsonObject()).Any(f => (Store.S(f.Value) ?? "").Contains(req)))
+                    s["progress"] = Store.I(s["progress"]) + 1;
+            }
+        }
+
+
         /// <summary>Progress of the sub-missions whose goal is something the player holds (kinds 2, 10, 13, 14), the time-limited
         /// quest's clock, and the achievements' progress (crew_achievement_stats). Counted kinds (6, 7, ...) are raised where they happen.</summary>
         public static void Refresh(Player p)
@@ -234,7 +253,8 @@ namespace GameServer
         {
             switch (stat)
             {
-                case "staff": return Store.UserArr(p, "staff_instance_arr").Count;
+                case "decorations": return Store.UserArr(p, "decoration_instance_arr").Count(d => Store.I(d["in_inventory"]) == 0);
+                case "friends": return Store.UserArr(p, "friend_arr").Count;
                 case "coin": case "level": case "real_coin": case "friend_point": return Store.I(p.User[stat]);
                 default: return 0;
             }

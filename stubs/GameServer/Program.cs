@@ -55,6 +55,8 @@ namespace GameServer
         /// <summary>Route ("user/login") to handler. A handler returns the envelope's data (usually a JsonObject).</summary>
         public static readonly Dictionary<string, Func<Ctx, JsonNode>> Routes = new Dictionary<string, Func<Ctx, JsonNode>>();
         public static bool Facebook = true, Maintenance = false, Log = true;
+        /// <summary>SKIP_TUTORIAL=1: new players start with the tutorial finished.</summary>
+        public static bool SkipTutorial = Environment.GetEnvironmentVariable("SKIP_TUTORIAL") == "1";
         public static string MinAppVersion = null;
         static readonly JsonSerializerOptions JsonOut = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 
@@ -66,6 +68,10 @@ namespace GameServer
             KitchenApi.Register(Routes);
             CrewApi.Register(Routes);
             SocialApi.Register(Routes);
+            StoreApi.Register(Routes);
+            FortuneApi.Register(Routes);
+            SettingsApi.Register(Routes);
+            StoryApi.Register(Routes);
         }
 
         public static int Main(string[] args)
@@ -173,7 +179,7 @@ namespace GameServer
                     }
                     if (!obj.ContainsKey("time")) obj["time"] = Store.Now;
                 }
-                if (ctx.Player != null) ctx.Player.User["last_income_time"] = Store.Now;
+                if (ctx.Player != null && route != "user/aaa") ctx.Player.User["last_income_time"] = Store.Now; // the server check before login is no play
                 return Envelope(0, "", data);
             }
             catch (ApiError e)

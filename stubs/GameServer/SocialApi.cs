@@ -137,7 +137,7 @@ namespace GameServer
         static JsonObject NewTruck(int level)
         {
             JsonObject t = new JsonObject { ["id"] = Store.NewId(), ["level"] = level, ["n"] = 0 };
-            Rest(t, 0);
+            Rest(t, -1);
             return t;
         }
 
@@ -201,7 +201,7 @@ namespace GameServer
                 p.User["today_food_truck_ad_count"] = Store.I(p.User["today_food_truck_ad_count"]) + 1;
             }
             else Store.SpendCoins(p, "real_coin", Store.I(Cfg("food_truck")["speed_up_real_coin"]));
-            t["end_at"] = Store.Now;
+            t["end_at"] = Store.Now - 1;
             return Up(p, "food_truck_instance_arr", "real_coin", "today_food_truck_ad_count");
         }
 

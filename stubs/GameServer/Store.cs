@@ -148,6 +148,7 @@ namespace GameServer
             };
             u["name"] = name;
             u["language"] = language;
+            if (Program.SkipTutorial) u["tutorial_step"] = 12; // the client's TutorialStep.End
             u["transfer_id"] = RandomCode(8);
             u["gen_reward_code"] = RandomCode(16);
             u["last_income_time"] = now;

@@ -128,7 +128,9 @@ public class Player
         int dot = parts[0].LastIndexOf('.');
         string typeName = parts[0].Substring(0, dot), method = parts[0].Substring(dot + 1);
         string[] args = parts.Length > 1 ? parts[1].Split(' ') : new string[0];
-        Component target = Live().SelectMany(g => g.GetComponents<Component>()).FirstOrDefault(c => c.GetType().Name == typeName);
+        int nth = 0, hash = typeName.IndexOf('#');
+        if (hash > 0) { nth = int.Parse(typeName.Substring(hash + 1)); typeName = typeName.Substring(0, hash); }
+        Component target = Live().SelectMany(g => g.GetComponents<Component>()).Where(c => c.GetType().Name == typeName).Skip(nth).FirstOrDefault();
         if (target == null) throw new ArgumentException("no live " + typeName);
         MethodInfo m = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
             .FirstOrDefault(x => x.Name == method && x.GetParameters().Length == args.Length);

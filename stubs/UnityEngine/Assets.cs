@@ -152,6 +152,9 @@ namespace UnityEngine
             return go;
         }
 
+        /// <summary>A script asked of an object the builder knew nothing about is filled as if it had been saved there.</summary>
+        internal static void FillAdded(Component c) { if (IsGame(c.GetType())) Fill(c, new Context(), 1); }
+
         internal static void Wake(GameObject root)
         {
             List<Component> all = root.transform.AllDescendants(true).SelectMany(t => t.gameObject.components).ToList();
@@ -247,7 +250,9 @@ namespace UnityEngine
                 Type et = ft.IsArray ? ft.GetElementType() : ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? ft.GetGenericArguments()[0] : null;
                 if (et != null)
                 {
-                    if (!typeof(Object).IsAssignableFrom(et)) { if (now == null) f.SetValue(c, ft.IsArray ? (object)Array.CreateInstance(et, 0) : Activator.CreateInstance(ft)); continue; }
+                    // Plain lists start empty; a colour or vector table has entries, as a scene would give it.
+                    int n = et.IsValueType && !et.IsPrimitive && !et.IsEnum ? ArrayLength : 0;
+                    if (!typeof(Object).IsAssignableFrom(et)) { if (now == null) f.SetValue(c, ft.IsArray ? (object)Array.CreateInstance(et, n) : Activator.CreateInstance(ft)); continue; }
                     IList list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(et));
                     for (int i = 0; i < ArrayLength; i++)
                     {
@@ -293,7 +298,10 @@ namespace UnityEngine
                     if (fieldName.ToLowerInvariant().Contains("prefab")) return Load("Prefab/" + script.Name, typeof(GameObject));
                     return Child(owner, name, script, ctx, depth).gameObject;
                 }
-                return Child(owner, name, null, ctx, depth).gameObject;
+                // A prefab or object whose script nothing names: it holds what its users ask of it.
+                GameObject plain = Child(owner, name, null, ctx, depth).gameObject;
+                plain.lazy = true;
+                return plain;
             }
             if (typeof(Component).IsAssignableFrom(t))
             {

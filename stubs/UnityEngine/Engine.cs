@@ -68,7 +68,8 @@ namespace UnityEngine
         public static void Reset()
         {
             foreach (GameObject g in roots.ToList()) if (!g.isAsset) Destroy(g);
-            roots.Clear(); coroutines.Clear(); timers.Clear(); pendingScene = null; activeScene = "";
+            roots.RemoveAll(g => !g.isAsset);
+            coroutines.Clear(); timers.Clear(); pendingScene = null; activeScene = "";
             Time.Reset();
         }
 

@@ -101,7 +101,8 @@ namespace UnityEngine
         public bool CompareTag(string t) { return tag == t; }
 
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
-        public Component AddComponent(Type type)
+        public Component AddComponent(Type type) { return AddComponent(type, false); }
+        Component AddComponent(Type type, bool asSaved)
         {
             foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
                 foreach (Type r in new[] { rc.m_Type0, rc.m_Type1 })
@@ -110,6 +111,7 @@ namespace UnityEngine
             Component c = (Component)Activator.CreateInstance(type);
             c.gameObject = this;
             components.Add(c);
+            if (asSaved) Assets.FillAdded(c);
             Engine.Added(c);
             return c;
         }
@@ -119,9 +121,13 @@ namespace UnityEngine
             Component c = components.FirstOrDefault(x => type.IsInstanceOfType(x) && !x.destroyed);
             // A child the scene holds but no field names: it has whatever its users ask of it.
             // An engine component (an Image, a Button) on a built object is assumed to be there, as the editor would have it.
-            if (c == null && (lazy || (built && type.Assembly == typeof(Object).Assembly)) && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !destroyed) c = AddComponent(type);
+            if (c == null && (lazy || (built && type.Assembly == typeof(Object).Assembly)) && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !destroyed)
+            {
+                c = AddComponent(type, lazy);
+            }
             return c;
         }
+        internal Component Existing(Type type) { return components.FirstOrDefault(x => type.IsInstanceOfType(x) && !x.destroyed); }
         public Component GetComponent(string type) { return components.FirstOrDefault(c => c.GetType().Name == type && !c.destroyed); }
         public T[] GetComponents<T>() { return components.Where(c => c is T && !c.destroyed).Cast<T>().ToArray(); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return transform.GetComponentInChildren<T>(includeInactive); }
@@ -163,7 +169,7 @@ namespace UnityEngine
         }
         public T GetComponentInParent<T>()
         {
-            for (Transform t = transform; t != null; t = t.parent) { T c = t.gameObject.GetComponent<T>(); if (c != null) return c; }
+            for (Transform t = transform; t != null; t = t.parent) { Component c = t.gameObject.Existing(typeof(T)); if (c != null) return (T)(object)c; }
             return default(T);
         }
         public T[] GetComponentsInParent<T>(bool includeInactive = false)

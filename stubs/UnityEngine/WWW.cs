@@ -25,7 +25,9 @@ namespace UnityEngine
         public int size { get { return bytes == null ? 0 : bytes.Length; } }
         public bool isDone { get { return task.IsCompleted; } }
         public float progress { get { return isDone ? 1f : 0f; } }
-        public override bool keepWaiting { get { return !task.IsCompleted; } }
+        readonly int frame = Time.frameCount;
+        /// <summary>An answer is seen one frame after the request at the soonest, as with a real network.</summary>
+        public override bool keepWaiting { get { return !task.IsCompleted || Time.frameCount == frame; } }
         public Texture2D texture { get { return new Texture2D(64, 64); } }
         public AssetBundle assetBundle { get { return new AssetBundle { name = url }; } }
         public AudioClip GetAudioClip() { return new AudioClip(); }

@@ -59,8 +59,13 @@ namespace SolneNo.UI_Page
 			WireButtons();
 		}
 
+		/// <summary>
+		/// A page shows its content once its opener has set it up (MissionPage's currMission is set
+		/// after OpenPage returns); pages that must wait (InAppPaymentPage) skip base.Start.
+		/// </summary>
 		protected virtual void Start()
 		{
+			UpdatePageContent();
 		}
 
 		protected virtual void Update()
