@@ -101,7 +101,7 @@ public class FacilityDecoration : Decoration
 				SetAnimatiorState(AnimatorState.Running);
 				return;
 			}
-			if (Singleton<TutorialManager>.Instance.CurrentStep() == 7 && collectItem == null)
+			if (Singleton<TutorialManager>.Instance.CurrentStep() == 7 && collectItem == null && _facilityInstance.productionData != null)
 			{
 				collectItem = ((GameObject)UnityEngine.Object.Instantiate(Singleton<AssetManager>.Instance.GetObjectByName("CollectItem"))).GetComponent<CollectItem>();
 				collectItem.transform.SetParent(mapController.mainScene.inGameItemContainer, false);

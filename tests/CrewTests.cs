@@ -4,22 +4,108 @@ using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
+/// <summary>Jobs 10 to 12: staff, missions and achievements, the NPC's time-limited quest.</summary>
 public class CrewTests
 {
-    [Fact]
-    public void Scratch()
+    /// <summary>A guest past the tutorial who logs in again, after the server's user was changed and its clock moved on.</summary>
+    static Player Returning(string user, int laterSeconds = 0)
     {
-        if (System.Environment.GetEnvironmentVariable("CREW_SCRATCH") != "1") return;
-        Player p = Harness.InMain();
-        string all = "";
-        foreach (string line in File.ReadAllLines("/tmp/crew/cmds.txt"))
+        string prefs = Path.Combine(Path.GetTempPath(), "prefs-" + System.Guid.NewGuid() + ".json");
+        Harness.Start("Landing", prefs).Run(Harness.NewGuest);
+        lock (GameServer.Store.Lock)
         {
-            if (line.StartsWith("!server ")) { lock (GameServer.Store.Lock) { JsonObject u = Harness.ServerUser(); foreach (var kv in JsonNode.Parse(line.Substring(8)).AsObject().ToList()) u[kv.Key] = kv.Value.DeepClone(); } continue; }
-            if (line.StartsWith("!clock ")) { GameServer.Store.ClockOffset += int.Parse(line.Substring(7)); GameDataManager.Instance.serverTime += int.Parse(line.Substring(7)); continue; }
-            if (line.StartsWith("!row ")) { string[] a = line.Substring(5).Split(' '); Component c = Engine.AllObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<Component>()).Where(x => x.GetType().Name == a[0]).ElementAt(int.Parse(a[1])); GameObject b = new GameObject(a[3]); b.transform.SetParent(c.transform, false); c.GetType().GetMethod(a[2]).Invoke(c, new object[] { b.AddComponent<UnityEngine.UI.Button>() }); all += "row " + line + "\n"; continue; }
-            if (line.StartsWith("!keys ")) { foreach (string k in line.Substring(6).Split(' ')) all += k + " = " + (Harness.ServerUser()[k] == null ? "null" : Harness.ServerUser()[k].ToJsonString()) + "\n"; continue; }
-            all += "> " + line + "\n" + string.Join("\n", p.Execute(line).Split('\n').Where(l => !l.Contains("WWW Request") && !l.StartsWith("DBG") && !l.StartsWith("floorData") && !l.StartsWith("Complete Request") && !l.StartsWith("End ProcessQueue"))) + "\n";
+            JsonObject u = Harness.ServerUser();
+            u["tutorial_step"] = (int)TutorialManager.TutorialStep.End;
+            foreach (var kv in JsonNode.Parse(user).AsObject().ToList()) u[kv.Key] = kv.Value.DeepClone();
+            GameServer.Store.ClockOffset += laterSeconds;
         }
-        File.WriteAllText("/tmp/crew/out.txt", all);
+        Player p = Harness.Start("Landing", prefs);
+        p.Run("wait 1\ncall LandingScene.OnButtonClick ImageBg\nwait 4\ncall NewsPage.ClosePage PlayTogether\nwait 1");
+        return p;
+    }
+
+    static int[] StaffIds(string key = "staff_id") { return Harness.ServerUser()["staff_instance_arr"].AsArray().Select(s => (int)s[key]).ToArray(); }
+
+    [Fact]
+    public void AVisitorIsHiredPutOnDutyAndThreeStaffAreCombined()
+    {
+        Player p = Returning("{\"coin\": 6000, \"staff_instance_arr\": [{\"id\": 6, \"staff_id\": 1, \"unlock_skill1\": 1, \"unlock_skill2\": 0}," +
+            "{\"id\": 7001, \"staff_id\": 3, \"unlock_skill1\": 1}, {\"id\": 7002, \"staff_id\": 3, \"unlock_skill1\": 1}, {\"id\": 7003, \"staff_id\": 4, \"unlock_skill1\": 1}]}");
+        string log = p.Run("wait 61\ncall RandomStaff.OnClick\nwait 1\ntexts\ncall PopupHireStaff.ButtonClick ButtonHire\nwait 2");
+        Assert.Contains("PopupHireStaff(Clone)/textName:", log);
+        Assert.Equal(5, StaffIds().Length);
+        int hired = (int)Harness.ServerUser()["staff_instance_arr"][4]["id"];
+
+        log = p.Run("call MainScene.PageBtnClick ButtonStaff\nwait 2\ncall StaffItem#4.OnClick\ncall StaffPage.PageBtnClick ButtonOnDuty\nwait 2\ntexts");
+        Assert.Contains("StaffPage(Clone)/textStaffActiveCount: 2/2", log);
+        Assert.Equal(hired, (int)Harness.ServerUser()["staff_active_arr"][1]["staff_instance_id"]);
+
+        // Two of the three D staff a combine needs: the page counts 2/3 and keeps its button off.
+        log = p.Run("call StaffPage.PageBtnClick ButtonCombine\nwait 2\ncall StaffCombineItem#2.OnClick\ncall StaffCombineItem#3.OnClick\ntexts");
+        Assert.Contains("textRequirementCount: 2/3", log);
+        Assert.False(Object.FindObjectOfType<StaffCombinePage>().buttonCombine.interactable);
+        int coin = (int)Harness.ServerUser()["coin"];
+        log = p.Run("call StaffCombineItem#4.OnClick\ncall StaffCombinePage.PageBtnClick ButtonCombine\nwait 1\ncall PopupYesNo.OutputButtonClick ButtonConfirm\nwait 1\n" +
+            "call PopupYesNo.OutputButtonClick ButtonConfirm\nwait 2\ntexts");
+        Assert.Contains("staffCombineResultItem(Clone)/resultStaffItem/TextName: Mia", log);
+        Assert.True((int)Harness.ServerUser()["coin"] <= coin - 5000 + 100);
+        Assert.Empty(StaffIds("id").Intersect(new[] { 7001, 7002, 7003 }));
+        Assert.Equal(3, StaffIds().Length);
+    }
+
+    [Fact]
+    public void SubMissionsAndTheMainMissionAreClaimedThenAnAchievement()
+    {
+        Player p = Returning("{}");
+        int coin = (int)Harness.ServerUser()["coin"];
+        p.Run("call MainMissionItem.OnItemClicked\nwait 2");
+        for (int i = 0; i < 5 && Object.FindObjectOfType<StoryPage>() != null; i++) p.Run("call StoryPage.NextStep\nwait 3");
+        string log = p.Run("texts");
+        Assert.Contains("SubMissionItem(Clone)/requirementText: Collect 5 Flour", log);
+        Assert.Contains("SubMissionItem(Clone)/progressText: (5/5)", log);
+        Assert.Contains("SubMissionItem(Clone)/progressText: (0/1)", log);
+        Assert.False(Object.FindObjectOfType<MissionPage>().claimRewardButton.gameObject.activeSelf);
+
+        log = p.Run("call SubMissionItem.OnButtonClicked ButtonSkip\nwait 1\ncall PopupYesNo.OutputButtonClick ButtonConfirm\nwait 2\n" +
+            "call SubMissionItem.OnButtonClicked ButtonClaimReward\nwait 2\ncall SubMissionItem#1.OnButtonClicked ButtonClaimReward\nwait 2\ntexts");
+        Assert.Contains("MissionPage(Clone)/rewardText: Mission complete!", log);
+        p.Run("call MissionPage.PageBtnClick ButtonClaimMissionReward\nwait 2");
+        JsonObject user = Harness.ServerUser();
+        Assert.Equal(coin + 300, (int)user["coin"]);
+        Assert.Equal(19, (int)user["real_coin"]);
+        Assert.Equal(101, (int)user["unlock_cloth_arr"][0]);
+        Assert.DoesNotContain(1, user["main_mission_arr"].AsArray().Select(m => (int)m["id"]));
+
+        log = p.Run("call MissionPage.PageBtnClick ButtonBack\nwait 1\ncall MainScene.PageBtnClick ButtonAchievement\nwait 2");
+        coin = (int)Harness.ServerUser()["coin"];
+        log = p.Run("call AchievementItem.OnButtonClick ButtonCliam\nwait 2\ntexts");
+        Assert.Contains("achievementItemGo(Clone)/textRequirement: Place 10 decorations", log);
+        Assert.Equal(coin + 500, (int)Harness.ServerUser()["coin"]);
+    }
+
+    [Fact]
+    public void AnHourLaterTheNpcBringsAQuestThatPaysWhenDone()
+    {
+        long clock = GameServer.Store.ClockOffset;
+        try
+        {
+            Player p = Returning("{}", 3600);
+            p.Run("wait 10");
+            Assert.NotNull(Object.FindObjectOfType<NPCMissionUnit>());
+            string log = p.Run("call NPCMissionUnit.OnClick\nwait 3\nscene\ntexts");
+            Assert.Contains("page: MissionPage", log);
+            Assert.Contains("SubMissionItem(Clone)/requirementText: Collect 8 Egg", log);
+            Assert.Contains("SubMissionItem(Clone)/progressText: (6/8)", log);
+            Assert.Equal("start", (string)Harness.ServerUser()["time_limit_quest"]["status"]);
+
+            p.Run("call SubMissionItem.OnButtonClicked ButtonSkip\nwait 1\ncall PopupYesNo.OutputButtonClick ButtonConfirm\nwait 2\n" +
+                "call SubMissionItem.OnButtonClicked ButtonClaimReward\nwait 2\ncall MissionPage.PageBtnClick ButtonClaimMissionReward\nwait 2");
+            JsonObject user = Harness.ServerUser();
+            Assert.Equal(29, (int)user["real_coin"]);
+            Assert.Equal(902, (int)user["time_limit_quest"]["id"]);
+            Assert.Equal("cd", (string)user["time_limit_quest"]["status"]);
+            Assert.DoesNotContain("page: MissionPage", p.Run("scene"));
+        }
+        finally { lock (GameServer.Store.Lock) GameServer.Store.ClockOffset = clock; }
     }
 }

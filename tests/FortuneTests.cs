@@ -17,11 +17,23 @@ public class FortuneTests
     [Fact]
     public void DrawsArePaidAndGiveWhatTheyShowTheDailyOnesComeOnceADay()
     {
+        // A guest signs up (login day 1); on the next day of the server's clock its login moves the streak to
+        // day 2 and gives that day's 2 coupons. The calendar shows once the news are closed.
         string prefs = Path.Combine(Path.GetTempPath(), "prefs-" + System.Guid.NewGuid() + ".json");
-        Player p = Harness.InMain(true, prefs);
+        Harness.Start("Landing", prefs).Run(Harness.NewGuest);
+        int coupons = (int)Harness.ServerUser()["coupon_1"];
+        lock (GameServer.Store.Lock) { Harness.ServerUser()["tutorial_step"] = (int)TutorialManager.TutorialStep.End; GameServer.Store.ClockOffset += 86400; }
+        Player p = Harness.Start("Landing", prefs);
+        p.Run("wait 1\ncall LandingScene.OnButtonClick ImageBg\nwait 4");
         CloseNews(p);
+        string log = p.Run("wait 2\nscene\ntexts\nfind imageFinish\ncall DailyLoginPage.PageBtnClick ButtonBack\nwait 1");
+        Assert.Contains("page: DailyLoginPage", log);
+        Assert.Contains("(Clone)/textDay: DAY02", log);
+        Assert.Equal(2, log.Split('\n').Count(l => l.StartsWith("Canvas/DailyLoginPage(Clone)/content/") && l.EndsWith("/imageFinish")));
+        Assert.Equal(coupons + 2, (int)Harness.ServerUser()["coupon_1"]);
+
         int staff = Staff(), coin = (int)Harness.ServerUser()["coin"];
-        string log = p.Run("call MainScene.PageBtnClick ButtonLuckyDraw\nwait 1\ncall LuckyDrawPage.PageBtnClick ButtonDetail\nwait 1\ntexts\ncall PopupGachaDetail.OutputButtonClick ButtonClose\nwait 1");
+        log = p.Run("call MainScene.PageBtnClick ButtonLuckyDraw\nwait 1\ncall LuckyDrawPage.PageBtnClick ButtonDetail\nwait 1\ntexts\ncall PopupGachaDetail.OutputButtonClick ButtonClose\nwait 1");
         Assert.Contains("LuckyDrawPage(Clone)/textPrice: 10", log);
         Assert.Contains("(Clone)/textName: Leo", log);
         // Two draws at 10 gems each (the player holds 20); the result shows once its animation reaches "bg".
@@ -41,21 +53,7 @@ public class FortuneTests
         Assert.Contains("DailyLuckyDrawPage(Clone)/textFreeSpinTimes: 0", log);
         Assert.Contains("ConfirmMessagePopupPage(Clone)/textTitle: You won ", log);
         Assert.Contains("popup: PopupRedirect", log);
-        Assert.Equal(0, (int)Harness.ServerUser()["real_coin"]);
-
-        // The next day of the server's clock, logging in moves the streak to day 2 and gives its 2 coupons;
-        // the calendar shows once the news are closed.
-        int coupons = (int)Harness.ServerUser()["coupon_1"];
-        lock (GameServer.Store.Lock) GameServer.Store.ClockOffset += 86400;
-        p = Harness.Start("Landing", prefs);
-        p.Run("wait 1\ncall LandingScene.OnButtonClick ImageBg\nwait 4");
-        CloseNews(p);   // the news go first
-        log = p.Run("wait 2\nscene\ntexts\nfind imageFinish");
-        File.WriteAllText("/tmp/fortune/dbg.txt", log); // TMPDEBUG
-        Assert.Contains("page: DailyLoginPage", log);
-        Assert.Contains("(Clone)/textDay: DAY02", log);
-        Assert.Equal(2, log.Split('\n').Count(l => l.StartsWith("Canvas/DailyLoginPage(Clone)/content/") && l.EndsWith("/imageFinish")));
-        Assert.Equal(coupons + 2, (int)Harness.ServerUser()["coupon_1"]);
+        Assert.Single(log.Split('\n'), l => l.Contains("daily-lucky-draw\" Result"));   // the paid spin was not sent
     }
 
     [Fact]

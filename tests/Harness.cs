@@ -34,7 +34,19 @@ public static class Harness
         lock (GameServer.Store.Lock) ServerUser()["tutorial_step"] = (int)TutorialManager.TutorialStep.End;
         p = Start("Landing", prefsFile);
         p.Run("wait 1\ncall LandingScene.OnButtonClick ImageBg\nwait 4");
+        CloseGreetings(p);
         return p;
+    }
+
+    /// <summary>Closes the pages a login greets with (the news, one a time, then the login calendar), as the player does.</summary>
+    public static void CloseGreetings(Player p)
+    {
+        for (int i = 0; i < 10; i++)
+        {
+            string page = UnityEngine.Object.FindObjectsOfType<NewsPage>().Length > 0 ? "NewsPage" : UnityEngine.Object.FindObjectsOfType<DailyLoginPage>().Length > 0 ? "DailyLoginPage" : null;
+            if (page == null) return;
+            p.Run("call " + page + ".PageBtnClick ButtonBack\nwait 1");
+        }
     }
 
     /// <summary>Runs commands, one a line, and returns all they printed.</summary>

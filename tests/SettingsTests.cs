@@ -86,7 +86,9 @@ public class SettingsTests
             PlayerPrefs.Save();
             Localization.language = "English";
             p = Harness.Start("Landing", prefs);
-            log = p.Run("wait 1\ncall LandingScene.OnButtonClick ImageBg\nwait 4\n" + OpenSettings + "texts\ncall SettingsPage.PageBtnClick ButtonBack\nwait 1\n" + escape);
+            p.Run("wait 1\ncall LandingScene.OnButtonClick ImageBg\nwait 4");
+            Harness.CloseGreetings(p);
+            log = p.Run(OpenSettings + "texts\ncall SettingsPage.PageBtnClick ButtonBack\nwait 1\n" + escape);
             Assert.Equal("S_Chinese", Localization.language);
             Assert.Contains("languageDropdown/captionText: 简体中文", log);
             Assert.Contains("textTitle: 要离开游戏吗？", log);

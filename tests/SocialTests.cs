@@ -9,8 +9,8 @@ public class SocialTests
 {
     /// <summary>A returning player logs in again (their PlayerPrefs keep the account).</summary>
     static Player As(string prefs) { Player p = Harness.Start("Landing", prefs); p.Run("wait 1\ncall LandingScene.OnButtonClick ImageBg\nwait 4"); return Ready(p); }
-    /// <summary>The day's news, shown at a login, is closed first.</summary>
-    static Player Ready(Player p) { if (p.Run("scene").Contains("page: NewsPage")) p.Run("call NewsPage.PageBtnClick ButtonBack\nwait 1"); return p; }
+    /// <summary>The pages a login greets with are closed first.</summary>
+    static Player Ready(Player p) { Harness.CloseGreetings(p); return p; }
     static string Prefs() { return Environment.GetEnvironmentVariable("PLAYER_PREFS"); }
     static int Id() { return int.Parse(PlayerPrefs.GetString(Dorretra.Config.DorretraSDKConfig.USER_ID_PREF)); }
     static JsonObject User(int id) { lock (GameServer.Store.Lock) return GameServer.Store.FindPlayer(id).User; }
@@ -34,20 +34,21 @@ public class SocialTests
         lock (GameServer.Store.Lock) Harness.ServerUser()["level"] = 8; // the food truck comes at level 8
         Player p = As(prefs);
         string log = p.Run("call FoodTruckMissionDecoration.OnClick\nwait 1\ncall FoodTruckToggleItem.OnButtonClick\ncall FoodTruckMissionPage.PageBtnClick ButtonStartMission\nwait 1\ntexts");
-        Assert.Contains("FoodTruckSubMissionItem(Clone)/textAmount: 5/2", log);
-        Assert.Contains("FoodTruckSubMissionItem(Clone)/textAmount: 0/3", log);
-        p.Run("call FoodTruckSubMissionItem.OnClick\ncall FoodTruckMissionPage.PageBtnClick ButtonCompleteSubMission\ncall PopupYesNo.OutputButtonClick ButtonConfirm\nwait 1");
+        Assert.Contains("subMissionContent1/SubMissionItem(Clone)/textAmount: 5/2", log);
+        Assert.Contains("subMissionContent1/SubMissionItem(Clone)/textAmount: 0/3", log);
+        int coins = (int)Harness.ServerUser()["coin"];
+        p.Run("call FoodTruckSubMissionItem.OnClick\ncall FoodTruckMissionPage.PageBtnClick ButtonCompleteSubMission\nwait 1\ncall PopupYesNo.OutputButtonClick ButtonConfirm\nwait 1");
         Assert.Equal(3, Amount(Harness.ServerUser(), 2001));
-        Assert.Equal(1080, (int)Harness.ServerUser()["coin"]);
+        Assert.Equal(coins + 80, (int)Harness.ServerUser()["coin"]);
         // No pudding held: its hand-in stays greyed, and the truck cannot leave unfinished.
         p.Run("call FoodTruckSubMissionItem#1.OnClick\ncall FoodTruckMissionPage.PageBtnClick ButtonFinish\nwait 1");
         Assert.False(UnityEngine.Object.FindObjectOfType<FoodTruckMissionPage>().btnCompleteSubMission.interactable);
-        log = p.Run("call FoodTruckMissionPage.PageBtnClick ButtonCancel\ncall PopupYesNo.OutputButtonClick ButtonConfirm\nwait 1\ntexts");
-        Assert.Contains("textCooldownTime: 10:00", log);
-        p.Run("call FoodTruckMissionPage.PageBtnClick ButtonSpeedUp\ncall PopupYesNo.OutputButtonClick ButtonConfirm\nwait 1\ncall FoodTruckMissionPage.PageBtnClick ButtonStartMission\nwait 1");
+        log = p.Run("call FoodTruckMissionPage.PageBtnClick ButtonCancel\nwait 1\ncall PopupYesNo.OutputButtonClick ButtonConfirm\nwait 1\ntexts");
+        Assert.Matches(@"textCooldownTime: (10:00|09:5\d)", log);
+        p.Run("call FoodTruckMissionPage.PageBtnClick ButtonSpeedUp\nwait 1\ncall PopupYesNo.OutputButtonClick ButtonConfirm\nwait 1\ncall FoodTruckMissionPage.PageBtnClick ButtonStartMission\nwait 1");
         Assert.Equal(15, (int)Harness.ServerUser()["real_coin"]);
         for (int i = 0; i < 2; i++)
-            p.Run("call FoodTruckSubMissionItem#" + i + ".OnClick\ncall FoodTruckMissionPage.PageBtnClick ButtonCompleteSubMission\ncall PopupYesNo.OutputButtonClick ButtonConfirm\nwait 1");
+            p.Run("call FoodTruckSubMissionItem#" + i + ".OnClick\ncall FoodTruckMissionPage.PageBtnClick ButtonCompleteSubMission\nwait 1\ncall PopupYesNo.OutputButtonClick ButtonConfirm\nwait 1");
         p.Run("call FoodTruckMissionPage.PageBtnClick ButtonFinish\nwait 1");
         JsonObject u = Harness.ServerUser();
         Assert.Equal("cd", (string)u["food_truck_instance_arr"][0]["status"]);
@@ -109,6 +110,8 @@ public class SocialTests
         Assert.Contains("Sponge CakeX5", As(b).Run("call MainScene.PageBtnClick ButtonMail\nwait 1\ntexts"));
         // A Facebook invite from the friend page goes to the server's log.
         Environment.SetEnvironmentVariable("FB_FRIENDS", "Ann,Bo");
+        Environment.SetEnvironmentVariable("FB_USER", "social-" + Guid.NewGuid());
+        Facebook.Unity.FB.LogOut();
         p = As(b);
         p.Run("call MainScene.PageBtnClick ButtonFriends\nwait 1\ncall FriendPage.PageBtnClick ButtonInvite\nwait 1\ncall FriendPage.PageBtnClick ButtonInvite\nwait 1");
         Environment.SetEnvironmentVariable("FB_FRIENDS", null);
@@ -131,7 +134,7 @@ public class SocialTests
         Assert.Equal(7, Amount(User(bId), 1001));
         Assert.Equal("on_sale", (string)User(bId)["market_slot_arr"][0]["status"]);
         log = As(a).Run("call MainScene.PageBtnClick ButtonTransaction\nwait 1\ncall TransactionPage.PageBtnClick ButtonGlobal\nwait 1\ncall TransactionFriendItem.OnButtonClick x\nwait 1\n"
-            + "call TransactionPage.OnTransactionItemClick 1 x\nwait 1\ntexts\ncall PopupYesNo.OutputButtonClick ButtonConfirm\nwait 1");
+            + "call TransactionPage.OnTransactionItemClick 1 x\nwait 1\ntexts\nwait 1\ncall PopupYesNo.OutputButtonClick ButtonConfirm\nwait 1");
         Assert.Contains("PopupYesNo(Clone)/textMessage: FlourX3", log);
         Assert.Equal(985, (int)User(aId)["coin"]);
         Assert.Equal(13, Amount(User(aId), 1001));

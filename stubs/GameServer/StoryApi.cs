@@ -23,9 +23,12 @@ namespace GameServer
         static JsonObject Cfg { get { return (JsonObject)Store.Data["tutorial"]; } }
 
         /// <summary>Stores a finished tutorial step: the next login resumes at step + 1. Steps the client moves past
-        /// on its own (local_steps) may be skipped; an earlier or a later step is refused. The shop step buys the pieces
-        /// the tutorial placed (not enough coins: nothing is stored and the step stays). The lucky-draw step pays
-        /// the tutorial draw's price and gives its prize (draw_result {t, i, a, g}).</summary>
+        /// on its own (local_steps) may be skipped; an earlier or a later step is refused. What the step showed on the
+        /// client is then held here too (data tutorial.steps): the shop step's pieces are bought where the tutorial put
+        /// them, the supplier's deliveries arrive, the dish is cooked from its recipe's materials and brings its level,
+        /// the lucky-draw step pays the tutorial draw and gives its prize (draw_result {t, i, a, g}). The tutorial's
+        /// speed-ups cost nothing here; the answer's coins and gems set the client's right. Nothing is kept when any
+        /// part fails (not enough coins or materials).</summary>
         static JsonNode Complete(Ctx ctx)
         {
             Player p = Store.GetPlayer(ctx);
@@ -35,43 +38,52 @@ namespace GameServer
             if (step != at && !skipped) throw new ApiError(ApiError.Conflict, "tutorial is at step " + at + ", not " + step);
             JsonObject data = new JsonObject(), before = (JsonObject)p.User.DeepClone();
             List<string> keys = new List<string> { "tutorial_step" };
-            try { Apply(ctx, p, step, data, keys); }
+            try { Apply(ctx, p, Cfg["steps"][step.ToString()] as JsonObject, data, keys); }
             catch (ApiError)
             {
-                p.User = before;   // a step is stored whole or not at all
+                p.User = before;
                 throw;
             }
             p.User["tutorial_step"] = step + 1;
-            data["user_update"] = Store.UserUpdate(p, keys.ToArray());
+            data["user_update"] = Store.UserUpdate(p, keys.Distinct().ToArray());
             return data;
         }
 
-        static void Apply(Ctx ctx, Player p, int step, JsonObject data, List<string> keys)
+        static void Apply(Ctx ctx, Player p, JsonObject eff, JsonObject data, List<string> keys)
         {
-            JsonObject pieces = (JsonObject)Cfg["pieces"], draw = (JsonObject)Cfg["draw"];
-            if (step == Store.I(pieces["step"]))
+            if (eff == null) return;
+            keys.AddRange(new[] { "coin", "real_coin" });
+            foreach (JsonNode n in eff["buy"] as JsonArray ?? new JsonArray())
             {
-                // The shop step's pieces, bought where the tutorial put them down, through the shop's own route.
-                foreach (JsonNode n in (JsonArray)pieces["arr"])
-                {
-                    string kind = Store.S(n["kind"]);
-                    Ctx buy = new Ctx { Route = kind + "/buy", Player = p, Extra = ctx.Extra };
-                    buy.Form[kind + "_id"] = Store.S(n["id"]);
-                    foreach (string k in new[] { "x", "y", "rotation" }) buy.Form[k] = Store.S(n[k]);
-                    Program.Routes[buy.Route](buy);
-                }
-                keys.AddRange(new[] { "coin", "real_coin", "facility_instance_arr", "decoration_instance_arr", "basic_shop_score_instance" });
+                string kind = Store.S(n["kind"]);
+                Ctx buy = new Ctx { Route = kind + "/buy", Player = p, Extra = ctx.Extra };
+                buy.Form[kind + "_id"] = Store.S(n["id"]);
+                foreach (string k in new[] { "x", "y", "rotation" }) buy.Form[k] = Store.S(n[k]);
+                Program.Routes[buy.Route](buy);
+                keys.AddRange(new[] { "facility_instance_arr", "decoration_instance_arr", "basic_shop_score_instance" });
             }
-            if (step == Store.I(draw["step"]))
+            foreach (JsonNode n in eff["supply"] as JsonArray ?? new JsonArray())
             {
-                Store.SpendCoins(p, Store.S(draw["price_type"]), Store.I(draw["price"]));
-                JsonObject prize = (JsonObject)draw["prize"];
-                string type = Store.S(prize["t"]);
-                int id = Store.I(prize["i"]), amount = Store.I(prize["a"]);
-                Store.GiveReward(ctx, p, type, id, amount);
-                JsonObject staff = type == "staff" ? Store.Find("staff_arr", id) : null;
-                data["draw_result"] = new JsonObject { ["t"] = type, ["i"] = id, ["a"] = amount, ["g"] = staff == null ? "d" : Store.S(staff["grade"]) };
-                keys.AddRange(new[] { "coin", "real_coin", "item_instance_arr", "staff_instance_arr" });
+                JsonNode offer = ((JsonObject)Store.Data["supplier_info"]).Select(kv => kv.Value).First(o => Store.I(o["id"]) == Store.I(n));
+                Store.AddItem(p, Store.I(n), Store.I(offer["amount"]));
+                keys.Add("item_instance_arr");
+            }
+            if (eff["cook"] != null)
+                foreach (JsonNode r in (JsonArray)Store.Find("recipe_arr", Store.I(eff["cook"]))["requirement"])
+                    Store.TakeItem(p, Store.I(r["item_id"]), Store.I(r["amount"]));
+            if (eff["pay"] != null) Store.SpendCoins(p, Store.S(eff["pay"]["kind"]), Store.I(eff["pay"]["a"]));
+            List<JsonNode> gifts = (eff["give"] as JsonArray ?? new JsonArray()).ToList();
+            if (eff["draw"] != null) gifts.Add(eff["draw"]);
+            foreach (JsonNode g in gifts)
+            {
+                Store.GiveReward(ctx, p, Store.S(g["t"]), Store.I(g["i"]), Store.I(g["a"]));
+                keys.AddRange(Store.S(g["t"]) == "staff" ? new[] { "staff_instance_arr" } : new[] { "level", "exp", "exp_to_next_level", "item_instance_arr" });
+            }
+            if (eff["draw"] != null)
+            {
+                JsonNode d = eff["draw"];
+                JsonObject staff = Store.S(d["t"]) == "staff" ? Store.Find("staff_arr", Store.I(d["i"])) : null;
+                data["draw_result"] = new JsonObject { ["t"] = Store.S(d["t"]), ["i"] = Store.I(d["i"]), ["a"] = Store.I(d["a"]), ["g"] = staff == null ? "d" : Store.S(staff["grade"]) };
             }
         }
 

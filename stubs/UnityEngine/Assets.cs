@@ -295,8 +295,10 @@ namespace UnityEngine
                 Type script = FindScript(fieldName);
                 if (script != null && script != owner.GetType() && IsGame(script) && !IsShared(script))
                 {
-                    if (fieldName.ToLowerInvariant().Contains("prefab")) return Load("Prefab/" + script.Name, typeof(GameObject));
-                    return Child(owner, name, script, ctx, depth).gameObject;
+                    // Named after a script, it holds that one, and whatever else its users ask of it.
+                    GameObject made = fieldName.ToLowerInvariant().Contains("prefab") ? (GameObject)Load("Prefab/" + script.Name, typeof(GameObject)) : Child(owner, name, script, ctx, depth).gameObject;
+                    made.lazy = true;
+                    return made;
                 }
                 // A prefab or object whose script nothing names: it holds what its users ask of it.
                 GameObject plain = Child(owner, name, null, ctx, depth).gameObject;
@@ -324,6 +326,14 @@ namespace UnityEngine
             if (Derives(script, "Page") || Derives(script, "PopupPage")) go.SetActive(false);
             Component c = go.AddComponent(script);
             Fill(c, ctx, depth + 1);
+            // A toggle group is there for the toggles under it.
+            if (c is UI.ToggleGroup)
+                for (int i = 0; i < ArrayLength; i++)
+                {
+                    GameObject t = new GameObject(name + i) { built = true, lazy = true };
+                    t.transform.SetParent(go.transform, false);
+                    t.AddComponent<UI.Toggle>().group = (UI.ToggleGroup)c;
+                }
             return c;
         }
     }

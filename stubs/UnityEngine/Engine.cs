@@ -67,7 +67,9 @@ namespace UnityEngine
 
         public static void Reset()
         {
-            foreach (GameObject g in roots.ToList()) if (!g.isAsset) Destroy(g);
+            // An OnDestroy may make a singleton again; it goes too, so the next run starts afresh.
+            for (int pass = 0; pass < 5 && roots.Any(g => !g.isAsset && !g.destroyed); pass++)
+                foreach (GameObject g in roots.ToList()) if (!g.isAsset) Destroy(g);
             roots.RemoveAll(g => !g.isAsset);
             coroutines.Clear(); timers.Clear(); pendingScene = null; activeScene = "";
             Time.Reset();

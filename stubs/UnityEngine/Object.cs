@@ -228,7 +228,13 @@ namespace UnityEngine
         public Transform parent { get { return _parent; } set { SetParent(value); } }
         public Transform root { get { Transform t = this; while (t._parent != null) t = t._parent; return t; } }
         public int childCount { get { return children.Count; } }
-        public Transform GetChild(int index) { return children[index]; }
+        public Transform GetChild(int index)
+        {
+            // The scene or prefab the builder made holds the children its scripts count on.
+            while (gameObject.built && index >= children.Count && index < 64)
+                new GameObject(name + children.Count) { built = true, lazy = true }.transform.SetParent(this, false);
+            return children[index];
+        }
         public void SetParent(Transform p) { SetParent(p, true); }
         public void SetParent(Transform p, bool worldPositionStays)
         {
