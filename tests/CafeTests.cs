@@ -19,34 +19,65 @@ public class CafeTests
         return p;
     }
 
+    /// <summary>The click path of a live object: its path, with #N when others share it.</summary>
+    static string ClickPath(GameObject g)
+    {
+        string path = Player.PathOf(g.transform);
+        int n = Engine.AllObjects().Where(o => o.activeInHierarchy && (Player.PathOf(o.transform) == path || Player.PathOf(o.transform).EndsWith("/" + path))).ToList().IndexOf(g);
+        return n == 0 ? path : path + "#" + n;
+    }
+
+    static string FloorAt(int x, int y) { return ClickPath(Object.FindObjectsOfType<Floor>().First(f => f.posX == x && f.posY == y).gameObject); }
+
     [Fact]
-    public void OfflineSalesThenCustomersBuyTheRestAndTheServerHoldsTheSales()
+    public void OfflineSalesThenCustomersAreServedAndARewardCustomerLevelsThePlayerUp()
     {
         Player p = Returning(u =>
         {
-            u["item_instance_arr"] = JsonNode.Parse("[{\"id\":2001,\"amount\":6,\"lock_amount\":0}]");
+            u["item_instance_arr"] = JsonNode.Parse("[{\"id\":2001,\"amount\":30,\"lock_amount\":0}]");
             u["last_income_time"] = GameServer.Store.Now - 120;
+            u["exp"] = 99;
         });
         string log = p.Run("texts");
         Assert.Contains("PopupIncome(Clone)/textSoldItemCount: x4", log);
         Assert.Contains("PopupIncome(Clone)/textIncome: 128", log);
-        int coin = (int)Harness.ServerUser()["coin"];
-        for (int i = 0; i < 10 && (int)Harness.ServerUser()["item_instance_arr"][0]["amount"] > 0; i++) log = p.Run("wait 60\ntexts");
+        CollectItem reward = null;
+        for (int i = 0; i < 15 && reward == null; i++)
+        {
+            p.Run("wait 60");
+            reward = Object.FindObjectsOfType<CollectItem>().FirstOrDefault(c => c.amount > 0 && c.parentTransform != null && c.parentTransform.GetComponentInParent<Customer>() != null);
+        }
+        Assert.NotNull(reward);
+        bool isExp = reward.imageItemSprite == CurrencyData.GetSpriteByType(CurrencyData.Type.kExp);
+        int amount = reward.amount, coin = (int)Harness.ServerUser()["coin"];
+        // The bubble over the customer is a button wired to CollectItem.OnClick.
+        log = p.Run("call CollectItem#" + System.Array.IndexOf(Object.FindObjectsOfType<CollectItem>(), reward) + ".OnClick\nwait 4\nscene\ntexts");
         JsonObject user = Harness.ServerUser();
-        Assert.Equal(0, (int)user["item_instance_arr"][0]["amount"]);
-        Assert.Equal(coin + 2 * 32, (int)user["coin"]);
-        Assert.Contains("MainScene/rcCoin: " + ((int)user["coin"]).ToString("N0"), log);
+        Assert.True((int)user["item_instance_arr"][0]["amount"] < 26);
+        if (isExp) Assert.Equal((2, 99 + amount - 100), ((int)user["level"], (int)user["exp"]));
+        else Assert.True((int)user["coin"] >= coin + amount);
+        Assert.Equal(isExp, log.Contains("popup: PopupLevelUp"));
+        Assert.Contains("MainScene/textLv: " + (isExp ? 2 : 1), log);
     }
 
     [Fact]
-    public void AStoredTableIsPlacedTurnedAndSavedAndTheNextLoginShowsIt()
+    public void TablesArePlacedTurnedAndMovedTheCameraPansAndZoomsAndTheNextLoginShowsIt()
     {
         Player p = Returning(u => u["decoration_instance_arr"].AsArray().Add(JsonNode.Parse("{\"id\":90,\"decoration_id\":101,\"x\":5,\"y\":4,\"rotation\":1,\"in_inventory\":1}")));
+        float size = Camera.main.orthographicSize;
+        Vector3 at = Camera.main.transform.position;
+        p.Run("pinch -100\ndrag IsoWorld/Floor#0 IsoWorld/Floor#63");
+        Assert.True(Camera.main.orthographicSize > size && Camera.main.orthographicSize <= 300);
+        Assert.NotEqual(at, Camera.main.transform.position);
         p.Run("call MainScene.PageBtnClick ButtonFurniture\nwait 2\ncall FurnitureShopPage.PageBtnClick ButtonShowInventory\ncall FurnitureShopPage.OnScrollRectStopCallback 2\nwait 2"
             + "\ncall FurnitureShopItem.ButtonClicked ButtonPlace\ncall EditButton.EditBtnClick Rotate\ncall EditButton.EditBtnClick Drop\ncall MainScene.PageBtnClick ButtonEndEditMode\nwait 2");
         JsonObject table = (JsonObject)Harness.ServerUser()["decoration_instance_arr"].AsArray().First(d => (int)d["id"] == 90);
         Assert.Equal((5, 4, 0), ((int)table["x"], (int)table["y"], (int)table["in_inventory"]));
         Assert.NotEqual(1, (int)table["rotation"]);
+        p.Run("call MainScene.PageBtnClick ButtonEditMode\nwait 1\ndrag IsoWorld/Table_101 " + FloorAt(1, 6) + " 0.2\ncall EditButton.EditBtnClick Drop\nclick " + FloorAt(0, 0)
+            + "\ndrag IsoWorld/Table_101 " + FloorAt(1, 3) + " 0.2\ncall EditButton.EditBtnClick Drop\ncall MainScene.PageBtnClick ButtonEndEditMode\nwait 2");
+        JsonObject moved = (JsonObject)Harness.ServerUser()["decoration_instance_arr"].AsArray().First(d => (int)d["id"] == 2);
+        Assert.True((int)moved["x"] <= 1 && (int)moved["y"] <= 3, moved.ToJsonString());
         p = Harness.Start("Landing", PlayerPrefs.FilePath);
         p.Run("wait 1\ncall LandingScene.OnButtonClick ImageBg\nwait 4");
         DecorationInstanceData held = GameDataManager.Instance.userData.listDecorationInstance.First(d => d.id == 90);

@@ -7,7 +7,8 @@ using Xunit;
 /// <summary>Jobs 10 to 12: staff, missions and achievements, the NPC's time-limited quest.</summary>
 public class CrewTests
 {
-    /// <summary>A guest past the tutorial who logs in again, after the server's user was changed and its clock moved on.</summary>
+    /// <summary>A guest past the tutorial, with no products on the shelves (so no sales move the coins), who logs in again
+    /// after the server's user was changed and its clock moved on.</summary>
     static Player Returning(string user, int laterSeconds = 0)
     {
         string prefs = Path.Combine(Path.GetTempPath(), "prefs-" + System.Guid.NewGuid() + ".json");
@@ -16,11 +17,13 @@ public class CrewTests
         {
             JsonObject u = Harness.ServerUser();
             u["tutorial_step"] = (int)TutorialManager.TutorialStep.End;
+            u["item_instance_arr"] = JsonNode.Parse("[{\"id\":1001,\"amount\":10,\"lock_amount\":0},{\"id\":1003,\"amount\":6,\"lock_amount\":0}]");
             foreach (var kv in JsonNode.Parse(user).AsObject().ToList()) u[kv.Key] = kv.Value.DeepClone();
             GameServer.Store.ClockOffset += laterSeconds;
         }
         Player p = Harness.Start("Landing", prefs);
-        p.Run("wait 1\ncall LandingScene.OnButtonClick ImageBg\nwait 4\ncall NewsPage.ClosePage PlayTogether\nwait 1");
+        p.Run("wait 1\ncall LandingScene.OnButtonClick ImageBg\nwait 4");
+        Harness.CloseGreetings(p);
         return p;
     }
 
@@ -44,11 +47,10 @@ public class CrewTests
         log = p.Run("call StaffPage.PageBtnClick ButtonCombine\nwait 2\ncall StaffCombineItem#2.OnClick\ncall StaffCombineItem#3.OnClick\ntexts");
         Assert.Contains("textRequirementCount: 2/3", log);
         Assert.False(Object.FindObjectOfType<StaffCombinePage>().buttonCombine.interactable);
-        int coin = (int)Harness.ServerUser()["coin"];
         log = p.Run("call StaffCombineItem#4.OnClick\ncall StaffCombinePage.PageBtnClick ButtonCombine\nwait 1\ncall PopupYesNo.OutputButtonClick ButtonConfirm\nwait 1\n" +
             "call PopupYesNo.OutputButtonClick ButtonConfirm\nwait 2\ntexts");
         Assert.Contains("staffCombineResultItem(Clone)/resultStaffItem/TextName: Mia", log);
-        Assert.True((int)Harness.ServerUser()["coin"] <= coin - 5000 + 100);
+        Assert.Equal(1000, (int)Harness.ServerUser()["coin"]);
         Assert.Empty(StaffIds("id").Intersect(new[] { 7001, 7002, 7003 }));
         Assert.Equal(3, StaffIds().Length);
     }
@@ -76,21 +78,23 @@ public class CrewTests
         Assert.Equal(101, (int)user["unlock_cloth_arr"][0]);
         Assert.DoesNotContain(1, user["main_mission_arr"].AsArray().Select(m => (int)m["id"]));
 
-        log = p.Run("call MissionPage.PageBtnClick ButtonBack\nwait 1\ncall MainScene.PageBtnClick ButtonAchievement\nwait 2");
-        coin = (int)Harness.ServerUser()["coin"];
-        log = p.Run("call AchievementItem.OnButtonClick ButtonCliam\nwait 2\ntexts");
+        log = p.Run("call MissionPage.PageBtnClick ButtonBack\nwait 1\ncall MainScene.PageBtnClick ButtonAchievement\nwait 2\ncall AchievementItem.OnButtonClick ButtonCliam\nwait 2\ntexts");
         Assert.Contains("achievementItemGo(Clone)/textRequirement: Place 10 decorations", log);
-        Assert.Equal(coin + 500, (int)Harness.ServerUser()["coin"]);
+        Assert.Equal(coin + 800, (int)Harness.ServerUser()["coin"]);
     }
 
     [Fact]
-    public void AnHourLaterTheNpcBringsAQuestThatPaysWhenDone()
+    public void ACustomerCountsForAMissionAndAnHourLaterTheNpcBringsAQuestThatPays()
     {
         long clock = GameServer.Store.ClockOffset;
         try
         {
             Player p = Returning("{}", 3600);
-            p.Run("wait 10");
+            // A customer who looks like Mia answers the "Mia" sub-mission when tapped.
+            Customer mia = null;
+            for (int i = 0; i < 20 && mia == null; i++) { p.Run("wait 5"); mia = Object.FindObjectsOfType<Customer>().FirstOrDefault(c => c.staffId == 1); }
+            p.Run("call Customer#" + Object.FindObjectsOfType<Customer>().ToList().IndexOf(mia) + ".OnClick\nwait 2");
+            Assert.Equal(1, (int)Harness.ServerUser()["main_mission_arr"][0]["sub_mission_arr"][0]["progress"]);
             Assert.NotNull(Object.FindObjectOfType<NPCMissionUnit>());
             string log = p.Run("call NPCMissionUnit.OnClick\nwait 3\nscene\ntexts");
             Assert.Contains("page: MissionPage", log);

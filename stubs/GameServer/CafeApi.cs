@@ -34,7 +34,6 @@ namespace GameServer
             r["user/batch-edit"] = BatchEdit;
             r["user/expand"] = Expand;
             r["user/claim-shop-score-reward"] = ClaimShopScore;
-            r["debug/tmp-set"] = ctx => { Player p = Store.GetPlayer(ctx); p.User[ctx.Need("key")] = JsonNode.Parse(ctx.Need("value")); return new JsonObject(); }; // TMPDEBUG
         }
 
         static JsonObject Answer(Player p, params string[] keys)

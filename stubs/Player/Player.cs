@@ -69,12 +69,46 @@ public class Player
                 case "click":
                     {
                         GameObject g = Find(arg);
-                        if (Camera.main != null) Input.mousePosition = Camera.main.WorldToScreenPoint(g.transform.position);
+                        Input.mousePosition = Aim(g);
                         PointerEventData e = new PointerEventData(EventSystem.current) { pointerPress = g, position = Input.mousePosition };
-                        EventSystem.pointerOverUI = g.GetComponentInParent<Canvas>() != null || g.GetComponent<IPointerClickHandler>() != null;
+                        // GetComponents, not GetComponent: the latter adds a missing engine component to a built object.
+                        bool ui = false;
+                        for (Transform t = g.transform; t != null; t = t.parent) if (t.gameObject.GetComponents<Canvas>().Length > 0) ui = true;
+                        EventSystem.pointerOverUI = ui || g.GetComponents<IPointerClickHandler>().Length > 0;
                         if (!ExecuteEvents.Execute(g, e, ExecuteEvents.pointerClickHandler) && EventSystem.pointerOverUI) Write("nothing to press at " + arg);
                         Tap();
                         EventSystem.pointerOverUI = false;
+                        break;
+                    }
+                case "drag":
+                    {
+                        // drag FROM TO [HOLD]: a finger down on FROM, still for HOLD seconds, slid to TO, lifted.
+                        string[] a = arg.Split(' ');
+                        Vector3 from = Aim(Find(a[0])), to = Aim(Find(a[1]));
+                        float hold = a.Length > 2 ? float.Parse(a[2], System.Globalization.CultureInfo.InvariantCulture) : 0f;
+                        Touch t = new Touch { position = from, phase = TouchPhase.Began, tapCount = 1 };
+                        Input.mousePosition = from; Input.touches.Add(t); Engine.Step();
+                        for (float s = 0; s < hold; s += Engine.FrameTime) { t.phase = TouchPhase.Stationary; Input.touches[0] = t; Engine.Step(); }
+                        for (int i = 1; i <= 5; i++) { t.phase = TouchPhase.Moved; t.position = Vector3.Lerp(from, to, i / 5f); Input.mousePosition = t.position; Input.touches[0] = t; Engine.Step(); }
+                        t.phase = TouchPhase.Ended; Input.touches[0] = t; Engine.Step();
+                        Input.touches.Clear();
+                        break;
+                    }
+                case "pinch":
+                    {
+                        // pinch PIXELS: two fingers around the screen's centre end PIXELS farther apart (negative: closer).
+                        float d = float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture), gap = Math.Max(50f, 100f - Math.Min(0f, d));
+                        Vector2 c = new Vector2(Screen.width / 2f, Screen.height / 2f);
+                        Touch a = new Touch { fingerId = 0, position = c - new Vector2(gap, 0), phase = TouchPhase.Began }, b = new Touch { fingerId = 1, position = c + new Vector2(gap, 0), phase = TouchPhase.Began };
+                        Input.touches.Add(a); Input.touches.Add(b); Engine.Step();
+                        for (int i = 0; i < 5; i++)
+                        {
+                            Vector2 step = new Vector2(d / 10f, 0);
+                            a.phase = b.phase = TouchPhase.Moved; a.deltaPosition = -step; b.deltaPosition = step; a.position -= step; b.position += step;
+                            Input.touches[0] = a; Input.touches[1] = b; Engine.Step();
+                        }
+                        a.phase = b.phase = TouchPhase.Ended; a.deltaPosition = b.deltaPosition = Vector2.zero; Input.touches[0] = a; Input.touches[1] = b; Engine.Step();
+                        Input.touches.Clear();
                         break;
                     }
                 case "type":
@@ -106,6 +140,15 @@ public class Player
         t.phase = TouchPhase.Ended; Input.touches[0] = t;
         Engine.Step();
         Input.buttonsUp.Clear(); Input.touches.Clear();
+    }
+
+    /// <summary>The screen point a finger on this object touches: the middle of its map collider, else its position.</summary>
+    static Vector3 Aim(GameObject g)
+    {
+        Vector3 at = g.transform.position;
+        IsoTools.Physics.IsoBoxCollider box = g.GetComponents<IsoTools.Physics.IsoBoxCollider>().FirstOrDefault() ?? g.GetComponentsInChildren<IsoTools.Physics.IsoBoxCollider>().FirstOrDefault();
+        if (box != null && box.isoObject != null) { Vector2 sc = IsoTools.IsoWorld.GetWorld(0).IsoToScreen(box.isoObject.position + box.offset); at = new Vector3(sc.x, sc.y, 0); }
+        return Camera.main != null ? Camera.main.WorldToScreenPoint(at) : at;
     }
 
     static bool IsA(Type t, string name) { for (; t != null; t = t.BaseType) if (t.Name == name) return true; return false; }
