@@ -4,6 +4,7 @@ using SolneNo.Localization;
 using UnityEngine;
 using UnityEngine.UI;
 using SimpleJSON;
+using System.Collections.Generic;
 
 /// <summary>
 /// Recipe book page; selecting a menu icon marks it and enables ordering.
@@ -22,6 +23,17 @@ public class BookPage : SubPage, IRequestCallBack {
 
     protected override void Start() {
         base.Start();
+
+        // Orders are taken from a friend's book only, and not while a mission to this friend is
+        // still waiting.
+        FriendUserData friend = Singleton<GameDataManager>.Instance.tempUserData;
+        UserData userData = Singleton<GameDataManager>.Instance.userData;
+        bool visiting = mainPage is FriendMainScene && friend != null && friend.id > 0;
+        buttonOrder.gameObject.SetActive(visiting);
+        buttonOrder.interactable = false;
+        if (visiting) {
+            _friendMissionData = userData.listFriendMission.Find(fm => fm.fromUserId == userData.id && fm.toUserId == friend.id && fm.status == FriendMissionData.FriendMissionStatus.kRequest);
+        }
     }
 
     protected override void Update() {
@@ -45,6 +57,12 @@ public class BookPage : SubPage, IRequestCallBack {
             break;
 
             case "ButtonOrder":
+            // One batch of the selected dish's recipe is asked for, once confirmed.
+            RecipeData recipeData = Singleton<GameDataManager>.Instance.GetRecipeData().Find(r => r.produceItemId == _iconBase.iconData.id);
+            PopupYesNo popup = PageManager.OpenPopup(PageManager.popupResourcesPath + "PopupYesNo", 0.3f) as PopupYesNo;
+            popup.title = Localization.Get("btn_fdmission");
+            popup.message = recipeData.name + " x" + recipeData.produceAmount;
+            popup.popupResultButton = OnPopupButtonClick;
             break;
         }
     }
@@ -70,6 +88,12 @@ public class BookPage : SubPage, IRequestCallBack {
 
     public void OnPopupButtonClick (PopupPage popup, Button button) {
         if (button.name == "ButtonConfirm") {
+            RecipeData recipeData = Singleton<GameDataManager>.Instance.GetRecipeData().Find(r => r.produceItemId == _iconBase.iconData.id);
+            Dictionary<string, string> param = new Dictionary<string, string>();
+            param.Add("to_game_user_id", Singleton<GameDataManager>.Instance.tempUserData.id.ToString());
+            param.Add("item_id", recipeData.produceItemId.ToString());
+            param.Add("amount", recipeData.produceAmount.ToString());
+            Singleton<DessertRequest>.Instance.CallAPI(DessertURL.FRIEND_ASSIGN_MISSION_API, param, this, true, true, true);
         }
     }
 
@@ -77,6 +101,10 @@ public class BookPage : SubPage, IRequestCallBack {
         switch (request.url) {
             case DessertURL.FRIEND_ASSIGN_MISSION_API:
             if (jsonNode["error_code"].AsInt == 0 && jsonNode["data"]["friend_mission"] != null) {
+                // The mission now waits for the friend, so no second order is taken.
+                _friendMissionData = new FriendMissionData(jsonNode["data"]["friend_mission"]);
+                Singleton<GameDataManager>.Instance.userData.UpdateFriendMissionData(_friendMissionData);
+                buttonOrder.interactable = false;
             }
             break;
         }

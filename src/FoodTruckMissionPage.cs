@@ -81,6 +81,7 @@ public class FoodTruckMissionPage : SubPage, IRequestCallBack
     protected override void Start()
     {
         base.Start();
+        Singleton<TutorialManager>.Instance.ShowTutorialByFeature(TutorialManager.TutorialFeature.CarMission);
         UpdateToggleContent();
         // Turning the toggle on raises PageToggleChange, which calls UpdateContent; only when it
         // is already on does UpdateContent have to be called directly, so content is built once

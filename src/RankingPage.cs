@@ -93,6 +93,7 @@ public class RankingPage : SubPage, IRequestCallBack
     protected override void Start()
     {
         base.Start();
+        Singleton<TutorialManager>.Instance.ShowTutorialByFeature(TutorialManager.TutorialFeature.Ranking);
 
         // With no user data yet there is no account to rank, so the page stays empty until data
         // arrives some other way.

@@ -195,7 +195,13 @@ public class Player
         if (typeof(Component).IsAssignableFrom(t) || t == typeof(GameObject))
         {
             GameObject g = Live().FirstOrDefault(x => { string p = PathOf(x.transform); return p == s || p.EndsWith("/" + s); });
-            if (g == null) { g = new GameObject(s); g.transform.SetParent(target.transform, false); if (t != typeof(GameObject)) g.AddComponent(t); }
+            if (g == null)
+            {
+                g = new GameObject(s);
+                g.transform.SetParent(target.transform, false);
+                if (t != typeof(GameObject)) g.AddComponent(t);
+                if (g.GetComponent<Toggle>() != null) g.GetComponent<Toggle>().isOn = true; // a toggle is passed on as it is pressed
+            }
             return t == typeof(GameObject) ? (object)g : g.GetComponent(t);
         }
         return System.Convert.ChangeType(s, t, System.Globalization.CultureInfo.InvariantCulture);
