@@ -18,6 +18,8 @@ namespace UnityEngine
     public static class Assets
     {
         static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
+        /// <summary>True while the builder (not the game's code) adds components.</summary>
+        internal static bool building;
         public static int ArrayLength = 6;
         const int MaxDepth = 7;
 
@@ -136,7 +138,8 @@ namespace UnityEngine
             root.isAsset = true;
             root.built = true;
             Context ctx = new Context { scene = true };
-            Fill(root.AddComponent(rootScript), ctx, 0);
+            building = true;
+            try { Fill(root.AddComponent(rootScript), ctx, 0); } finally { building = false; }
             root.isAsset = false;
             Wake(root);
             return root;
@@ -148,12 +151,20 @@ namespace UnityEngine
             GameObject go = new GameObject(name);
             go.isAsset = true;
             go.built = true;
-            if (script != null) Fill(go.AddComponent(script), new Context(), 0);
+            bool was = building;
+            building = true;
+            try { if (script != null) Fill(go.AddComponent(script), new Context(), 0); } finally { building = was; }
             return go;
         }
 
         /// <summary>A script asked of an object the builder knew nothing about is filled as if it had been saved there.</summary>
-        internal static void FillAdded(Component c) { if (IsGame(c.GetType())) Fill(c, new Context(), 1); }
+        internal static void FillAdded(Component c)
+        {
+            if (!IsGame(c.GetType())) return;
+            bool was = building;
+            building = true;
+            try { Fill(c, new Context(), 1); } finally { building = was; }
+        }
 
         internal static void Wake(GameObject root)
         {
@@ -368,7 +379,7 @@ namespace UnityEngine
         {
             GameObject go = new GameObject(src.name);
             go.isAsset = true;
-            go.tag = src.tag; go.layer = src.layer; go.built = src.built; go.lazy = src.lazy;
+            go.tag = src.tag; go.layer = src.layer; go.built = src.built; go.lazy = src.lazy; go.roleSet = src.roleSet;
             if (!src.activeSelf) go.SetActive(false);
             map[src] = go;
             map[src.transform] = go.transform;

@@ -101,7 +101,13 @@ namespace UnityEngine
         public bool CompareTag(string t) { return tag == t; }
 
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
-        public Component AddComponent(Type type) { return AddComponent(type, false); }
+        public Component AddComponent(Type type)
+        {
+            // A script the game's code adds gives the object its role: no other script is guessed for it.
+            if (type.Assembly != typeof(Object).Assembly && !Assets.building) roleSet = true;
+            return AddComponent(type, false);
+        }
+        internal bool roleSet;
         Component AddComponent(Type type, bool asSaved)
         {
             foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
@@ -121,7 +127,8 @@ namespace UnityEngine
             Component c = components.FirstOrDefault(x => type.IsInstanceOfType(x) && !x.destroyed);
             // A child the scene holds but no field names: it has whatever its users ask of it.
             // An engine component (an Image, a Button) on a built object is assumed to be there, as the editor would have it.
-            if (c == null && (lazy || (built && type.Assembly == typeof(Object).Assembly)) && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !destroyed)
+            bool engine = type.Assembly == typeof(Object).Assembly;
+            if (c == null && ((lazy && (engine || !roleSet)) || (built && engine)) && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !destroyed)
             {
                 c = AddComponent(type, lazy);
             }
