@@ -41,6 +41,7 @@ public class CrewTests
 
         log = p.Run("call MainScene.PageBtnClick ButtonStaff\nwait 2\ncall StaffItem#4.OnClick\ncall StaffPage.PageBtnClick ButtonOnDuty\nwait 2\ntexts");
         Assert.Contains("StaffPage(Clone)/textStaffActiveCount: 2/2", log);
+        Assert.Contains("staffSkillContent/StaffSkillItem0/textDesc: ", log);
         Assert.Equal(hired, (int)Harness.ServerUser()["staff_active_arr"][1]["staff_instance_id"]);
 
         // Two of the three D staff a combine needs: the page counts 2/3 and keeps its button off.

@@ -177,6 +177,8 @@ namespace UnityEngine
         /// The editor leaves those empty, so the builder does too.
         /// </summary>
         static HashSet<FieldInfo> setByCode;
+        static readonly HashSet<FieldInfo> runtimeHosts = new HashSet<FieldInfo>();
+        static readonly Dictionary<FieldInfo, Type> savedRows = new Dictionary<FieldInfo, Type>();
         static readonly Dictionary<short, OpCode> opcodes = typeof(OpCodes).GetFields(BindingFlags.Public | BindingFlags.Static)
             .Select(f => (OpCode)f.GetValue(null)).GroupBy(o => o.Value).ToDictionary(g => g.Key, g => g.First());
         static bool SetByCode(FieldInfo f)
@@ -195,7 +197,7 @@ namespace UnityEngine
             byte[] il;
             try { il = m.GetMethodBody() == null ? null : m.GetMethodBody().GetILAsByteArray(); } catch { return; }
             if (il == null) return;
-            FieldInfo lastList = null; int since = 99;
+            FieldInfo lastList = null, lastObj = null; int since = 99, sinceObj = 99;
             for (int i = 0; i < il.Length;)
             {
                 short v = il[i] == 0xFE ? (short)(0xFE00 | il[i + 1]) : il[i];
@@ -203,7 +205,7 @@ namespace UnityEngine
                 if (!opcodes.TryGetValue(v, out op)) return;
                 i += op.Size;
                 int token = op.OperandType == OperandType.InlineNone ? 0 : il.Length >= i + 4 ? BitConverter.ToInt32(il, i) : 0;
-                since++;
+                since++; sinceObj++;
                 try
                 {
                     if (op == OpCodes.Stfld || op == OpCodes.Ldfld)
@@ -212,8 +214,17 @@ namespace UnityEngine
                         // Awake, Start and OnEnable only fill what the inspector left empty, or cache it.
                         if (op == OpCodes.Stfld) { if (!new[] { "Awake", "Start", "OnEnable" }.Contains(m.Name)) setByCode.Add(f); }
                         else if (f.FieldType.IsGenericType) { lastList = f; since = 0; }
+                        else if (f.FieldType == typeof(Transform) || f.FieldType == typeof(RectTransform) || f.FieldType == typeof(GameObject)) { lastObj = f; sinceObj = 0; }
                     }
-                    else if ((op == OpCodes.Callvirt || op == OpCodes.Call) && lastList != null && since < 6)
+                    else if ((op == OpCodes.Callvirt || op == OpCodes.Call) && lastObj != null && sinceObj < 6)
+                    {
+                        // A container the code fills (SetParent, Instantiate under it) holds nothing saved; one whose
+                        // children it reads by type holds rows the editor placed there.
+                        MethodBase c = m.Module.ResolveMethod(token);
+                        if (c.Name == "SetParent" || c.Name == "set_parent" || c.Name == "Instantiate") runtimeHosts.Add(lastObj);
+                        else if (c.Name == "GetComponentsInChildren" && c.IsGenericMethod && IsGame(c.GetGenericArguments()[0])) savedRows[lastObj] = c.GetGenericArguments()[0];
+                    }
+                    if ((op == OpCodes.Callvirt || op == OpCodes.Call) && lastList != null && since < 6)
                     {
                         MethodBase c = m.Module.ResolveMethod(token);
                         if (c.DeclaringType == lastList.FieldType && new[] { "Add", "Clear", "Insert", "AddRange" }.Contains(c.Name)) setByCode.Add(lastList);
@@ -275,7 +286,14 @@ namespace UnityEngine
                     else f.SetValue(c, list);
                 }
                 else if (typeof(Object).IsAssignableFrom(ft))
-                    f.SetValue(c, Make(c, f.Name, f.Name, ft, ctx, depth));
+                {
+                    object made = Make(c, f.Name, f.Name, ft, ctx, depth);
+                    f.SetValue(c, made);
+                    Type row;
+                    Transform host = made is GameObject ? ((GameObject)made).transform : made as Transform;
+                    if (host != null && savedRows.TryGetValue(f, out row) && !runtimeHosts.Contains(f))
+                        for (int i = 0; i < ArrayLength; i++) Child(host, row.Name + i, row, ctx, depth + 1);
+                }
             }
         }
 
