@@ -883,15 +883,7 @@ public class MapController : MonoBehaviour
     public void TutorialDropIsoGameObject(IsoGameObject obj)
     {
         Commit(obj, obj.mainObjPosX, obj.mainObjPosY);
-        if (obj is Table)
-        {
-            TableFindChair((Table)obj);
-        }
-        else if (obj is Chair)
-        {
-            ChairFindTable((Chair)obj);
-        }
-        FreeAll();
+        PairAndFree(obj);
     }
 
     public void ReturnToOldPosition(IsoGameObject obj)
@@ -907,15 +899,7 @@ public class MapController : MonoBehaviour
             wallDeco.SetPosition(wallDeco.posX, wallDeco.posY, wallDeco.hasRotated ? wallDeco.lastDirection : wallDeco.currentDirection);
         }
         Commit(obj, obj.posX, obj.posY);
-        if (obj is Table)
-        {
-            TableFindChair((Table)obj);
-        }
-        else if (obj is Chair)
-        {
-            ChairFindTable((Chair)obj);
-        }
-        FreeAll();
+        PairAndFree(obj);
     }
 
     /// <summary>
@@ -958,6 +942,22 @@ public class MapController : MonoBehaviour
     {
         pendingEdits.Remove("facility:" + instanceId);
         pendingEdits.Remove("decoration:" + instanceId);
+    }
+
+    /// <summary>
+    /// A table or chair just put down pairs with a free partner beside it; then nothing is held.
+    /// </summary>
+    private void PairAndFree(IsoGameObject obj)
+    {
+        if (obj is Table)
+        {
+            TableFindChair((Table)obj);
+        }
+        else if (obj is Chair)
+        {
+            ChairFindTable((Chair)obj);
+        }
+        FreeAll();
     }
 
     /// <summary>

@@ -222,9 +222,9 @@ namespace UnityEngine
         {
             WWW.Settle();
             Time.Advance(FrameTime);
-            foreach (MonoBehaviour b in Live())
-                if (!b.started && b.awoken && !b.destroyed && b.isActiveAndEnabled) { b.started = true; Call(b, "Start", null); }
             List<MonoBehaviour> live = Live();
+            foreach (MonoBehaviour b in live)
+                if (!b.started && b.awoken && !b.destroyed && b.isActiveAndEnabled) { b.started = true; Call(b, "Start", null); }
             Each(live, "Update", true);
             foreach (Timer t in timers.Where(t => t.at <= Time.time).ToList())
             {

@@ -124,7 +124,7 @@ namespace UnityEngine
         public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
         public Component GetComponent(Type type)
         {
-            Component c = components.FirstOrDefault(x => type.IsInstanceOfType(x) && !x.destroyed);
+            Component c = Existing(type);
             // A child the scene holds but no field names: it has whatever its users ask of it.
             // An engine component (an Image, a Button) on a built object is assumed to be there, as the editor would have it.
             bool engine = type.Assembly == typeof(Object).Assembly;
