@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using UnityEngine;
@@ -7,18 +6,6 @@ using Xunit;
 /// <summary>Jobs 4 to 6: the café runs, the map in edit mode, the furniture shop.</summary>
 public class CafeTests
 {
-    /// <summary>A guest past the tutorial, in Main with the news closed, the server's user changed first (a returning player).</summary>
-    static Player Returning(System.Action<JsonObject> change)
-    {
-        string prefs = Path.Combine(Path.GetTempPath(), "prefs-" + System.Guid.NewGuid() + ".json");
-        Harness.Start("Landing", prefs).Run(Harness.NewGuest);
-        lock (GameServer.Store.Lock) { JsonObject u = Harness.ServerUser(); u["tutorial_step"] = (int)TutorialManager.TutorialStep.End; change(u); }
-        Player p = Harness.Start("Landing", prefs);
-        p.Run("wait 1\ncall LandingScene.OnButtonClick ImageBg\nwait 4");
-        for (int i = 0; i < 8; i++) p.Run(Object.FindObjectsOfType<NewsPage>().Length > 0 ? "call NewsPage.PageBtnClick ButtonBack\nwait 1" : "wait 1");
-        return p;
-    }
-
     /// <summary>The click path of a live object: its path, with #N when others share it.</summary>
     static string ClickPath(GameObject g)
     {
@@ -32,7 +19,7 @@ public class CafeTests
     [Fact]
     public void OfflineSalesThenCustomersAreServedAndARewardCustomerLevelsThePlayerUp()
     {
-        Player p = Returning(u =>
+        Player p = Harness.InMain(change: u =>
         {
             u["item_instance_arr"] = JsonNode.Parse("[{\"id\":2001,\"amount\":30,\"lock_amount\":0}]");
             u["last_income_time"] = GameServer.Store.Now - 120;
@@ -63,7 +50,7 @@ public class CafeTests
     [Fact]
     public void TablesArePlacedTurnedAndMovedTheCameraPansAndZoomsAndTheNextLoginShowsIt()
     {
-        Player p = Returning(u => u["decoration_instance_arr"].AsArray().Add(JsonNode.Parse("{\"id\":90,\"decoration_id\":101,\"x\":5,\"y\":4,\"rotation\":1,\"in_inventory\":1}")));
+        Player p = Harness.InMain(change: u => u["decoration_instance_arr"].AsArray().Add(JsonNode.Parse("{\"id\":90,\"decoration_id\":101,\"x\":5,\"y\":4,\"rotation\":1,\"in_inventory\":1}")));
         float size = Camera.main.orthographicSize;
         Vector3 at = Camera.main.transform.position;
         p.Run("pinch -100\ndrag IsoWorld/Floor#0 IsoWorld/Floor#63");
@@ -78,8 +65,7 @@ public class CafeTests
             + "\ndrag IsoWorld/Table_101 " + FloorAt(1, 3) + " 0.2\ncall EditButton.EditBtnClick Drop\ncall MainScene.PageBtnClick ButtonEndEditMode\nwait 2");
         JsonObject moved = (JsonObject)Harness.ServerUser()["decoration_instance_arr"].AsArray().First(d => (int)d["id"] == 2);
         Assert.True((int)moved["x"] <= 1 && (int)moved["y"] <= 3, moved.ToJsonString());
-        p = Harness.Start("Landing", PlayerPrefs.FilePath);
-        p.Run("wait 1\ncall LandingScene.OnButtonClick ImageBg\nwait 4");
+        p = Harness.LogIn(PlayerPrefs.FilePath);
         DecorationInstanceData held = GameDataManager.Instance.userData.listDecorationInstance.First(d => d.id == 90);
         Assert.Equal((5, 4, false, (int)table["rotation"]), (held.x, held.y, held.isInventory, (int)held.direction));
         Assert.Equal(2, p.Run("find Table_101").Split('\n').Count(l => l == "IsoWorld/Table_101"));
@@ -88,7 +74,7 @@ public class CafeTests
     [Fact]
     public void TheShopScoreIsClaimedAnOvenBoughtUntilTheCoinsRunOutAndTheRoomExpanded()
     {
-        Player p = Returning(u =>
+        Player p = Harness.InMain(change: u =>
         {
             u["coin"] = 600;
             u["facility_instance_arr"].AsArray().Add(JsonNode.Parse("{\"id\":91,\"facility_id\":3,\"x\":5,\"y\":0,\"rotation\":1,\"in_inventory\":0}"));

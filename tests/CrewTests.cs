@@ -21,10 +21,7 @@ public class CrewTests
             foreach (var kv in JsonNode.Parse(user).AsObject().ToList()) u[kv.Key] = kv.Value.DeepClone();
             GameServer.Store.ClockOffset += laterSeconds;
         }
-        Player p = Harness.Start("Landing", prefs);
-        p.Run("wait 1\ncall LandingScene.OnButtonClick ImageBg\nwait 4");
-        Harness.CloseGreetings(p);
-        return p;
+        return Harness.LogIn(prefs);
     }
 
     static int[] StaffIds(string key = "staff_id") { return Harness.ServerUser()["staff_instance_arr"].AsArray().Select(s => (int)s[key]).ToArray(); }

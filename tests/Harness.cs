@@ -22,17 +22,28 @@ public static class Harness
     public const string NewGuest = "wait 1\ncall LandingScene.OnButtonClick ImageBg\nwait 1\ncall LandingScene.OnButtonClick ButtonNewAC\nwait 1\ncall PopupYesNo.OutputButtonClick ButtonConfirm\nwait 4";
 
     /// <summary>
-    /// A new guest in the Main scene. With tutorialDone, the server holds the tutorial as finished
-    /// (the test's own setting) and the game has logged in again, as a returning player does.
+    /// A new guest in the Main scene. With tutorialDone, the server holds the tutorial as finished and
+    /// the user as change leaves it (the test's own setting), and the game has logged in again, as a
+    /// returning player does.
     /// </summary>
-    public static Player InMain(bool tutorialDone = true, string prefsFile = null)
+    public static Player InMain(bool tutorialDone = true, string prefsFile = null, Action<JsonObject> change = null)
     {
         prefsFile = prefsFile ?? Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid() + ".json");
         Player p = Start("Landing", prefsFile);
         p.Run(NewGuest);
         if (!tutorialDone) return p;
-        lock (GameServer.Store.Lock) ServerUser()["tutorial_step"] = (int)TutorialManager.TutorialStep.End;
-        p = Start("Landing", prefsFile);
+        lock (GameServer.Store.Lock)
+        {
+            ServerUser()["tutorial_step"] = (int)TutorialManager.TutorialStep.End;
+            if (change != null) change(ServerUser());
+        }
+        return LogIn(prefsFile);
+    }
+
+    /// <summary>A returning player (their PlayerPrefs keep the account) logs in and closes the login's greetings.</summary>
+    public static Player LogIn(string prefsFile)
+    {
+        Player p = Start("Landing", prefsFile);
         p.Run("wait 1\ncall LandingScene.OnButtonClick ImageBg\nwait 4");
         CloseGreetings(p);
         return p;

@@ -85,9 +85,7 @@ public class SettingsTests
             PlayerPrefs.SetString("Language", "English");
             PlayerPrefs.Save();
             Localization.language = "English";
-            p = Harness.Start("Landing", prefs);
-            p.Run("wait 1\ncall LandingScene.OnButtonClick ImageBg\nwait 4");
-            Harness.CloseGreetings(p);
+            p = Harness.LogIn(prefs);
             log = p.Run(OpenSettings + "texts\ncall SettingsPage.PageBtnClick ButtonBack\nwait 1\n" + escape);
             Assert.Equal("S_Chinese", Localization.language);
             Assert.Contains("languageDropdown/captionText: 简体中文", log);

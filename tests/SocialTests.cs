@@ -7,10 +7,6 @@ using Xunit;
 /// <summary>Jobs 13 to 17: food trucks, the food street, friends and their cafés, the market, mail.</summary>
 public class SocialTests
 {
-    /// <summary>A returning player logs in again (their PlayerPrefs keep the account).</summary>
-    static Player As(string prefs) { Player p = Harness.Start("Landing", prefs); p.Run("wait 1\ncall LandingScene.OnButtonClick ImageBg\nwait 4"); return Ready(p); }
-    /// <summary>The pages a login greets with are closed first.</summary>
-    static Player Ready(Player p) { Harness.CloseGreetings(p); return p; }
     static string Prefs() { return Environment.GetEnvironmentVariable("PLAYER_PREFS"); }
     static int Id() { return int.Parse(PlayerPrefs.GetString(Dorretra.Config.DorretraSDKConfig.USER_ID_PREF)); }
     static JsonObject User(int id) { lock (GameServer.Store.Lock) return GameServer.Store.FindPlayer(id).User; }
@@ -20,10 +16,10 @@ public class SocialTests
     static void Friends(out string a, out int aId, out string b, out int bId)
     {
         Harness.InMain(); a = Prefs(); aId = Id();
-        Player p = Ready(Harness.InMain()); b = Prefs(); bId = Id();
+        Player p = Harness.InMain(); b = Prefs(); bId = Id();
         p.Run("call MainScene.PageBtnClick ButtonFriends\nwait 1\ncall FriendPage.PageBtnClick ButtonSearch\nwait 1\ntype PopupSearchFriend(Clone)/inputField DS" + aId
             + "\ncall PopupSearchFriend.ButtonClick ButtonSearch\nwait 1\ncall PopupSearchFriendItem.OnButtonClick ButtonAddFriend\nwait 1");
-        As(a).Run("call MainScene.PageBtnClick ButtonMail\nwait 1\ncall MailItem.OnButtonClick ButtonAccept\nwait 1");
+        Harness.LogIn(a).Run("call MainScene.PageBtnClick ButtonMail\nwait 1\ncall MailItem.OnButtonClick ButtonAccept\nwait 1");
     }
 
     [Fact]
@@ -32,7 +28,7 @@ public class SocialTests
         Harness.InMain();
         string prefs = Prefs();
         lock (GameServer.Store.Lock) Harness.ServerUser()["level"] = 8; // the food truck comes at level 8
-        Player p = As(prefs);
+        Player p = Harness.LogIn(prefs);
         string log = p.Run("call FoodTruckMissionDecoration.OnClick\nwait 1\ncall FoodTruckToggleItem.OnButtonClick\ncall FoodTruckMissionPage.PageBtnClick ButtonStartMission\nwait 1\ntexts");
         Assert.Contains("subMissionContent1/SubMissionItem(Clone)/textAmount: 5/2", log);
         Assert.Contains("subMissionContent1/SubMissionItem(Clone)/textAmount: 0/3", log);
@@ -60,7 +56,7 @@ public class SocialTests
     public void FoodStreetMissionsAreServedPaidCancelledAndTheChestClaimed()
     {
         Friends(out string a, out int aId, out string b, out int bId);
-        Player p = As(b);
+        Player p = Harness.LogIn(b);
         // The chest stays shut before the score is reached.
         string log = p.Run("call FoodStreetDecoration.OnClick\nwait 1\ncall FoodStreetPage.OnClickReward\nwait 1\ncall PopupFoodStreetReward.OutputButtonClick ButtonConfirm\nwait 1\ntexts");
         Assert.Contains("textScore: 0/20", log);
@@ -90,7 +86,7 @@ public class SocialTests
     {
         Friends(out string a, out int aId, out string b, out int bId);
         Assert.Equal(bId, (int)User(aId)["friend_arr"][0]["game_user_id"]);
-        Player p = As(b);
+        Player p = Harness.LogIn(b);
         string log = p.Run("call MainScene.PageBtnClick ButtonMail\nwait 1\ntexts\ncall MailItem.OnButtonClick ButtonAccept\nwait 1");
         Assert.Contains("accepted your friend request", log);
         Assert.Empty(User(bId)["friend_mail_arr"].AsArray());
@@ -104,15 +100,15 @@ public class SocialTests
         Assert.Contains("scene: Main", p.Run("call Trash.OnClick\ncall FriendMainScene.PageBtnClick ButtonHome\nwait 3\nscene"));
         Assert.Equal(1, (int)User(bId)["friend_point"]);
         // The friend hands over 5 sponge cakes for coins and friend points; the asker finds them in the mail.
-        log = As(a).Run("call MainScene.PageBtnClick ButtonFriendMission\nwait 1\ntexts\ncall FriendMissionItem.OnButtonClick ButtonComplete\nwait 1");
+        log = Harness.LogIn(a).Run("call MainScene.PageBtnClick ButtonFriendMission\nwait 1\ntexts\ncall FriendMissionItem.OnButtonClick ButtonComplete\nwait 1");
         Assert.Contains("textRewardCoin: 150", log);
         Assert.Equal(1150, (int)User(aId)["coin"]);
-        Assert.Contains("Sponge CakeX5", As(b).Run("call MainScene.PageBtnClick ButtonMail\nwait 1\ntexts"));
+        Assert.Contains("Sponge CakeX5", Harness.LogIn(b).Run("call MainScene.PageBtnClick ButtonMail\nwait 1\ntexts"));
         // A Facebook invite from the friend page goes to the server's log.
         Environment.SetEnvironmentVariable("FB_FRIENDS", "Ann,Bo");
         Environment.SetEnvironmentVariable("FB_USER", "social-" + Guid.NewGuid());
         Facebook.Unity.FB.LogOut();
-        p = As(b);
+        p = Harness.LogIn(b);
         p.Run("call MainScene.PageBtnClick ButtonFriends\nwait 1\ncall FriendPage.PageBtnClick ButtonInvite\nwait 1\ncall FriendPage.PageBtnClick ButtonInvite\nwait 1");
         Environment.SetEnvironmentVariable("FB_FRIENDS", null);
         lock (GameServer.Store.Lock) Assert.Equal(2, GameServer.Store.FindPlayer(bId).Extra["fb_invites"].AsArray().Count);
@@ -124,7 +120,7 @@ public class SocialTests
         Harness.InMain();
         string a = Prefs();
         int aId = Id();
-        Player p = Ready(Harness.InMain());
+        Player p = Harness.InMain();
         string b = Prefs();
         int bId = Id();
         string log = p.Run("call MainScene.PageBtnClick ButtonTransaction\nwait 1\ncall TransactionPage.OnTransactionItemClick 1 x\nwait 1\ncall InventoryItem.OnButtonClick\n"
@@ -133,12 +129,12 @@ public class SocialTests
         Assert.Contains("PopupTransactionSetItem(Clone)/textAmount: 3/10", log);
         Assert.Equal(7, Amount(User(bId), 1001));
         Assert.Equal("on_sale", (string)User(bId)["market_slot_arr"][0]["status"]);
-        log = As(a).Run("call MainScene.PageBtnClick ButtonTransaction\nwait 1\ncall TransactionPage.PageBtnClick ButtonGlobal\nwait 1\ncall TransactionFriendItem.OnButtonClick x\nwait 1\n"
+        log = Harness.LogIn(a).Run("call MainScene.PageBtnClick ButtonTransaction\nwait 1\ncall TransactionPage.PageBtnClick ButtonGlobal\nwait 1\ncall TransactionFriendItem.OnButtonClick x\nwait 1\n"
             + "call TransactionPage.OnTransactionItemClick 1 x\nwait 1\ntexts\nwait 1\ncall PopupYesNo.OutputButtonClick ButtonConfirm\nwait 1");
         Assert.Contains("PopupYesNo(Clone)/textMessage: FlourX3", log);
         Assert.Equal(985, (int)User(aId)["coin"]);
         Assert.Equal(13, Amount(User(aId), 1001));
-        p = As(b);
+        p = Harness.LogIn(b);
         p.Run("call MainScene.PageBtnClick ButtonTransaction\nwait 1\ncall TransactionPage.OnTransactionItemClick 1 x\nwait 1\ncall TransactionPage.OnTransactionItemClick 3 x\nwait 1\n"
             + "call PopupYesNo.OutputButtonClick ButtonConfirm\nwait 1\ncall TransactionPage.PageBtnClick ButtonRefresh\nwait 1\ncall PopupYesNo.OutputButtonClick ButtonConfirm\nwait 1");
         JsonObject u = User(bId);
@@ -155,12 +151,12 @@ public class SocialTests
     public void MailClaimsGiftsAndAnswersFriendsAndRejectedMissions()
     {
         Friends(out string a, out int aId, out string b, out int bId);
-        Player p = As(b);
+        Player p = Harness.LogIn(b);
         p.Run("call MainScene.PageBtnClick ButtonFriends\nwait 1\ncall FriendItem#1.OnButtonClick ButtonVisit\nwait 3\ncall FriendMainScene.PageBtnClick ButtonFriendMission\nwait 1\n"
             + "call FriendMissionRequestItem#1.OnButtonClick\nwait 1\ncall PopupFriendMissionRequest.OnButtonClick ButtonRequest\nwait 1\ncall FriendMainScene.PageBtnClick ButtonHome\nwait 3");
-        As(a).Run("call MainScene.PageBtnClick ButtonFriendMission\nwait 1\ncall FriendMissionItem.OnButtonClick ButtonDropMission\nwait 1");
+        Harness.LogIn(a).Run("call MainScene.PageBtnClick ButtonFriendMission\nwait 1\ncall FriendMissionItem.OnButtonClick ButtonDropMission\nwait 1");
         Assert.Equal("reject", (string)User(bId)["friend_mission"][0]["status"]);
-        p = As(b);
+        p = Harness.LogIn(b);
         string log = p.Run("call MainScene.PageBtnClick ButtonMail\nwait 1\ntexts");
         Assert.Contains("accepted your friend request", log);
         Assert.Contains("textTitle: Gems X10", log);
