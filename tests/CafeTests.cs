@@ -45,6 +45,14 @@ public class CafeTests
         else Assert.True((int)user["coin"] >= coin + amount);
         Assert.Equal(isExp, log.Contains("popup: PopupLevelUp"));
         Assert.Contains("MainScene/textLv: " + (isExp ? 2 : 1), log);
+
+        // The app in the background: each resume logs in again; after two minutes or more Main loads again.
+        MainScene main = Object.FindObjectOfType<MainScene>();
+        Assert.Contains("user/relogin\" Result: {\"error_code\":0", p.Run("pause 60\nwait 3"));
+        Assert.True(main && main == Object.FindObjectOfType<MainScene>());
+        Assert.Contains("user/relogin\" Result: {\"error_code\":0", p.Run("pause 200\nwait 3"));
+        Assert.False(main);
+        Assert.Contains("scene: Main", p.Run("scene"));
     }
 
     [Fact]

@@ -75,5 +75,11 @@ public class KitchenTests
         user = Harness.ServerUser();
         Assert.Equal((15, 19), ((int)Item(user, 1002)["amount"], (int)user["real_coin"]));
         Assert.Null(user["supplier_slot_arr"][0]["item_id"]);
+
+        // The eggs' slot delivers once its 90 seconds have passed, on the server's clock too.
+        p.Run("wait 95\ncall SupplierBuySlotItem#1.OnButtonClick\nwait 1");
+        user = Harness.ServerUser();
+        Assert.Equal(11, (int)Item(user, 1003)["amount"]);
+        Assert.Null(user["supplier_slot_arr"][1]["item_id"]);
     }
 }

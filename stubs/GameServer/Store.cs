@@ -29,7 +29,10 @@ namespace GameServer
         /// <summary>All top-level keys of every data/*.json file.</summary>
         public static JsonObject Data = new JsonObject();
         public static long ClockOffset;
-        public static long Now { get { return DateTimeOffset.UtcNow.ToUnixTimeSeconds() + ClockOffset; } }
+        /// <summary>Set when the game runs in this process: the seconds its device's clock has moved. The clock then moves with it from the start, not with the wall's.</summary>
+        public static Func<double> GameClock;
+        static readonly long Started = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+        public static long Now { get { return (GameClock == null ? DateTimeOffset.UtcNow.ToUnixTimeSeconds() : Started + (long)GameClock()) + ClockOffset; } }
 
         static int _nextUserId = 100001, _nextInstanceId = 1000;
         static readonly Random Rng = new Random();

@@ -53,6 +53,7 @@ public class Player
             switch (cmd)
             {
                 case "wait": Engine.Run(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture)); break;
+                case "pause": Engine.Pause(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture)); break;
                 case "scene":
                     Write("scene: " + Engine.activeScene);
                     foreach (Component c in Live().SelectMany(g => g.GetComponents<Component>()).Where(c => IsA(c.GetType(), "Page") || IsA(c.GetType(), "PopupPage")))
@@ -239,6 +240,7 @@ public class Player
         int port = ((System.Net.IPEndPoint)l.LocalEndpoint).Port;
         l.Stop();
         GameServer.Program.Log = false;
+        GameServer.Store.GameClock = () => Engine.Clock;
         GameServer.Program.Start(port);
         return "http://127.0.0.1:" + port;
     }

@@ -58,6 +58,8 @@ namespace UnityEngine
         public static string activeScene = "";
         /// <summary>Builds a scene's root objects from its name; set by the Player.</summary>
         public static Func<string, GameObject> SceneFactory;
+        /// <summary>Seconds the device's clock has moved in this process: each frame, and the time the app was paused. A new game does not restart it.</summary>
+        public static double Clock { get; private set; }
 
         public static IEnumerable<GameObject> Roots() { return roots.Where(g => !g.destroyed && !g.isAsset).ToList(); }
         public static IEnumerable<GameObject> AllObjects() { return Roots().SelectMany(r => r.transform.AllDescendants(true)).Select(t => t.gameObject).ToList(); }
@@ -222,6 +224,7 @@ namespace UnityEngine
         {
             WWW.Settle();
             Time.Advance(FrameTime);
+            Clock += FrameTime;
             List<MonoBehaviour> live = Live();
             foreach (MonoBehaviour b in live)
                 if (!b.started && b.awoken && !b.destroyed && b.isActiveAndEnabled) { b.started = true; Call(b, "Start", null); }
@@ -240,6 +243,13 @@ namespace UnityEngine
             if (pendingScene != null) { string s = pendingScene; pendingScene = null; LoadNow(s); }
         }
         public static void Run(float seconds) { for (float t = 0; t < seconds; t += FrameTime) Step(); }
+        /// <summary>The app goes to the background for that long, as the phone does it: OnApplicationPause(true) to the live components, the clock moves with no frames run, then OnApplicationPause(false).</summary>
+        public static void Pause(float seconds)
+        {
+            foreach (MonoBehaviour b in Live()) if (!b.destroyed) Call(b, "OnApplicationPause", true);
+            Clock += seconds;
+            foreach (MonoBehaviour b in Live()) if (!b.destroyed) Call(b, "OnApplicationPause", false);
+        }
         public static bool RunUntil(Func<bool> done, float seconds)
         {
             for (float t = 0; t < seconds; t += FrameTime) { if (done()) return true; Step(); }
