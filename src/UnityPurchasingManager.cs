@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Dorretra.Config;
 using Dorretra.Network;
 using SimpleJSON;
+using SolneNo.Localization;
 using SolneNo.UI_Page;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -109,7 +110,7 @@ public class UnityPurchasingManager : Singleton<UnityPurchasingManager>, IStoreL
 		Product product = GetProductByID(productId);
 		if (product == null || !product.availableToPurchase || _purchasingProduct != null)
 		{
-			string reason = !isInited ? "Store is not ready" : _purchasingProduct != null ? "Another purchase is in progress" : "Product is not available";
+			PurchaseFailureReason reason = !isInited ? PurchaseFailureReason.PurchasingUnavailable : _purchasingProduct != null ? PurchaseFailureReason.ExistingPurchasePending : PurchaseFailureReason.ProductUnavailable;
 			Log("PurchaseProduct " + productId + " failed: " + reason);
 			if (onPurchaseFinish != null)
 			{
@@ -136,7 +137,7 @@ public class UnityPurchasingManager : Singleton<UnityPurchasingManager>, IStoreL
 		}
 	}
 
-	void ShowPurchaseError(string message)
+	void ShowPurchaseError(PurchaseFailureReason reason)
 	{
 		if (PageManager.loadingPopup != null)
 		{
@@ -146,8 +147,8 @@ public class UnityPurchasingManager : Singleton<UnityPurchasingManager>, IStoreL
 		if (config != null && config.popupAPIError != null)
 		{
 			ConfirmMessagePopupPage popup = PageManager.OpenPopup(config.popupAPIError, 0.3f) as ConfirmMessagePopupPage;
-			popup.title = "Purchase Failed";
-			popup.message = message;
+			popup.title = Localization.Get("lblPurchaseFailT");
+			popup.message = Localization.Get("lblPurchaseFail_" + reason);
 		}
 	}
 
@@ -215,7 +216,7 @@ public class UnityPurchasingManager : Singleton<UnityPurchasingManager>, IStoreL
 		}
 		else
 		{
-			ShowPurchaseError(failureReason.ToString());
+			ShowPurchaseError(failureReason);
 		}
 	}
 	#endregion

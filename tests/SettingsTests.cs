@@ -86,10 +86,11 @@ public class SettingsTests
             PlayerPrefs.Save();
             Localization.language = "English";
             p = Harness.LogIn(prefs);
-            log = p.Run(OpenSettings + "texts\ncall SettingsPage.PageBtnClick ButtonBack\nwait 1\n" + escape);
+            log = p.Run(OpenSettings + "texts\ncall SettingsPage.PageBtnClick ButtonBack\nwait 1\n" + escape + "\ncall RankingDecoration.OnClick\nwait 1\ntexts");
             Assert.Equal("S_Chinese", Localization.language);
             Assert.Contains("languageDropdown/captionText: 简体中文", log);
             Assert.Contains("textTitle: 要离开游戏吗？", log);
+            Assert.Contains("TutorialRanking(Clone)/TalkingPanel/TextMsg: 我们的咖啡店排名如何呢？", log);   // a tutorial line, from its own table
         }
         finally { Localization.language = "English"; }
     }

@@ -22,7 +22,7 @@ public class StoreTests
         JsonObject before = (JsonObject)Harness.ServerUser().DeepClone();
         string log = p.Run("call PaymentItem.ButtonClick ButtonBuy\nwait 1\ntexts");
         Assert.Contains("textTitle: Purchase Failed", log);
-        Assert.Contains("textMessage: PaymentDeclined", log);
+        Assert.Contains("textMessage: The payment was declined.", log);
         JsonObject user = Harness.ServerUser();
         Assert.Equal(((int)before["real_coin"], Flour(before), Leos(before)), ((int)user["real_coin"], Flour(user), Leos(user)));
 
