@@ -240,9 +240,10 @@ public class DessertRequest : Request<DessertRequest>
     public override void OnClosePwdErrorPopupAniFinish(PopupPage popup, Button button)
     {
         DestroyErrorPopup();
-        // Deletes every PlayerPrefs key, including the saved user id, so the next request goes out
-        // with "-1".
+        // Deletes every PlayerPrefs key, including the saved user id, and drops the held requests,
+        // so the next request goes out with "-1".
         PlayerPrefs.DeleteAll();
+        _queueRequestList.Clear();
         SceneManager.LoadScene("Landing");
         AssetManager.Instance.ReleaseAll();
     }

@@ -363,6 +363,8 @@ public class MapController : MonoBehaviour
             }
             if (prefab is SupplierDecoration)
             {
+                // Two staff spots, one for each slot on duty.
+                NewChild(cell, "Staff_" + part);
                 NewChild(cell, "Staff_" + part);
             }
         }

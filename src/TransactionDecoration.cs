@@ -17,5 +17,12 @@ public class TransactionDecoration : Decoration {
     }
     public override void OnClick() {
         base.OnClick();
+        // Opens the market as Main's market button does, only in normal play: not in edit mode or
+        // while visiting another shop.
+        if (!this.mainScene.mapController.isEditMode && !this.mainScene.mapController.isVisitScene) {
+            TransactionPage page = this.mainScene.OpenPage(SolneNo.UI_Page.PageManager.pageResourcesPath + "TransactionPage", SolneNo.UI_Page.PageTransitionAniType.PlayTogether) as TransactionPage;
+            page.SetContent(Singleton<GameDataManager>.Instance.userData.listMarketSlot, Singleton<GameDataManager>.Instance.userData.id);
+            page.friendsTag = 1;
+        }
     }
 }

@@ -66,6 +66,7 @@ public class UserData : UserBaseData
     public List<FoodTruckMissionData> listFoodTruckMission = new List<FoodTruckMissionData>(); // 路邊攤任務
 
     public List<AchievementData> listAchievement = new List<AchievementData>(); // 成就
+    public List<DailyMissionData> listDailyMission = new List<DailyMissionData>(); // daily missions
 
     public NpcFriendActionData npcFriendActionData;
     public FoodStreetData foodStreetData; // 美食街
@@ -301,6 +302,15 @@ public class UserData : UserBaseData
             {
                 AchievementData achievementData = new AchievementData(missionNode);
                 listAchievement.Add(achievementData);
+            }
+        }
+
+        if (jsonNode["daily_mission_arr"] != null)
+        {
+            listDailyMission.Clear();
+            foreach (JSONNode missionNode in jsonNode["daily_mission_arr"].AsArray)
+            {
+                listDailyMission.Add(new DailyMissionData(missionNode));
             }
         }
 
@@ -652,6 +662,15 @@ public class UserData : UserBaseData
             }
         }
 
+        if (jsonNode["daily_mission_arr"] != null)
+        {
+            listDailyMission.Clear();
+            foreach (JSONNode missionNode in jsonNode["daily_mission_arr"].AsArray)
+            {
+                listDailyMission.Add(new DailyMissionData(missionNode));
+            }
+        }
+
         if (jsonNode["basic_shop_score_instance"] != null)
         {
             baseShopScore = new ShopScoreData(jsonNode["basic_shop_score_instance"]);
@@ -775,6 +794,7 @@ public class UserData : UserBaseData
         listFriendMail = data.listFriendMail;
         listFriendMission = data.listFriendMission;
         listAchievement = data.listAchievement;
+        listDailyMission = data.listDailyMission;
         listUnlockCloth = data.listUnlockCloth;
 
         baseShopScore = data.baseShopScore;

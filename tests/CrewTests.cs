@@ -40,6 +40,10 @@ public class CrewTests
         Assert.Contains("StaffPage(Clone)/textStaffActiveCount: 2/2", log);
         Assert.Contains("staffSkillContent/StaffSkillItem0/textDesc: ", log);
         Assert.Equal(hired, (int)Harness.ServerUser()["staff_active_arr"][1]["staff_instance_id"]);
+        // Back in the café, both staff on duty work there.
+        p.Run("call StaffPage.PageBtnClick ButtonBack\nwait 2");
+        Assert.Equal(2, Object.FindObjectsOfType<Staff>().Length);
+        p.Run("call MainScene.PageBtnClick ButtonStaff\nwait 2");
 
         // Two of the three D staff a combine needs: the page counts 2/3 and keeps its button off.
         log = p.Run("call StaffPage.PageBtnClick ButtonCombine\nwait 2\ncall StaffCombineItem#2.OnClick\ncall StaffCombineItem#3.OnClick\ntexts");
@@ -79,6 +83,20 @@ public class CrewTests
         log = p.Run("call MissionPage.PageBtnClick ButtonBack\nwait 1\ncall MainScene.PageBtnClick ButtonAchievement\nwait 2\ncall AchievementItem.OnButtonClick ButtonCliam\nwait 2\ntexts");
         Assert.Contains("achievementItemGo(Clone)/textRequirement: Place 10 decorations", log);
         Assert.Equal(coin + 800, (int)Harness.ServerUser()["coin"]);
+    }
+
+    [Fact]
+    public void ADailyMissionDoneTodayIsClaimedAndOneNotDoneSendsNothing()
+    {
+        Player p = Harness.InMain();
+        p.Run("call AdvertisementDecoration.OnClick\nwait 4");
+        int coin = (int)Harness.ServerUser()["coin"];
+        string log = p.Run("call MainScene.PageBtnClick ButtonDailyMission\nwait 1\ntexts");
+        Assert.Contains("dailyMissionItemGo(Clone)/textTitle: Ad Break", log);
+        Assert.Contains("dailyMissionItemGo(Clone)/textProgress: 1/1", log);
+        Assert.Contains("user/get-daily-mission-reward", p.Run("call DailyMissionItem.OnButtonClick ButtonClaim\nwait 2"));
+        Assert.Equal(coin + 50, (int)Harness.ServerUser()["coin"]);
+        Assert.DoesNotContain("get-daily-mission-reward", p.Run("call DailyMissionItem#2.OnButtonClick ButtonClaim\nwait 2"));
     }
 
     [Fact]

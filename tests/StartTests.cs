@@ -43,12 +43,23 @@ public class StartTests
     }
 
     [Fact]
-    public void FacebookSignInMakesAnAccountLinkedToIt()
+    public void FacebookSignInMakesAnAccountLinkedToItThatAnotherDeviceTakesOver()
     {
-        Player p = Harness.Start("Landing");
-        string log = p.Run("wait 1\ncall LandingScene.OnButtonClick ImageBg\nwait 1\ncall LandingScene.OnButtonClick ButtonFacebook\nwait 5\nscene");
+        const string signIn = "wait 1\ncall LandingScene.OnButtonClick ImageBg\nwait 1\ncall LandingScene.OnButtonClick ButtonFacebook\nwait 5";
+        string prefs = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.Guid.NewGuid() + ".json");
+        Player p = Harness.Start("Landing", prefs);
+        string log = p.Run(signIn + "\nscene");
         Assert.Contains("scene: Main", log);
         Assert.NotEqual("", (string)Harness.ServerUser()["fb_id"]);
+
+        // Another device signs in with the same Facebook account: the first is told once, then starts afresh.
+        Harness.Start("Landing").Run(signIn);
+        p = Harness.Start("Landing", prefs);
+        log = p.Run("wait 1\ncall LandingScene.OnButtonClick ImageBg\nwait 2\ntexts\ncall ConfirmMessagePopupPage.OutputButtonClick ButtonConfirm\nwait 3\nscene");
+        Assert.Contains("textMessage: " + SolneNo.Localization.Localization.Get("lbAccountTransferred"), log);
+        Assert.DoesNotContain("popup: ConfirmMessagePopupPage", log);
+        p.Run("call LandingScene.OnButtonClick ImageBg\nwait 1");
+        Assert.True(Object.FindObjectOfType<LandingScene>().createAcountPopup.activeSelf);
     }
 
     [Fact]

@@ -72,6 +72,7 @@ namespace GameServer
             FortuneApi.Register(Routes);
             SettingsApi.Register(Routes);
             StoryApi.Register(Routes);
+            DailyMissionApi.Register(Routes);
         }
 
         public static int Main(string[] args)
