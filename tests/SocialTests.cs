@@ -29,7 +29,7 @@ public class SocialTests
         string prefs = Prefs();
         lock (GameServer.Store.Lock) Harness.ServerUser()["level"] = 8; // the food truck comes at level 8
         Player p = Harness.LogIn(prefs);
-        string log = p.Run("call FoodTruckMissionDecoration.OnClick\nwait 1\ncall FoodTruckToggleItem.OnButtonClick\ncall FoodTruckMissionPage.PageBtnClick ButtonStartMission\nwait 1\ntexts");
+        string log = p.Run("call FoodTruckMissionDecoration.OnClick\nwait 1\ncall FoodTruckMissionPage.PageBtnClick ButtonStartMission\nwait 1\ntexts");
         Assert.Contains("subMissionContent1/SubMissionItem(Clone)/textAmount: 5/2", log);
         Assert.Contains("subMissionContent1/SubMissionItem(Clone)/textAmount: 0/3", log);
         int coins = (int)Harness.ServerUser()["coin"];
@@ -170,5 +170,7 @@ public class SocialTests
         Assert.Equal(5, Amount(u, 1004));
         // Nothing left: claim all sends nothing.
         Assert.DoesNotContain("textTitle", p.Run("call MailPage.PageBtnClick ButtonClaimAll\nwait 1\ntexts"));
+        // The empty mailbox hides only the mail badge: back on a live Main.
+        Assert.Contains("page: MainScene", p.Run("call MailPage.PageBtnClick ButtonBack\nwait 1\nscene"));
     }
 }

@@ -11,11 +11,11 @@ using UnityEngine.UI;
 
 public class Player
 {
-    /// <summary>The root script each scene starts, as the scene files would hold it.</summary>
+    /// <summary>The root script each scene starts, and the values its scene file holds that no code sets (field=value), as the scene files would hold them.</summary>
     public static readonly Dictionary<string, string> SceneRoots = new Dictionary<string, string>
     {
         { "Opening", "OpeningController" }, { "Landing", "LandingScene" }, { "Loading", "LoadingScene" },
-        { "Main", "MainScene" }, { "FriendMain", "FriendMainScene" }, { "DemoCreateAccount", "DemoCreateAccountScene" },
+        { "Main", "MainScene" }, { "FriendMain", "FriendMainScene" }, { "DemoCreateAccount", "DemoCreateAccountScene loadSceneName=Main" },
     };
 
     readonly StringBuilder output = new StringBuilder();
@@ -31,9 +31,12 @@ public class Player
         Engine.SceneFactory = name =>
         {
             string root;
-            Type script = SceneRoots.TryGetValue(name, out root) ? Assets.FindScript(root) : null;
+            string[] saved = SceneRoots.TryGetValue(name, out root) ? root.Split(' ') : null;
+            Type script = saved != null ? Assets.FindScript(saved[0]) : null;
             if (script == null) { Write("no such scene: " + name); return null; }
-            return Assets.BuildScene(script);
+            GameObject scene = Assets.BuildScene(script);
+            foreach (string[] kv in saved.Skip(1).Select(v => v.Split('='))) script.GetField(kv[0]).SetValue(scene.GetComponent(script), kv[1]);
+            return scene;
         };
         Engine.LoadNow(firstScene ?? Environment.GetEnvironmentVariable("FIRST_SCENE") ?? "Opening");
         Engine.Step();

@@ -13,7 +13,8 @@ namespace UnityEngine
     /// <summary>
     /// Builds what the editor would have saved: a scene from its root script, a prefab from the script its
     /// name or path names. Each serialized field that holds an engine object gets a new child object named
-    /// after the field, with the component its type asks for, filled the same way in turn.
+    /// after the field (a button as its click handler knows it), with the component its type asks for, filled
+    /// the same way in turn.
     /// </summary>
     public static class Assets
     {
@@ -81,6 +82,9 @@ namespace UnityEngine
                 Type script = FindScript(Path.GetFileName(path));
                 // A base script (Unit for Staff and Customer) is not the prefab's own: its users add the role.
                 if (script != null && type == typeof(GameObject) && Scripts().Any(t => t.BaseType == script)) script = null;
+                // A prefab no script is named after holds the script its user takes it as ("PopupMessage" as ConfirmMessagePopupPage).
+                ScanCode();
+                if (script == null) usedAs.TryGetValue(Path.GetFileName(path), out script);
                 if (script == null && typeof(Component).IsAssignableFrom(type) && type != typeof(Component)) script = type;
                 GameObject go = Prefab(Path.GetFileName(path), script);
                 go.lazy = script == null;
@@ -164,12 +168,39 @@ namespace UnityEngine
             bool was = building;
             building = true;
             try { Fill(c, new Context(), 1); } finally { building = was; }
+            Wire(c);
         }
 
         internal static void Wake(GameObject root)
         {
             List<Component> all = root.transform.AllDescendants(true).SelectMany(t => t.gameObject.components).ToList();
+            foreach (Component c in all) if (c.gameObject.built && IsGame(c.GetType())) Wire(c);
             foreach (Component c in all) if (c is MonoBehaviour && !c.destroyed) Engine.Added(c);
+        }
+
+        /// <summary>
+        /// A toggle's or slider's change, wired in the editor to its script's handler: a public On... method that
+        /// nothing in the code calls, named after the widget, or for a script's one toggle, its only such method.
+        /// </summary>
+        static void Wire(Component c)
+        {
+            List<FieldInfo> widgets = SerializedFields(c.GetType()).Where(f => f.FieldType == typeof(UI.Toggle) || f.FieldType == typeof(UI.Slider)).ToList();
+            if (widgets.Count == 0) return;
+            ScanCode();
+            List<MethodInfo> handlers = new List<MethodInfo>();
+            for (Type b = c.GetType(); IsGame(b); b = b.BaseType)
+                handlers.AddRange(b.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly)
+                    .Where(h => h.Name.StartsWith("On") && h.ReturnType == typeof(void) && h.GetParameters().Length == 0 && !called.Contains(h) && !called.Contains(h.GetBaseDefinition())));
+            foreach (FieldInfo f in widgets)
+            {
+                MethodInfo h = handlers.FirstOrDefault(x => x.Name.IndexOf(f.Name, StringComparison.OrdinalIgnoreCase) >= 0 || x.Name.Contains(f.FieldType.Name))
+                    ?? (widgets.Count == 1 && handlers.Count == 1 && f.FieldType == typeof(UI.Toggle) ? handlers[0] : null);
+                Component w = f.GetValue(c) as Component;
+                if (h == null || w == null) continue;
+                Action a = (Action)Delegate.CreateDelegate(typeof(Action), c, h);
+                if (w is UI.Toggle) ((UI.Toggle)w).onValueChanged.AddListener(v => a());
+                else ((UI.Slider)w).onValueChanged.AddListener(v => a());
+            }
         }
 
         /// <summary>
@@ -179,25 +210,32 @@ namespace UnityEngine
         static HashSet<FieldInfo> setByCode;
         static readonly HashSet<FieldInfo> runtimeHosts = new HashSet<FieldInfo>();
         static readonly Dictionary<FieldInfo, Type> savedRows = new Dictionary<FieldInfo, Type>();
+        /// <summary>Fields the code reaches through their parent (a badge's text switches the badge on and off).</summary>
+        static readonly HashSet<FieldInfo> parented = new HashSet<FieldInfo>();
+        /// <summary>The script a named prefab is taken as: a name the code loads, cast to a script.</summary>
+        static readonly Dictionary<string, Type> usedAs = new Dictionary<string, Type>();
+        /// <summary>The names a script's click handler (a method taking the pressed Button) compares the button's name with.</summary>
+        static readonly Dictionary<Type, List<string>> clickLabels = new Dictionary<Type, List<string>>();
+        static readonly HashSet<MethodBase> called = new HashSet<MethodBase>();
         static readonly Dictionary<short, OpCode> opcodes = typeof(OpCodes).GetFields(BindingFlags.Public | BindingFlags.Static)
             .Select(f => (OpCode)f.GetValue(null)).GroupBy(o => o.Value).ToDictionary(g => g.Key, g => g.First());
-        static bool SetByCode(FieldInfo f)
+        static bool SetByCode(FieldInfo f) { ScanCode(); return setByCode.Contains(f); }
+        static void ScanCode()
         {
-            if (setByCode == null)
-            {
-                setByCode = new HashSet<FieldInfo>();
-                foreach (Type t in Scripts().Select(x => x.Assembly).Distinct().Where(a => a != typeof(Object).Assembly).SelectMany(a => a.GetTypes()))
-                    foreach (MethodBase m in t.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                        Scan(m);
-            }
-            return setByCode.Contains(f);
+            if (setByCode != null) return;
+            setByCode = new HashSet<FieldInfo>();
+            foreach (Type t in Scripts().Select(x => x.Assembly).Distinct().Where(a => a != typeof(Object).Assembly).SelectMany(a => a.GetTypes()))
+                foreach (MethodBase m in t.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    Scan(m);
         }
         static void Scan(MethodBase m)
         {
             byte[] il;
             try { il = m.GetMethodBody() == null ? null : m.GetMethodBody().GetILAsByteArray(); } catch { return; }
             if (il == null) return;
-            FieldInfo lastList = null, lastObj = null; int since = 99, sinceObj = 99;
+            FieldInfo lastList = null, lastObj = null, lastField = null; int since = 99, sinceObj = 99, sinceField = 99, sinceStr = 99;
+            string lastStr = null;
+            bool clickHandler = m.GetParameters().Length == 1 && m.GetParameters()[0].ParameterType == typeof(UI.Button);
             for (int i = 0; i < il.Length;)
             {
                 short v = il[i] == 0xFE ? (short)(0xFE00 | il[i + 1]) : il[i];
@@ -205,7 +243,7 @@ namespace UnityEngine
                 if (!opcodes.TryGetValue(v, out op)) return;
                 i += op.Size;
                 int token = op.OperandType == OperandType.InlineNone ? 0 : il.Length >= i + 4 ? BitConverter.ToInt32(il, i) : 0;
-                since++; sinceObj++;
+                since++; sinceObj++; sinceField++; sinceStr++;
                 try
                 {
                     if (op == OpCodes.Stfld || op == OpCodes.Ldfld)
@@ -215,19 +253,30 @@ namespace UnityEngine
                         if (op == OpCodes.Stfld) { if (!new[] { "Awake", "Start", "OnEnable" }.Contains(m.Name)) setByCode.Add(f); }
                         else if (f.FieldType.IsGenericType) { lastList = f; since = 0; }
                         else if (f.FieldType == typeof(Transform) || f.FieldType == typeof(RectTransform) || f.FieldType == typeof(GameObject)) { lastObj = f; sinceObj = 0; }
+                        if (op == OpCodes.Ldfld) { lastField = f; sinceField = 0; }
                     }
-                    else if ((op == OpCodes.Callvirt || op == OpCodes.Call) && lastObj != null && sinceObj < 6)
+                    else if (op == OpCodes.Ldstr) { lastStr = m.Module.ResolveString(token); sinceStr = 0; }
+                    else if ((op == OpCodes.Isinst || op == OpCodes.Castclass) && lastStr != null && sinceStr < 6)
                     {
+                        Type t = m.Module.ResolveType(token);
+                        if (IsGame(t) && typeof(Component).IsAssignableFrom(t) && !usedAs.ContainsKey(Path.GetFileName(lastStr))) usedAs[Path.GetFileName(lastStr)] = t;
+                    }
+                    if (op == OpCodes.Callvirt || op == OpCodes.Call || op == OpCodes.Ldftn || op == OpCodes.Ldvirtftn)
+                    {
+                        MethodBase c = m.Module.ResolveMethod(token, m.DeclaringType.IsGenericType ? m.DeclaringType.GetGenericArguments() : null, m.IsGenericMethod ? m.GetGenericArguments() : null);
+                        called.Add(c);
+                        // A field reached through its parent: field.transform.parent, or a Transform field's parent.
+                        if (c.Name == "get_parent" && c.DeclaringType == typeof(Transform) && sinceField <= 2) parented.Add(lastField);
+                        if (clickHandler && c.Name == "op_Equality" && c.DeclaringType == typeof(string) && sinceStr == 1)
+                        {
+                            if (!clickLabels.ContainsKey(m.DeclaringType)) clickLabels[m.DeclaringType] = new List<string>();
+                            clickLabels[m.DeclaringType].Add(lastStr);
+                        }
                         // A container the code fills (SetParent, Instantiate under it) holds nothing saved; one whose
                         // children it reads by type holds rows the editor placed there.
-                        MethodBase c = m.Module.ResolveMethod(token);
-                        if (c.Name == "SetParent" || c.Name == "set_parent" || c.Name == "Instantiate") runtimeHosts.Add(lastObj);
-                        else if (c.Name == "GetComponentsInChildren" && c.IsGenericMethod && IsGame(c.GetGenericArguments()[0])) savedRows[lastObj] = c.GetGenericArguments()[0];
-                    }
-                    if ((op == OpCodes.Callvirt || op == OpCodes.Call) && lastList != null && since < 6)
-                    {
-                        MethodBase c = m.Module.ResolveMethod(token);
-                        if (c.DeclaringType == lastList.FieldType && new[] { "Add", "Clear", "Insert", "AddRange" }.Contains(c.Name)) setByCode.Add(lastList);
+                        if (lastObj != null && sinceObj < 6 && (c.Name == "SetParent" || c.Name == "set_parent" || c.Name == "Instantiate")) runtimeHosts.Add(lastObj);
+                        else if (lastObj != null && sinceObj < 6 && c.Name == "GetComponentsInChildren" && c.IsGenericMethod && IsGame(c.GetGenericArguments()[0])) savedRows[lastObj] = c.GetGenericArguments()[0];
+                        if (lastList != null && since < 6 && c.DeclaringType == lastList.FieldType && new[] { "Add", "Clear", "Insert", "AddRange" }.Contains(c.Name)) setByCode.Add(lastList);
                     }
                 }
                 catch (Exception) { }
@@ -276,7 +325,9 @@ namespace UnityEngine
                     int n = et.IsValueType && !et.IsPrimitive && !et.IsEnum ? ArrayLength : 0;
                     if (!typeof(Object).IsAssignableFrom(et)) { if (now == null) f.SetValue(c, ft.IsArray ? (object)Array.CreateInstance(et, n) : Activator.CreateInstance(ft)); continue; }
                     IList list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(et));
-                    for (int i = 0; i < ArrayLength; i++)
+                    // A list of art (no objects: sprites, sounds) holds ten, one per digit, as a digit list does.
+                    int count = typeof(Component).IsAssignableFrom(et) || et == typeof(GameObject) ? ArrayLength : 10;
+                    for (int i = 0; i < count; i++)
                     {
                         object v = Make(c, f.Name + i, f.Name, et, ctx, depth);
                         if (v == null) break;
@@ -287,7 +338,8 @@ namespace UnityEngine
                 }
                 else if (typeof(Object).IsAssignableFrom(ft))
                 {
-                    object made = Make(c, f.Name, f.Name, ft, ctx, depth);
+                    // One the code reaches through its parent has a parent of its own.
+                    object made = Make(parented.Contains(f) ? Child(c, f.Name + "Parent", null, ctx, depth) : c, ObjectName(c.GetType(), f), f.Name, ft, ctx, depth);
                     f.SetValue(c, made);
                     Type row;
                     Transform host = made is GameObject ? ((GameObject)made).transform : made as Transform;
@@ -296,6 +348,34 @@ namespace UnityEngine
                 }
             }
         }
+
+        /// <summary>
+        /// A button is named as its script's click handler knows it: the handler's name whose words are the field's
+        /// (buttonOrder: ButtonOrder), else the one name left that its words match, the same words shortened
+        /// (ButtonSoundOn: ButtonSfxOn, buttonFB: ButtonFacebook) or some left out (buttonMinus: ButtonItemMinus).
+        /// </summary>
+        static string ObjectName(Type t, FieldInfo f)
+        {
+            if (!typeof(UI.Button).IsAssignableFrom(f.FieldType)) return f.Name;
+            List<string> labels = new List<string>();
+            for (Type b = t; b != null && IsGame(b); b = b.BaseType) if (clickLabels.ContainsKey(b)) labels.AddRange(clickLabels[b]);
+            string same = labels.FirstOrDefault(l => Words(l).SequenceEqual(Words(f.Name)));
+            if (same != null) return same;
+            List<FieldInfo> buttons = SerializedFields(t).Where(b => typeof(UI.Button).IsAssignableFrom(b.FieldType)).ToList();
+            // Of those, the ones sharing most words (ButtonSfxOn, not ButtonSfxOff).
+            List<IGrouping<int, string>> like = labels.Distinct().Where(l => !buttons.Any(b => Words(b.Name).SequenceEqual(Words(l))) && Like(Words(f.Name), Words(l)))
+                .GroupBy(l => Words(l).Intersect(Words(f.Name)).Count()).OrderByDescending(g => g.Key).ToList();
+            return like.Count > 0 && like[0].Count() == 1 ? like[0].First() : f.Name;
+        }
+        static string[] Words(string s)
+        {
+            return System.Text.RegularExpressions.Regex.Matches(s, "[A-Z]?[a-z0-9]+|[A-Z]+(?![a-z])").Select(m => m.Value.ToLowerInvariant()).Where(w => w != "button" && w != "btn").ToArray();
+        }
+        static bool Like(string[] a, string[] b)
+        {
+            return a.Length > 0 && b.Length > 0 && ((a.Length == b.Length && a.Zip(b, (x, y) => x[0] == y[0]).All(x => x)) || Within(a, b) || Within(b, a));
+        }
+        static bool Within(string[] a, string[] b) { int i = 0; foreach (string w in b) if (i < a.Length && a[i] == w) i++; return i == a.Length; }
 
         /// <summary>What the editor saves for a plain serialized value: "" for a string, a new object for a [Serializable] class.</summary>
         static object FillPlain(Type t, int depth)
