@@ -692,6 +692,8 @@ public class FacilityPage : SubPage, IRequestCallBack
         if (Singleton<TutorialManager>.Instance.IsTutorial() && Singleton<TutorialManager>.Instance.tutorialStep == Facility && Singleton<TutorialManager>.Instance.CurrentStep() == FacilityToggleOrderButton)
         {
             AddProductToSlot(recipeData, facilityItem.duration, facilityItem);
+            Singleton<TutorialManager>.Instance.stepParam["facility_instance_id"] = _facilityInstanceData.id.ToString();
+            Singleton<TutorialManager>.Instance.stepParam["recipe_id"] = recipeData.id.ToString();
 
             (mainPage as MainScene).mapController.DoFacilityCookEffect(recipeData, _facilityInstanceData.id);
 

@@ -260,6 +260,7 @@ public class SupplierPage : SubPage, IRequestCallBack
 		if (IsTutorialAt(TutorialBuyFirst) || IsTutorialAt(TutorialBuySecond))
 		{
 			instance.productionData = new ProductionData(materialItem.itemId, info.amount, duration, Singleton<GameDataManager>.Instance.serverTime + duration);
+			Singleton<TutorialManager>.Instance.stepParam["item_id_" + instance.index] = materialItem.itemId.ToString();
 			instance.ItemUpdateCallback();
 			UpdateSlotContent();
 			Singleton<TutorialManager>.Instance.TutorialNext();

@@ -23,6 +23,12 @@ public class TutorialManager : Singleton<TutorialManager>, IRequestCallBack
     RectTransform _rtCanvas;
     public bool needBlockInput;
     public bool iphonexScreenSize;
+    /// <summary>
+    /// What a step did on this side only, named as the ordinary requests name it (the supplier's
+    /// orders as item_id_SLOT, the facility's as facility_instance_id and recipe_id); sent with
+    /// the step's completion.
+    /// </summary>
+    public Dictionary<string, string> stepParam = new Dictionary<string, string>();
 
     private Dictionary<string, string> _dictLanguageData;
 
@@ -393,7 +399,8 @@ public class TutorialManager : Singleton<TutorialManager>, IRequestCallBack
         }
         else
         {
-            Dictionary<string, string> param = new Dictionary<string, string>();
+            Dictionary<string, string> param = new Dictionary<string, string>(stepParam);
+            stepParam.Clear();
             string url = DessertURL.TUTORIAL_COMLETE;
             param.Add("step", step.ToString());
             Singleton<DessertRequest>.Instance.CallAPI(url, param, this, true, true, true);

@@ -79,6 +79,15 @@ public class CrewTests
         log = p.Run("call MissionPage.PageBtnClick ButtonBack\nwait 1\ncall MainScene.PageBtnClick ButtonAchievement\nwait 2\ncall AchievementItem.OnButtonClick ButtonCliam\nwait 2\ntexts");
         Assert.Contains("achievementItemGo(Clone)/textRequirement: Place 10 decorations", log);
         Assert.Equal(coin + 800, (int)Harness.ServerUser()["coin"]);
+
+        // A third chair put down: the shop's answer brings the side mission "Place 3 chairs" (now first in the list) done, and it is claimed at once.
+        log = p.Run("call AchievementPage.PageBtnClick ButtonBack\nwait 1\ncall MainScene.PageBtnClick ButtonFurniture\nwait 2\ncall FurnitureShopPage.OnScrollRectStopCallback 3\nwait 2\n"
+            + "call FurnitureShopItem.ButtonClicked ButtonBuy\nwait 2\ncall EditButton.EditBtnClick Drop\nwait 2\ncall MainScene.PageBtnClick ButtonEndEditMode\nwait 2\n"
+            + "call MainMissionItem.OnItemClicked\nwait 2\ntexts\ncall SubMissionItem#1.OnButtonClicked ButtonClaimReward\nwait 2");
+        Assert.Contains("SubMissionItem(Clone)/requirementText: Place 3 chairs", log);
+        Assert.Contains("SubMissionItem(Clone)/progressText: (3/3)", log);
+        Assert.DoesNotContain(92, Harness.ServerUser()["side_mission_arr"].AsArray().Select(m => (int)m["id"]));
+        Assert.Equal(coin + 800, (int)Harness.ServerUser()["coin"]);   // the chair's 60 coins, and the mission's 60
     }
 
     [Fact]

@@ -145,6 +145,15 @@ public class SocialTests
         // 5 gems left: the next slot asks for 10, so the game points to the gem shop instead.
         Assert.Contains("PopupRedirect", p.Run("call TransactionPage.OnTransactionItemClick 4 x\nwait 1\nscene"));
         Assert.Equal(3, User(bId)["market_slot_arr"].AsArray().Count);
+
+        // While B plays on, A buys what B puts up next; B's market, opened again, shows the sale at B's own stall.
+        p.Run("call PopupRedirect.OutputButtonClick ButtonClose\nwait 1\ncall TransactionPage.OnTransactionItemClick 1 x\nwait 1\ncall InventoryItem.OnButtonClick\n"
+            + "call PopupTransactionSetItem.OutputButtonClick ButtonSetItem\nwait 1\ncall TransactionPage.PageBtnClick ButtonBack\nwait 1");
+        lock (GameServer.Store.Lock)
+            Assert.Equal(0, (int)GameServer.Program.Run("market/buy-item", new System.Collections.Generic.Dictionary<string, string> { ["user_id"] = aId.ToString(),
+                ["token"] = GameServer.Store.Token(GameServer.Store.FindPlayer(aId).Pwd), ["shop_owner_id"] = bId.ToString(), ["index"] = "1" })["error_code"]);
+        Assert.Contains("transactionContent/1/soldOutContent", p.Run("call MainScene.PageBtnClick ButtonTransaction\nwait 1\ncall TransactionFriendItem.OnButtonClick x\nwait 1\n"
+            + "call TransactionPage.PageBtnClick ButtonMyStore\nwait 1\nfind soldOutContent"));
     }
 
     [Fact]

@@ -58,6 +58,8 @@ public class StartTests
         p.Run("wait 1\ncall LandingScene.DebugButtonClick BtnChange\ntype textInputUserId 42\ncall LandingScene.DebugButtonClick BtnUpdatePlayerPrefs");
         Assert.Equal("42", PlayerPrefs.GetString(Dorretra.Config.DorretraSDKConfig.USER_ID_PREF));
         Assert.Contains("LandingScene/textUserId: 42", p.Run("texts"));
+        // The server holds no user 42: the login answers -1 and a new account is offered again.
+        Assert.Contains("popup: PopupYesNo", p.Run("call LandingScene.OnButtonClick ImageBg\nwait 2\ncall LandingScene.OnButtonClick ButtonNewAC\nwait 1\nscene"));
     }
 
     [Fact]

@@ -37,6 +37,33 @@ public class StoryTests
         Assert.Contains("TutorialSupplier(Clone)/TalkingPanel/TextMsg: We're low", p.Run(Login + "\ntexts"));
         Assert.Contains("popup: ConfirmMessagePopupPage", p.Run("call TutorialManager.FinishTutorialStep 4\nwait 1\nscene"));
         Assert.Equal((2, 20), ((int)Harness.ServerUser()["tutorial_step"], (int)Harness.ServerUser()["real_coin"]));
+
+        // Again from the supplier step: eggs and milk ordered, each hurried for a gem; then the dish ordered, hurried and collected.
+        p = Harness.Start("Landing", prefs);
+        p.Run(Login + "\ncall SupplierDecoration.OnClick\nwait 2\ncall SupplierMaterialSlotItem#2.OnButtonClick\nwait 1\ncall SupplierMaterialSlotItem#1.OnButtonClick\nwait 1\n"
+            + "call SupplierBuySlotItem.OnButtonClick\nwait 1\ncall PopupYesNo.OutputButtonClick ButtonConfirm\nwait 1\ncall SupplierBuySlotItem#1.OnButtonClick\nwait 1\n"
+            + "call PopupYesNo.OutputButtonClick ButtonConfirm\nwait 1\ncall SupplierBuySlotItem.OnButtonClick\nwait 1\ncall SupplierBuySlotItem#1.OnButtonClick\nwait 1\n"
+            + "call SupplierPage.PageBtnClick ButtonBack\nwait 2");
+        u = Harness.ServerUser();
+        int Held(int id) => (int)(u["item_instance_arr"].AsArray().FirstOrDefault(n => (int)n["id"] == id)?["amount"] ?? 0);
+        Assert.Equal((3, 11, 15, 18), ((int)u["tutorial_step"], Held(1003), Held(1002), (int)u["real_coin"]));
+        p.Run("call FacilityDecoration.OnClick\nwait 2\ncall TutorialFacility.TutorialNext\nwait 1\ncall FacilityItem.OnButtonClick ButtonOrder\nwait 2\n"
+            + "call FacilityDecoration.OnClick\nwait 2\ncall FacilityPage.OnInstantCompleteClick\nwait 1\ncall PopupYesNo.OutputButtonClick ButtonConfirm\nwait 2\n"
+            + "call TutorialFacility.TutorialNext\nwait 2\ncall CollectItem.OnClick\nwait 2\ncall TutorialFacility.TutorialNext\nwait 1\ncall PopupLevelUp.OutputButtonClick ButtonClose\nwait 2");
+        u = Harness.ServerUser();
+        // The Sponge Cake ordered was cooked (its recipe's exp grew by the 5 made), a dish staff can serve.
+        Assert.Equal((4, 2, 5, 0), ((int)u["tutorial_step"], (int)u["level"], (int)u["recipe_instance_arr"][0]["exp"], Held(20001)));
+
+        // The draw and the staff steps; then the café sells.
+        p.Run("call TutorialLuckyDraw.TutorialNext\nwait 1\ncall TutorialLuckyDraw.TutorialNext\nwait 1\ncall MainScene.PageBtnClick ButtonLuckyDraw\nwait 2\n"
+            + "call TutorialLuckyDraw.TutorialNext\nwait 1\ncall LuckyDrawPage.OnDrawButtonClick\nwait 1\ncall PopupYesNo.OutputButtonClick ButtonConfirm\nwait 2\n"
+            + "call LuckyDrawResultItem.OnAnimationCallback bg LuckyDrawResultItem\nwait 1\ncall LuckyDrawResultItem.OnAnimationCallback end LuckyDrawResultItem\nwait 1\n"
+            + "call LuckyDrawResultItem.OnButtonClick\nwait 2\ncall MainScene.PageBtnClick ButtonStaff\nwait 2\ncall StaffItem#1.OnClick\nwait 1\ncall TutorialStaff.TutorialNext\nwait 1\n"
+            + "call TutorialStaff.TutorialNext\nwait 1\ncall StaffPage.PageBtnClick ButtonOnDuty\nwait 2\ncall StaffPage.PageBtnClick ButtonBack\nwait 2\ncall TutorialStaff.TutorialNext\nwait 2");
+        Assert.Equal(6, (int)Harness.ServerUser()["tutorial_step"]);
+        int coin = GameDataManager.Instance.userData.coin;
+        for (int i = 0; i < 10 && GameDataManager.Instance.userData.coin == coin; i++) p.Run("wait 30");
+        Assert.True(GameDataManager.Instance.userData.coin > coin);
     }
 
     [Fact]

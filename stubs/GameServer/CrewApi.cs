@@ -10,6 +10,9 @@ namespace GameServer
     {
         static readonly string[] Wallet = { "coin", "real_coin", "friend_point", "level", "exp", "exp_to_next_level", "item_instance_arr", "staff_instance_arr", "unlock_cloth_arr",
             "main_mission_arr", "side_mission_arr", "time_limit_quest", "achievement_arr" };
+        static readonly string[] Missions = { "main_mission_arr", "side_mission_arr", "time_limit_quest", "achievement_arr" };
+        /// <summary>What a mission (Held) or an achievement (Stat) counts, as a user_update carries it.</summary>
+        static readonly string[] Counted = { "item_instance_arr", "facility_instance_arr", "decoration_instance_arr", "room_data", "friend_arr", "coin", "real_coin", "friend_point", "level" };
         static readonly string[] Grades = { "d", "c", "b", "a", "s", "ss" };
         static readonly Random Rng = new Random();
 
@@ -34,7 +37,7 @@ namespace GameServer
                     if (p != null)
                     {
                         Refresh(p);
-                        foreach (string k in new[] { "main_mission_arr", "side_mission_arr", "time_limit_quest", "achievement_arr" })
+                        foreach (string k in Missions)
                             if (p.User[k] != null) user[k] = p.User[k].DeepClone();
                     }
                     return data;
@@ -56,6 +59,16 @@ namespace GameServer
             r["side-mission/real-coin-complete-time-limit-submission"] = ctx => Skip(ctx, "quest", "time_limit_submission_instance_id");
             r["side-mission/claim-time-limit-quest"] = ClaimQuest;
             r["user/get-achievement-reward"] = ClaimAchievement;
+        }
+
+        /// <summary>Any answer (Program.Run) whose user_update carries something a mission or an achievement counts carries the
+        /// missions' progress as it is now too, as a crew answer does.</summary>
+        public static void Carry(Player p, JsonObject update)
+        {
+            if (!Counted.Any(update.ContainsKey)) return;
+            Refresh(p);
+            foreach (string k in Missions)
+                if (p.User[k] != null) update[k] = p.User[k].DeepClone();
         }
 
         /// <summary>The wallet, staff, clothes and missions as they are now (progress refreshed), plus these keys.</summary>

@@ -146,8 +146,9 @@ namespace GameServer
                         Store.GiveReward(ctx, p, Store.S(rw["type"]), Store.I(rw["item_id"]), Store.I(rw["amount"]));
                 }
             }
-            JsonObject data = login(ctx) as JsonObject;
-            if (data == null || p == null) return data;
+            JsonNode answer = login(ctx);
+            JsonObject data = answer as JsonObject;
+            if (data == null || p == null) return answer;
             data["daily_lucky_draw"] = DailyInfo(p);
             if (!newDay) return data;
             JsonObject daily = (JsonObject)cfg.DeepClone();

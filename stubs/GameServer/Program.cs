@@ -172,6 +172,7 @@ namespace GameServer
                 JsonObject obj = data as JsonObject;
                 if (obj != null)
                 {
+                    if (ctx.Player != null && obj["user_update"] is JsonObject update) CrewApi.Carry(ctx.Player, update);
                     foreach (KeyValuePair<string, JsonNode> kv in ctx.Extra.ToArray())
                     {
                         ctx.Extra.Remove(kv.Key);

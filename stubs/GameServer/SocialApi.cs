@@ -402,7 +402,7 @@ namespace GameServer
             Player p = Me(ctx);
             Sync(p);
             if (Store.UserArr(p, "global_market_arr").Count == 0) FillGlobal(p);
-            JsonObject data = Up(p, "friend_mail_arr", "friend_mission", "global_market_arr");
+            JsonObject data = Up(p, "friend_mail_arr", "friend_mission", "global_market_arr", "market_slot_arr");
             data["friend_arr"] = p.User["friend_arr"].DeepClone();
             data["my_rank_score"] = Store.I(p.User["ranking_score"]);
             return data;

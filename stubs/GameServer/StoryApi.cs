@@ -25,10 +25,10 @@ namespace GameServer
         /// <summary>Stores a finished tutorial step: the next login resumes at step + 1. Steps the client moves past
         /// on its own (local_steps) may be skipped; an earlier or a later step is refused. What the step showed on the
         /// client is then held here too (data tutorial.steps): the shop step's pieces are bought where the tutorial put
-        /// them, the supplier's deliveries arrive, the dish is cooked from its recipe's materials and brings its level,
-        /// the lucky-draw step pays the tutorial draw and gives its prize (draw_result {t, i, a, g}). The tutorial's
-        /// speed-ups cost nothing here; the answer's coins and gems set the client's right. Nothing is kept when any
-        /// part fails (not enough coins or materials).</summary>
+        /// them, the supplier's and the facility's orders the request names are placed, finished for their gems and
+        /// collected as their own endpoints do (the dish also brings the step's level), the lucky-draw step pays the
+        /// tutorial draw and gives its prize (draw_result {t, i, a, g}). The answer's coins and gems set the client's
+        /// right. Nothing is kept when any part fails (not enough coins or materials).</summary>
         static JsonNode Complete(Ctx ctx)
         {
             Player p = Store.GetPlayer(ctx);
@@ -62,15 +62,20 @@ namespace GameServer
                 Program.Routes[buy.Route](buy);
                 keys.AddRange(new[] { "facility_instance_arr", "decoration_instance_arr", "basic_shop_score_instance" });
             }
-            foreach (JsonNode n in eff["supply"] as JsonArray ?? new JsonArray())
+            if (eff["orders"] != null)
             {
-                JsonNode offer = ((JsonObject)Store.Data["supplier_info"]).Select(kv => kv.Value).First(o => Store.I(o["id"]) == Store.I(n));
-                Store.AddItem(p, Store.I(n), Store.I(offer["amount"]));
-                keys.Add("item_instance_arr");
+                // The orders the step placed on the client only, named by the request as their own requests name them (a supplier
+                // slot's as item_id_SLOT, the facility's as facility_instance_id and recipe_id), each run through the step's endpoints.
+                List<Dictionary<string, string>> orders = ctx.Form.Where(f => f.Key.StartsWith("item_id_"))
+                    .Select(f => new Dictionary<string, string> { ["index"] = f.Key.Substring(8), ["item_id"] = f.Value }).ToList();
+                if (orders.Count == 0) orders.Add(ctx.Form);
+                foreach (Dictionary<string, string> form in orders)
+                    foreach (JsonNode route in (JsonArray)eff["orders"])
+                    {
+                        JsonNode answer = Program.Routes[Store.S(route)](new Ctx { Route = Store.S(route), Player = p, Extra = ctx.Extra, Form = form });
+                        keys.AddRange(((JsonObject)answer["user_update"]).Select(kv => kv.Key));
+                    }
             }
-            if (eff["cook"] != null)
-                foreach (JsonNode r in (JsonArray)Store.Find("recipe_arr", Store.I(eff["cook"]))["requirement"])
-                    Store.TakeItem(p, Store.I(r["item_id"]), Store.I(r["amount"]));
             if (eff["pay"] != null) Store.SpendCoins(p, Store.S(eff["pay"]["kind"]), Store.I(eff["pay"]["a"]));
             List<JsonNode> gifts = (eff["give"] as JsonArray ?? new JsonArray()).ToList();
             if (eff["draw"] != null) gifts.Add(eff["draw"]);
