@@ -48,6 +48,7 @@ public class Player
     public string Execute(string line)
     {
         line = line.Trim();
+        if (line.IndexOf(" #") > 0) line = line.Substring(0, line.IndexOf(" #")).TrimEnd(); // what follows " #" is a comment
         if (line.Length == 0 || line.StartsWith("#")) return Flush();
         int sp = line.IndexOf(' ');
         string cmd = sp < 0 ? line : line.Substring(0, sp), arg = sp < 0 ? "" : line.Substring(sp + 1).Trim();

@@ -87,10 +87,10 @@ namespace UnityEngine
     public static partial class PlayerPrefs
     {
         static Dictionary<string, string> values;
-        /// <summary>The file the prefs live in: PLAYER_PREFS, else one in the temp folder.</summary>
+        /// <summary>The file the prefs live in: PLAYER_PREFS, else a new one in the temp folder for each run, as on a new install.</summary>
         public static string FilePath
         {
-            get { return Environment.GetEnvironmentVariable("PLAYER_PREFS") ?? Path.Combine(Path.GetTempPath(), "cafe-playerprefs.json"); }
+            get { return Environment.GetEnvironmentVariable("PLAYER_PREFS") ?? Path.Combine(Path.GetTempPath(), "cafe-playerprefs-" + Environment.ProcessId + ".json"); }
         }
         static Dictionary<string, string> Values
         {
