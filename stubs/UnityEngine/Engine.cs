@@ -220,14 +220,20 @@ namespace UnityEngine
             foreach (MonoBehaviour b in list)
                 if (!b.destroyed && b.isActiveAndEnabled && (!onlyStarted || b.started)) Call(b, message, null);
         }
+        static bool StartNew(List<MonoBehaviour> live)
+        {
+            bool any = false;
+            foreach (MonoBehaviour b in live)
+                if (!b.started && b.awoken && !b.destroyed && b.isActiveAndEnabled) { b.started = any = true; Call(b, "Start", null); }
+            return any;
+        }
         public static void Step()
         {
             WWW.Settle();
             Time.Advance(FrameTime);
             Clock += FrameTime;
             List<MonoBehaviour> live = Live();
-            foreach (MonoBehaviour b in live)
-                if (!b.started && b.awoken && !b.destroyed && b.isActiveAndEnabled) { b.started = true; Call(b, "Start", null); }
+            StartNew(live);
             Each(live, "Update", true);
             foreach (Timer t in timers.Where(t => t.at <= Time.time).ToList())
             {
@@ -240,6 +246,8 @@ namespace UnityEngine
             Each(live, "LateUpdate", true);
             foreach (Coroutine co in coroutines.ToList()) if (!co.done && co.endOfFrame) Resume(co);
             coroutines.RemoveAll(c => c.done);
+            // A script made during the frame (in Update, an Invoke or a coroutine) has its Start before the frame ends, as in Unity.
+            while (StartNew(Live())) { }
             if (pendingScene != null) { string s = pendingScene; pendingScene = null; LoadNow(s); }
         }
         public static void Run(float seconds) { for (float t = 0; t < seconds; t += FrameTime) Step(); }
