@@ -287,8 +287,10 @@ public class AutoPositionScrollRect : MonoBehaviour, IBeginDragHandler, IDragHan
 	}
 	
 	private void AutoScrollToNext () {
-		// Turns around at either end. With one item, direction becomes -1 and the index goes to
-		// -1, out of range.
+		// Turns around at either end. With fewer than two items there is nowhere to step.
+		if (_listGO.Count < 2) {
+			return;
+		}
 		if (currentIndex + 1 >= _listGO.Count) { // 目前为最后一个
 			direction = -1;
 		}
