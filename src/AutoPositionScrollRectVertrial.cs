@@ -342,6 +342,10 @@ public class AutoPositionScrollRectVertrial : MonoBehaviour, IBeginDragHandler, 
 	/// </summary>
 	private void AutoScrollToNext()
 	{
+		if (this._listGO.Count < 2)
+		{
+			return;
+		}
 		if (this.currentIndex + 1 >= this._listGO.Count)
 		{
 			this.direction = -1;
