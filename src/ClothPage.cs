@@ -50,10 +50,10 @@ public class ClothPage : SubPage, IRequestCallBack {
         }
 
         // _clothIndex is one-based here, e.g. the equipped cloth at list index 2 gives 3; an
-        // equipped cloth not in the list gives 0.
-        _clothIndex = GameDataManager.Instance.userData.listUnlockCloth.IndexOf(_staffInstance.equippedClothId) + 1;
+        // equipped cloth not in the list gives 1, the first unlocked cloth.
+        _clothIndex = Mathf.Max(1, GameDataManager.Instance.userData.listUnlockCloth.IndexOf(_staffInstance.equippedClothId) + 1);
         // The scroll rect starts at the zero-based index of the equipped cloth.
-        autoScrollRect.SetContent(_listUICharacter, GameDataManager.Instance.userData.listUnlockCloth.IndexOf(_staffInstance.equippedClothId), 150, 0.8f, OnStopCallback, null, DessertAudio.Instance.defualtButtonClickSound);
+        autoScrollRect.SetContent(_listUICharacter, _clothIndex - 1, 150, 0.8f, OnStopCallback, null, DessertAudio.Instance.defualtButtonClickSound);
     }
 
     public void OnStopCallback(int index) {
