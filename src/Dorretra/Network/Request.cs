@@ -415,7 +415,7 @@ namespace Dorretra.Network
 						image = www.texture;
 					}
 					else {
-                        Sprite adError = _wwwAsset.assetBundle.LoadAsset("adError", typeof(Sprite)) as Sprite;
+                        Sprite adError = wwwAsset.assetBundle.LoadAsset("adError", typeof(Sprite)) as Sprite;
                         image = adError.texture;
                     }
 					www.Dispose();
@@ -423,7 +423,7 @@ namespace Dorretra.Network
 			}
 			else
             {
-                Sprite adError = _wwwAsset.assetBundle.LoadAsset("adError", typeof(Sprite)) as Sprite;
+                Sprite adError = wwwAsset.assetBundle.LoadAsset("adError", typeof(Sprite)) as Sprite;
                 image = adError.texture;
             }
 
@@ -456,7 +456,7 @@ namespace Dorretra.Network
 						_rawImage.SetNativeSize();
 					}
 					else {
-                        Sprite adError = _wwwAsset.assetBundle.LoadAsset("adError", typeof(Sprite)) as Sprite;
+                        Sprite adError = wwwAsset.assetBundle.LoadAsset("adError", typeof(Sprite)) as Sprite;
                         _rawImage.texture = adError.texture;
                         _rawImage.SetNativeSize();
                     }
@@ -465,7 +465,7 @@ namespace Dorretra.Network
 			}
 			else
             {
-                Sprite adError = _wwwAsset.assetBundle.LoadAsset("adError", typeof(Sprite)) as Sprite;
+                Sprite adError = wwwAsset.assetBundle.LoadAsset("adError", typeof(Sprite)) as Sprite;
                 _rawImage.texture = adError.texture;
                 _rawImage.SetNativeSize();
             }
@@ -510,7 +510,7 @@ namespace Dorretra.Network
 						_rawImage.SetNativeSize();
 					}
 					else {
-                        Sprite adError = _wwwAsset.assetBundle.LoadAsset("adError", typeof(Sprite)) as Sprite;
+                        Sprite adError = wwwAsset.assetBundle.LoadAsset("adError", typeof(Sprite)) as Sprite;
                         _rawImage.texture = adError.texture;
                         _rawImage.SetNativeSize();
                     }
@@ -518,7 +518,7 @@ namespace Dorretra.Network
 			}
 			else
             {
-                Sprite adError = _wwwAsset.assetBundle.LoadAsset("adError", typeof(Sprite)) as Sprite;
+                Sprite adError = wwwAsset.assetBundle.LoadAsset("adError", typeof(Sprite)) as Sprite;
                 _rawImage.texture = adError.texture;
                 _rawImage.SetNativeSize();
             }
