@@ -107,6 +107,14 @@ namespace Dorretra.Network
 			{
 				_rawJson = www.text;
 				_jsonNode = JSON.Parse(_rawJson);
+				if(_jsonNode == null)
+				{
+					_connectionError = "Invalid response";
+					_requestCallbackResult = RequestCallbackResult.Pending;
+					_isDone = true;
+					PrintResultLog();
+					return _requestCallbackResult;
+				}
 				_apiErrorCode = jsonNode["error_code"].AsInt;
 				if(jsonNode["error_description"] != null)
 				{
