@@ -327,7 +327,7 @@ public class FacilityDecoration : Decoration
 		}
 		if (emptyCollectItem != null)
 		{
-			emptyCollectItem.gameObject.SetActive(!edit);
+			emptyCollectItem.gameObject.SetActive(!edit && (_facilityInstance == null || _facilityInstance.productionData == null));
 		}
 		if (edit)
 		{
