@@ -248,9 +248,16 @@ public class FacilityItem : MonoBehaviour
         imageIcon.sprite = _recipeData.produceItem.spriteIcon;
         textAmount.text = "x" + _recipeData.produceAmount.ToString();
 
-        // Requirement icons are instantiated and appended to listRequireItem on every call;
-        // nothing here removes earlier ones, so each reassignment of recipeData adds another set
-        // under requireItemContent.
+        // Requirement icons from an earlier call are destroyed, then a fresh set is instantiated
+        // and appended to listRequireItem under requireItemContent.
+        foreach (SimpleIconBase oldIcon in listRequireItem)
+        {
+            if (oldIcon != null)
+            {
+                Destroy(oldIcon.gameObject);
+            }
+        }
+        listRequireItem.Clear();
         foreach (KeyValuePair<int, int> pair in _recipeData.dictRequirement)
         {
             ItemInstanceData itemInstanceData = Singleton<GameDataManager>.Instance.userData.GetItemInstanceDataByItemId(pair.Key);
