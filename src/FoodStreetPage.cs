@@ -50,7 +50,7 @@ public class FoodStreetPage : SubPage, IRequestCallBack {
 			textMissionCount = transform.Find("ImageBg/ImageTitleBg/ImageMissionCountBg/TextMissionCount").GetComponent<Text>();
 		}
 		if (textScore == null) {
-			textScore = transform.Find("ImageBg/ImageTitleBg/SliderScoreBarBg/TextScoreTitle／TextScore").GetComponent<Text>();
+			textScore = transform.Find("ImageBg/ImageTitleBg/SliderScoreBarBg/TextScoreTitle/TextScore").GetComponent<Text>();
 		}
 		if (sliderScoreBar == null) {
 			sliderScoreBar = transform.Find("ImageBg/ImageTitleBg/SliderScoreBarBg").GetComponent<Slider>();
