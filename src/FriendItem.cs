@@ -99,6 +99,7 @@ public class FriendItem : MonoBehaviour {
             // takes this branch but matches no case, so the medal keeps its old sprite.
             if (rank > 3) {
                 textRank.text = rank.ToString();
+                rankOther.gameObject.SetActive(true);
                 rankTopThree.gameObject.SetActive(false);             
             }
             else {
@@ -114,6 +115,7 @@ public class FriendItem : MonoBehaviour {
                         break;
                 }
                 rankTopThree.SetNativeSize();
+                rankTopThree.gameObject.SetActive(true);
                 rankOther.gameObject.SetActive(false);
             }
             textScore.text = _friendData.score.ToString();
