@@ -108,7 +108,7 @@ public class FriendMissionItem : MonoBehaviour {
         // otherwise, so the same row works for either direction.
         int friendUserId = _friendMissionData.toUserId == Singleton<GameDataManager>.Instance.userData.id ? _friendMissionData.fromUserId : _friendMissionData.toUserId;
         FriendData friendData = Singleton<GameDataManager>.Instance.userData.GetFriendData(friendUserId);
-        if (!string.IsNullOrEmpty(friendData.fbId)) {
+        if (friendData != null && !string.IsNullOrEmpty(friendData.fbId)) {
             if (FacebookController.Instance.IsProfilePicReady(friendData.fbId, true)) {
                 Texture2D tex = FacebookController.Instance.GetProfilePic(friendData.fbId, true);
                 if (tex != null) {
@@ -123,7 +123,7 @@ public class FriendMissionItem : MonoBehaviour {
             imageProfile.sprite = defaultIcon;
         }
 
-        textName.text = friendData.name;
+        textName.text = friendData != null ? friendData.name : string.Empty;
     }
 
     private void OnFbProfilePicLoaded(string fbUserId, Texture2D texture) {
