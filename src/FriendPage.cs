@@ -234,6 +234,11 @@ public class FriendPage : SolneNo.UI_Page.SubPage, Dorretra.Network.IRequestCall
             Destroy(friendItem.gameObject);
         }
         listFriendItem.Clear();
+        if (defaultFriendItem != null)
+        {
+            Destroy(defaultFriendItem.gameObject);
+            defaultFriendItem = null;
+        }
         // Destroy only takes effect at the end of the frame. Waiting one frame lets the old items
         // leave the layout before new ones are added under content.
         yield return 0;
@@ -274,8 +279,8 @@ public class FriendPage : SolneNo.UI_Page.SubPage, Dorretra.Network.IRequestCall
             if (_friendsTag == 1) // Friends
             {
                 // The default friend entry appears only after tutorial step 8. It is kept in
-                // defaultFriendItem, not in listFriendItem, so the clear at the top of this method
-                // does not remove it.
+                // defaultFriendItem, not in listFriendItem, and is removed separately at the top
+                // of this method.
                 if (Singleton<TutorialManager>.Instance.tutorialStep > 8)
                 {
                     if (defaultFriendItem != null)
@@ -465,7 +470,7 @@ public class FriendPage : SolneNo.UI_Page.SubPage, Dorretra.Network.IRequestCall
         switch (request.url)
         {
             // Replaces the stored friend list and the player's score, then switches to the Friends
-            // tab. If that tab is already shown, the setter does not rebuild it.
+            // tab. The list is rebuilt even if that tab is already shown.
             case DessertURL.FRIEND_LIST_API:
                 {
                     int errorCode = jsonNode["error_code"].AsInt;
@@ -483,7 +488,8 @@ public class FriendPage : SolneNo.UI_Page.SubPage, Dorretra.Network.IRequestCall
 
                             myScore = jsonNode["data"]["my_rank_score"].AsInt;
 
-                            friendsTag = 1;
+                            _friendsTag = 1;
+                            StartCoroutine(UpdateContent());
                         }
                     }
                 }
