@@ -220,6 +220,7 @@ public class FurnitureItem : MonoBehaviour {
             _priceType = da.priceType;
             _price = da.price;
             textName.text = da.name;
+            imageItem.sprite = da.spriteIcon;
             textPrice.text = _price.ToString();
             imagePriceType.sprite = CurrencyData.GetSpriteByType(_priceType);
             textUnlockLv.text = string.Format(Localization.Get("lblUnlockLevel"), da.unlockLv);
@@ -331,10 +332,11 @@ public class FurnitureItem : MonoBehaviour {
         imageDropItem.gameObject.SetActive(visibleDropItem);
         skeletonGraphic.gameObject.SetActive(visibleSkeleton);
         uiCharacterGO.SetActive(visibleUICharacter);
-        // The item image is only ever disabled here and never enabled again, so a reused card that
-        // once showed a character or skeleton keeps its icon hidden.
+        // The item image is hidden while a character or skeleton shows, and shown again otherwise.
         if(visibleSkeleton || visibleUICharacter) {
             imageItem.enabled = false;
+        } else {
+            imageItem.enabled = true;
         }
 
         // Affordability is always refreshed last, because _priceType and _price are set by the
