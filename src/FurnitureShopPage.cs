@@ -320,6 +320,9 @@ public class FurnitureShopPage : SubPage, IRequestCallBack
                     case DecorationData.DecorationType.kDecoration:
                         inventoryItem.filterType = StoreFilter.Decoration;
                         break;
+                    case DecorationData.DecorationType.kFDecoration:
+                        inventoryItem.filterType = StoreFilter.Decoration;
+                        break;
                     case DecorationData.DecorationType.kWallDecoration:
                         inventoryItem.filterType = StoreFilter.WallDecoration;
                         break;
