@@ -181,14 +181,14 @@ public class GameDataManager : Singleton<GameDataManager> {
             // The side mission has no id, so a single SideMission key covers it, while main and
             // time-limited missions each get a key of their own.
             MissionData newMission = new MissionData (MissionData.MissionType.SideMission, -1,-1,1,1, jsonNode["side_mission_arr"]);
-            if (!PlayerPrefs.HasKey ("SideMission") || (userData != null && userData.sideMission.IsNewUpdateMissionData (newMission))) {
+            if (!PlayerPrefs.HasKey ("SideMission") || (userData != null && userData.sideMission != null && userData.sideMission.IsNewUpdateMissionData (newMission))) {
                 PlayerPrefs.SetInt ("SideMission", 1);
                 isChange = true;
             }
         }
         if (jsonNode ["time_limit_quest"] != null) {
             TimeLimitMissionData newMission = new TimeLimitMissionData (jsonNode["time_limit_quest"]);
-            if (!PlayerPrefs.HasKey ("TimeLimitMission_" + newMission.id) || (userData != null && userData.timeLimitMission.IsNewUpdateMissionData (newMission))) {
+            if (!PlayerPrefs.HasKey ("TimeLimitMission_" + newMission.id) || (userData != null && userData.timeLimitMission != null && userData.timeLimitMission.IsNewUpdateMissionData (newMission))) {
                 PlayerPrefs.SetInt ("TimeLimitMission_" + newMission.id, 1);
                 isChange = true;
             }
