@@ -123,11 +123,11 @@ public class InAppPaymentPage : SubPage, IRequestCallBack {
     }
 
     /// <summary>
-    /// Content is rebuilt only when error is non-empty; an empty or null error leaves _isInited
+    /// Content is rebuilt only when error is empty or null; a non-empty error leaves _isInited
     /// false, so toggles stay ignored.
     /// </summary>
     private void OnManagerInitComplete(string error) {
-        if (!string.IsNullOrEmpty(error)) {
+        if (string.IsNullOrEmpty(error)) {
             UpdatePageContent();
             _isInited = true;
         }
