@@ -773,6 +773,7 @@ public class InputController : MonoBehaviour
 							    if (findInventoryDeco.Count > 0)
 							    {
 							        needChangeObject = mapController.SpawnDecoration(findInventoryDeco.First());
+							        ((Decoration)needChangeObject).getFromInventory = true;
 							    }
 							}
 						}
