@@ -37,6 +37,6 @@ public class InventoryCollectEffect : MonoBehaviour
 
 	public void OnAnimationCallback (string s, GameObject gameObject) 
 	{
-		Destroy(this);
+		Destroy(this.gameObject);
 	}
 }
