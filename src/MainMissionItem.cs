@@ -133,11 +133,11 @@ public class MainMissionItem : MonoBehaviour
 
         TimeSpan ts = TimeSpan.FromSeconds(endTime);
 
-        // Only Hours is read, not TotalHours, so 26 hours left shows "2h"; under one minute, or
+        // Whole hours are read from TotalHours, so 26 hours left shows "26h"; under one minute, or
         // past the end, shows "1m".
-        if (ts.Hours > 0)
+        if (ts.TotalHours >= 1)
         {
-            reaminTimeText.text = ts.Hours + "h";
+            reaminTimeText.text = (int)ts.TotalHours + "h";
         }
         else
         {
