@@ -160,10 +160,13 @@ public class MissionData : BaseData
                     foreach (var newSub in newData.subMissionList)
                     {
                         var sub = this.subMissionList.Find((d) => { return d.id == newSub.id; });
-                        // This returns inside the first pass of the loop, so only the first
-                        // sub-mission in newData is compared.
-                        return sub == null || sub.missionType != newSub.missionType ||
-                            sub.requirement != newSub.requirement || sub.requirementAmount != newSub.requirementAmount;
+                        // Any sub-mission in newData that is missing here or has changed makes the
+                        // mission new.
+                        if (sub == null || sub.missionType != newSub.missionType ||
+                            sub.requirement != newSub.requirement || sub.requirementAmount != newSub.requirementAmount)
+                        {
+                            return true;
+                        }
                     }
                     break;
 
