@@ -72,8 +72,8 @@ public class MissionRequireItem : MonoBehaviour
     }
 
     /// <summary>
-    /// Marks above requireAmount are hidden but never re-shown, so reusing this item with a larger
-    /// requirement leaves them inactive. Example: requireAmount 3, amount 2 shows marks 1-2 tinted,
+    /// Marks above requireAmount are hidden and marks within it are shown, so this item can be
+    /// reused with any requirement. Example: requireAmount 3, amount 2 shows marks 1-2 tinted,
     /// 3 grey, 4-5 hidden.
     /// </summary>
     public void UpdateContent(int id, int requireAmount, int amount, Color color)
@@ -93,6 +93,10 @@ public class MissionRequireItem : MonoBehaviour
             if (i > requireAmount)
             {
                 _dicImage[i].gameObject.SetActive(false);
+            }
+            else
+            {
+                _dicImage[i].gameObject.SetActive(true);
             }
 
             // Sprite and colour are set even on hidden marks, so every mark stays in step with
