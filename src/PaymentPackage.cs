@@ -15,7 +15,7 @@ public class PaymentPackage : PaymentItem
     public GameObject clothPrefab;
 
     /// <summary>
-    /// Each call appends new icons under contentGrid without clearing the ones already there.
+    /// Each call removes the icons already under contentGrid and adds new ones.
     /// </summary>
     public override void UpdateContent()
     {
@@ -25,6 +25,11 @@ public class PaymentPackage : PaymentItem
         }
 
         base.UpdateContent();
+
+        for (int i = contentGrid.childCount - 1; i >= 0; i--)
+        {
+            GameObject.Destroy(contentGrid.GetChild(i).gameObject);
+        }
 
         foreach (PaymentContent content in data.contentList)
         {
