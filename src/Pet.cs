@@ -108,6 +108,9 @@ public class Pet : IsoGameObject
         // Id is zero-padded to three digits to match the asset bundle naming; ids of 1000 or more
         // produce four digits.
         skeletonAnimation.skeletonDataAsset = Singleton<AssetManager>.Instance.LoadFromAssetBundle("spinedata", "Pet" + _petId.ToString("000") + "_SkeletonData", typeof(SkeletonDataAsset)) as SkeletonDataAsset;
+        skeletonAnimation.Initialize(true);
+        animationState = skeletonAnimation.AnimationState;
+        animationState.Complete += CompleteEvent;
         SetSortingOrder(_x, _y);
     }
 
