@@ -375,6 +375,10 @@ public class PopupTransactionSetItem : PopupPage
             textPrice.text = totalPrice.ToString();
 
             imageIcon.color = new Color(1, 1, 1, 0);
+
+            textPleaseSelect.gameObject.SetActive(true);
+            sellPriceObj.SetActive(false);
+            buttonSetItem.interactable = false;
         }
     }
 
