@@ -188,7 +188,7 @@ public class ProductionSlot : MonoBehaviour
                 imageCountDown.fillAmount = (float)remainTime / productionData.duration;
                 // Time is shown by turning the seconds into ticks from the zero DateTime; at one
                 // day or more the hour field wraps. Example: 3725 s shows 01:02:05.
-                textRemainTime.text = new DateTime(TimeSpan.FromSeconds(remainTime).Ticks).ToString(remainTime >= 3600 ? "hh:mm:ss" : "mm:ss");
+                textRemainTime.text = new DateTime(TimeSpan.FromSeconds(remainTime).Ticks).ToString(remainTime >= 3600 ? "HH:mm:ss" : "mm:ss");
                 // Instant finish costs one unit per started 5 minutes, minimum 1. Example: 301 s
                 // costs 2, 300 s costs 1.
                 int price = Mathf.CeilToInt((float)remainTime / 300.0f);
@@ -259,7 +259,7 @@ public class ProductionSlot : MonoBehaviour
                     textRemainTime.gameObject.SetActive(true);
                     countDownContent.gameObject.SetActive(true);
                     imageInstantCompletePrice.gameObject.SetActive(true);
-                    textRemainTime.text = new DateTime(TimeSpan.FromSeconds(remainTime).Ticks).ToString(remainTime >= 3600 ? "hh:mm:ss" : "mm:ss");
+                    textRemainTime.text = new DateTime(TimeSpan.FromSeconds(remainTime).Ticks).ToString(remainTime >= 3600 ? "HH:mm:ss" : "mm:ss");
                     imageCountDown.fillAmount = (float)remainTime / productionData.duration;
                     int price = Mathf.CeilToInt((float)remainTime / 300.0f);
                     textInstantCompleteCost.text = price > 0 ? price.ToString() : "1";
