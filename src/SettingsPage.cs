@@ -352,7 +352,19 @@ public class SettingsPage : SubPage, IRequestCallBack
                 break;
             case DessertURL.UPDATE_USER_TOKEN_API:
                 {
-                    (mainPage as MainScene).skipReloginReloadScene = true;
+                    int errorCode = jsonNode["error_code"].AsInt;
+                    if (errorCode == 0)
+                    {
+                        (mainPage as MainScene).skipReloginReloadScene = true;
+                    }
+                    else
+                    {
+                        if (Singleton<FacebookController>.Instance.IsLoggedIn)
+                        {
+                            Singleton<FacebookController>.Instance.Logout();
+                        }
+                        (mainPage as MainScene).skipReloginReloadScene = false;
+                    }
                     UpdatePageContent();
                 }
                 break;
