@@ -158,6 +158,8 @@ namespace SolneNo.UI_Page
 		{
 			AddListener();
 
+			bool nothingToPlay = isFromPageComplete && isToPageComplete;
+
 			switch (transitionType)
 			{
 				case PageTransitionAniType.PlayTogether:
@@ -186,9 +188,8 @@ namespace SolneNo.UI_Page
 					}
 					else
 					{
-						// With nothing to play, this returns before OnTransitionStart and never
-						// completes, so onComplete is never raised.
-						return;
+						// With nothing to play, completion is raised right after the start callbacks.
+						break;
 					}
 
 					break;
@@ -204,9 +205,9 @@ namespace SolneNo.UI_Page
 				callPageTransitionStateList[i].OnTransitionStart(this);
 			}
 
-			// No animations are played, so completion is raised at once, right after the start
+			// When no animations are played, completion is raised at once, right after the start
 			// callbacks.
-			if (transitionType == PageTransitionAniType.NoTransitionAni)
+			if (transitionType == PageTransitionAniType.NoTransitionAni || nothingToPlay)
 			{
 				TransitionComplete();
 			}
