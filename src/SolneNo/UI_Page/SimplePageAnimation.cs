@@ -356,10 +356,11 @@ namespace SolneNo.UI_Page
             }
             if (aniTransformProperties != null && aniTransformProperties.Count > 0)
             {
+                this.duration = 0f;
                 foreach (SimpleAnimation.SimpleAnimationProperty aniProperty in aniTransformProperties)
                 {
-                    // This only ever raises the stored duration and never resets it, so a longer
-                    // transition played earlier keeps every later transition at least that long.
+                    // This keeps the longest duration among the properties of the current
+                    // transition.
                     if (aniProperty.duration > this.duration)
                         this.duration = aniProperty.duration;
 
