@@ -226,6 +226,7 @@ public class SupplierBuySlotItem : MonoBehaviour
         {
             case Status.Empty:
                 {
+                    _startCount = false;
                     producingContent.gameObject.SetActive(true);
                     imageIcon.gameObject.SetActive(false);
                     countDownContent.gameObject.SetActive(false);
