@@ -23,7 +23,7 @@ public class Trash : IsoGameObject {
         base.Awake();
     }
     protected override void Update() {
-        base.Awake();
+        base.Update();
     }
     public void OnClick() {
         // Advances the tutorial only when tutorial step 10 is at its sub-step 2.
