@@ -64,16 +64,16 @@ public class TutorialFriendRequestPartTwo : TutorialPanel
 		{
 			if (_facilityDecoration == null)
 			{
-				// Only facilities with a collectItem qualify; the first match is used. If none
-				// qualify, indexing [0] throws.
-				_facilityDecoration = friendMain.mapController.dicFacility.Values.Where(fd => fd.collectItem != null).ToList<FacilityDecoration>()[0];
+				// Only facilities with a collectItem qualify; the first match is used, and none
+				// leaves it null.
+				_facilityDecoration = friendMain.mapController.dicFacility.Values.Where(fd => fd.collectItem != null).FirstOrDefault();
 			}
 
 
 			if (_trash == null)
 			{
-				// Requires at least one trash entry, otherwise indexing throws.
-				_trash = friendMain.mapController.trashList[0];
+				// Uses the first trash entry; stays null when there is none.
+				_trash = friendMain.mapController.trashList.FirstOrDefault();
 			}
 		}
 
