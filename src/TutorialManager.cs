@@ -449,9 +449,10 @@ public class TutorialManager : Singleton<TutorialManager>, IRequestCallBack
 
                     if (tutorialStep == 11)
                     {
-                        // Find returns null when the scene object is absent, and GetComponent on
-                        // it would then throw before the null check runs.
-                        FriendMainScene m = GameObject.Find("FriendMainScene").GetComponent<FriendMainScene>();
+                        // Find returns null when the scene object is absent, so the component
+                        // lookup only runs when the object exists.
+                        GameObject friendGo = GameObject.Find("FriendMainScene");
+                        FriendMainScene m = friendGo != null ? friendGo.GetComponent<FriendMainScene>() : null;
                         if (m != null)
                         {
                             m.BackToHome();
