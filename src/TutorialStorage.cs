@@ -35,7 +35,7 @@ public class TutorialStorage : TutorialPanel {
 	protected override void Start () {
 		maxStep = 13; // 设置最大步数
 		// Falls back to a scene search by name when no main scene is set. The FreezeAllUnit call
-		// below still reads mainScene directly, so that path needs it set.
+		// below only runs when a main scene is set.
 		if (_inventoryDecoration == null) {
 			if (Singleton<TutorialManager>.Instance.mainScene != null) {
 				_inventoryDecoration = Singleton<TutorialManager>.Instance.mainScene.mapController.inventoryDecoration;
@@ -47,7 +47,9 @@ public class TutorialStorage : TutorialPanel {
 		// Runs after the decoration lookup and maxStep are set, so the base Start sees both.
 		base.Start();
 
-		Singleton<TutorialManager>.Instance.mainScene.mapController.FreezeAllUnit(true);
+		if (Singleton<TutorialManager>.Instance.mainScene != null) {
+			Singleton<TutorialManager>.Instance.mainScene.mapController.FreezeAllUnit(true);
+		}
 	}
 
 	protected override void Update () {
