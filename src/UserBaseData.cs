@@ -265,12 +265,18 @@ public class UserBaseData : BaseData
 			menuDirection = (DecorationDirection)jsonNode["menu_rotation"].AsInt;
 		}
 
-		// Both sizes are read together whenever room_data exists, so a room_data without size_x
-		// still overwrites maxX.
+		// Each size is read only when its own key is present in room_data.
 		if (jsonNode["room_data"] != null)
 		{
-			maxX = jsonNode["room_data"]["size_x"].AsInt;
-			maxY = jsonNode["room_data"]["size_y"].AsInt;
+			if (jsonNode["room_data"]["size_x"] != null)
+			{
+				maxX = jsonNode["room_data"]["size_x"].AsInt;
+			}
+
+			if (jsonNode["room_data"]["size_y"] != null)
+			{
+				maxY = jsonNode["room_data"]["size_y"].AsInt;
+			}
 		}
 
 		if (jsonNode["facility_instance_arr"] != null)
@@ -384,6 +390,8 @@ public class UserBaseData : BaseData
 	{
 		this.id = data.id;
 		this.idPrefix = data.idPrefix;
+		this.name = data.name;
+		this.fbId = data.fbId;
 		this.level = data.level;
 		this.carpetId = data.carpetId;
 
@@ -399,6 +407,7 @@ public class UserBaseData : BaseData
 		this.supplierPos = data.supplierPos;
 		this.supplierDirection = data.supplierDirection;
 		this.menuPos = data.menuPos;
+		this.menuDirection = data.menuDirection;
 
 		// From here this object shares the facility list and dictionary with the source, so later
 		// changes made through either object show up in both.
