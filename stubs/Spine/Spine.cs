@@ -96,7 +96,7 @@ namespace Spine.Unity
         public bool loop = true;
         public float timeScale = 1f;
         [SerializeField] string _animationName;
-        readonly Spine.AnimationState state = new Spine.AnimationState();
+        Spine.AnimationState state = new Spine.AnimationState();
         readonly Skeleton skeleton = new Skeleton();
 
         public Spine.AnimationState AnimationState { get { return state; } }
@@ -111,10 +111,11 @@ namespace Spine.Unity
                 if (string.IsNullOrEmpty(value)) state.ClearTrack(0); else state.SetAnimation(0, value, loop);
             }
         }
-        /// <summary>Starts again from the data asset: tracks cleared, the set animation played from its start.</summary>
+        /// <summary>Starts again from the data asset: tracks cleared, a new AnimationState (handlers added to the old one stay with it), the set animation played from its start.</summary>
         public void Initialize(bool overwrite)
         {
             state.ClearTracks();
+            state = new Spine.AnimationState();
             if (skeletonDataAsset != null && !string.IsNullOrEmpty(_animationName)) state.SetAnimation(0, _animationName, loop);
         }
         void Update() { state.Update(Time.deltaTime * timeScale); }
