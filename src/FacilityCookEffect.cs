@@ -4,7 +4,7 @@ using System;
 
 /// <summary>
 /// Cooking effect showing one to three ingredient icons; "played" calls the callback and
-/// "animFinish" removes this component.
+/// "animFinish" removes the effect.
 /// </summary>
 public class FacilityCookEffect : MonoBehaviour
 {
@@ -66,8 +66,7 @@ public class FacilityCookEffect : MonoBehaviour
         }
         else if (s == "animFinish")
         {
-            // Destroy(this) removes only this component; the GameObject remains.
-            Destroy(this);
+            Destroy(this.gameObject);
         }
     }
 }
