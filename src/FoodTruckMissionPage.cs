@@ -118,7 +118,7 @@ public class FoodTruckMissionPage : SubPage, IRequestCallBack
                     // seconds gives 01:02:05, under an hour shows as mm:ss. Spans of a day or more
                     // lose the days.
                     DateTime dateTime = new DateTime(timeSpan.Ticks);
-                    textMissionRemainTime.text = dateTime.Hour > 0 ? dateTime.ToString("hh:mm:ss") : dateTime.ToString("mm:ss");
+                    textMissionRemainTime.text = dateTime.Hour > 0 ? dateTime.ToString("HH:mm:ss") : dateTime.ToString("mm:ss");
                 }
                 else
                 {
@@ -134,7 +134,7 @@ public class FoodTruckMissionPage : SubPage, IRequestCallBack
                 {
                     TimeSpan timeSpan = TimeSpan.FromSeconds(seconds1);
                     DateTime dateTime = new DateTime(timeSpan.Ticks);
-                    textCooldownTime.text = dateTime.Hour > 0 ? dateTime.ToString("hh:mm:ss") : dateTime.ToString("mm:ss");
+                    textCooldownTime.text = dateTime.Hour > 0 ? dateTime.ToString("HH:mm:ss") : dateTime.ToString("mm:ss");
                 }
                 else
                 {
