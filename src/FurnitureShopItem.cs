@@ -346,11 +346,11 @@ public class FurnitureShopItem : MonoBehaviour
                 // Only the first drop entry's duration sets the shown time. A value under one hour
                 // shows minutes, and anything under one minute, zero included, is shown as "1M".
                 System.TimeSpan ts = System.TimeSpan.FromSeconds(listDropItemData[0].duration);
-                if (ts.Hours > 0)
+                if (ts.TotalHours >= 1)
                 {
-                    // Only the Hours component is used, so a duration of a day or more drops the
-                    // days. For example, 90000 seconds is 1 day 1 hour and shows "1H".
-                    effectTimeText.text = ts.Hours + "H";
+                    // Whole hours are read from TotalHours, so 90000 seconds, 1 day 1 hour, shows
+                    // "25H".
+                    effectTimeText.text = (int)ts.TotalHours + "H";
                 }
                 else if (ts.Minutes > 0)
                 {
