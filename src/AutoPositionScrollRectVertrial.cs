@@ -194,27 +194,27 @@ public class AutoPositionScrollRectVertrial : MonoBehaviour, IBeginDragHandler, 
 	public void SetContent(List<GameObject> listGo, int stopIndex = 0, int spacing = 100, float minScale = 1f, bool onClickChangeIndex = false, Action<int> onStopCallback = null, Action<UnityEngine.UI.Button> onClickCallback = null, AudioClip audioClip = null)
 	{
 		// Earlier items are destroyed, so the wheel owns the objects passed in.
-		foreach (GameObject gameObject in this._listGO)
+		foreach (GameObject go in this._listGO)
 		{
-			UnityEngine.Object.Destroy(gameObject);
+			UnityEngine.Object.Destroy(go);
 		}
 		this._listGO.Clear();
-		RectTransform rectTransform = base.GetComponent<RectTransform>();
+		RectTransform rootRT = base.GetComponent<RectTransform>();
 		this._minScale = minScale;
 		this._spacing = spacing;
 		this._onClickChangeIndex = onClickChangeIndex;
-		int num = 1;
-		foreach (GameObject gameObject2 in listGo)
+		int i = 1;
+		foreach (GameObject go in listGo)
 		{
-			RectTransform component = gameObject2.GetComponent<RectTransform>();
-			component.SetParent(rectTransform, false);
+			RectTransform itemRT = go.GetComponent<RectTransform>();
+			itemRT.SetParent(rootRT, false);
 			// Items are stacked downward from y = 0, one spacing apart.
-			component.anchoredPosition = new Vector2(0f, (float)(-spacing * (num - 1)));
-			this._listGO.Add(gameObject2);
-			num++;
+			itemRT.anchoredPosition = new Vector2(0f, (float)(-spacing * (i - 1)));
+			this._listGO.Add(go);
+			i++;
 			if (this._onClickChangeIndex)
 			{
-				UnityEngine.UI.Button btn = gameObject2.GetComponent<UnityEngine.UI.Button>();
+				UnityEngine.UI.Button btn = go.GetComponent<UnityEngine.UI.Button>();
 				if (btn != null)
 				{
 					btn.onClick.AddListener(delegate ()
@@ -244,58 +244,58 @@ public class AutoPositionScrollRectVertrial : MonoBehaviour, IBeginDragHandler, 
 
 	private void UpdateContent(float deltaY)
 	{
-		GameObject gameObject = null;
-		float num = 0f;
-		int num2 = 0;
-		foreach (GameObject gameObject2 in this._listGO)
+		GameObject tempGo = null;
+		float tempValue = 0f;
+		int i = 0;
+		foreach (GameObject go in this._listGO)
 		{
-			RectTransform component = gameObject2.GetComponent<RectTransform>();
+			RectTransform itemRT = go.GetComponent<RectTransform>();
 			// The delta is cast to int, so fractional drag movement is dropped each call; a delta
 			// of 0.7 moves nothing.
-			component.anchoredPosition = new Vector2(component.anchoredPosition.x, component.anchoredPosition.y + (float)((int)deltaY));
-			float num3 = Math.Abs(component.anchoredPosition.y);
-			float num4 = 0f;
-			float num5 = 0f;
-			if (gameObject != null)
+			itemRT.anchoredPosition = new Vector2(itemRT.anchoredPosition.x, itemRT.anchoredPosition.y + (float)((int)deltaY));
+			float tempY = Math.Abs(itemRT.anchoredPosition.y);
+			float scale = 0f;
+			float colorF = 0f;
+			if (tempGo != null)
 			{
-				if (num3 < num)
+				if (tempY < tempValue)
 				{
-					num = num3;
-					gameObject = gameObject2;
+					tempValue = tempY;
+					tempGo = go;
 				}
 			}
 			else
 			{
-				num = num3;
-				gameObject = gameObject2;
+				tempValue = tempY;
+				tempGo = go;
 			}
 			// Beyond half the height, items stay at minScale and half brightness.
-			if (num3 > this._rectTransform.rect.height / 2f)
+			if (tempY > this._rectTransform.rect.height / 2f)
 			{
-				num4 = this._minScale;
-				num5 = 0.5f;
+				scale = this._minScale;
+				colorF = 0.5f;
 			}
 			else
 			{
 				// Scale and brightness fall linearly from the centre to the edge. With height 400
 				// and minScale 0.5, an item at y = 100 gets scale 0.75 and brightness 0.75.
-				num4 = this._minScale + (1f - this._minScale) * (this._rectTransform.rect.height / 2f - num3) / (this._rectTransform.rect.height / 2f);
-				num5 = 0.5f + 0.5f * (this._rectTransform.rect.height / 2f - num3) / (this._rectTransform.rect.height / 2f);
+				scale = this._minScale + (1f - this._minScale) * (this._rectTransform.rect.height / 2f - tempY) / (this._rectTransform.rect.height / 2f);
+				colorF = 0.5f + 0.5f * (this._rectTransform.rect.height / 2f - tempY) / (this._rectTransform.rect.height / 2f);
 			}
-			component.localScale = new Vector3(num4, num4);
-			if (gameObject2.GetComponent<UICharacter>() != null)
+			itemRT.localScale = new Vector3(scale, scale);
+			if (go.GetComponent<UICharacter>() != null)
 			{
-				UICharacter component2 = gameObject2.GetComponent<UICharacter>();
+				UICharacter uiChara = go.GetComponent<UICharacter>();
 				// Brightness is rounded to 1/255 steps, and alpha stays at 1.
-				UnityEngine.Color color = new Color(Mathf.Round(255f * num5) / 255f, Mathf.Round(255f * num5) / 255f, Mathf.Round(255f * num5) / 255f, 1f);
-				component2.color = color;
+				UnityEngine.Color color = new Color(Mathf.Round(255f * colorF) / 255f, Mathf.Round(255f * colorF) / 255f, Mathf.Round(255f * colorF) / 255f, 1f);
+				uiChara.color = color;
 			}
 		}
 		// Plays the tick only when the nearest item changes.
-		num2 = this._listGO.IndexOf(gameObject);
-		if (num2 != this.currentIndex)
+		i = this._listGO.IndexOf(tempGo);
+		if (i != this.currentIndex)
 		{
-			this.currentIndex = num2;
+			this.currentIndex = i;
 			if (this._audioClip != null)
 			{
 				DessertAudio.Instance.PlaySound(this._audioClip, 1f, false, true, null);
@@ -305,34 +305,34 @@ public class AutoPositionScrollRectVertrial : MonoBehaviour, IBeginDragHandler, 
 
 	private void ResetPosition()
 	{
-		GameObject gameObject = null;
-		float num = 0f;
-		foreach (GameObject gameObject2 in this._listGO)
+		GameObject tempGo = null;
+		float tempValue = 0f;
+		foreach (GameObject go in this._listGO)
 		{
-			RectTransform component = gameObject2.GetComponent<RectTransform>();
-			float num2 = Math.Abs(component.anchoredPosition.y);
-			if (gameObject != null)
+			RectTransform itemRT = go.GetComponent<RectTransform>();
+			float tempY = Math.Abs(itemRT.anchoredPosition.y);
+			if (tempGo != null)
 			{
-				if (num2 < num)
+				if (tempY < tempValue)
 				{
-					num = num2;
-					gameObject = gameObject2;
+					tempValue = tempY;
+					tempGo = go;
 				}
 			}
 			else
 			{
-				num = num2;
-				gameObject = gameObject2;
+				tempValue = tempY;
+				tempGo = go;
 			}
 		}
 		// The nearest item's y is the distance still to move; Update shifts the content by minus
 		// this until it is zero.
-		this._resetDeltaY = gameObject.GetComponent<RectTransform>().anchoredPosition.y;
-		this.currentIndex = this._listGO.IndexOf(gameObject);
+		this._resetDeltaY = tempGo.GetComponent<RectTransform>().anchoredPosition.y;
+		this.currentIndex = this._listGO.IndexOf(tempGo);
 		if (this._onStopCallback != null)
 		{
 			// The callback gets a 1-based index.
-			this._onStopCallback(this._listGO.IndexOf(gameObject) + 1);
+			this._onStopCallback(this._listGO.IndexOf(tempGo) + 1);
 		}
 		Debug.Log("reset Delta Y :" + this._resetDeltaY);
 	}
@@ -368,12 +368,12 @@ public class AutoPositionScrollRectVertrial : MonoBehaviour, IBeginDragHandler, 
 	/// </summary>
 	private float CalulateDistance()
 	{
-		float num = 10f;
+		float distance = 10f;
 		if (Math.Abs(this._resetDeltaY) > this._rectTransform.rect.height / 2f)
 		{
-			num = 10f + 90f * (Math.Abs(this._resetDeltaY) - this._rectTransform.rect.height / 2f) / (this._rectTransform.rect.height / 2f);
+			distance = 10f + 90f * (Math.Abs(this._resetDeltaY) - this._rectTransform.rect.height / 2f) / (this._rectTransform.rect.height / 2f);
 		}
-		return num;
+		return distance;
 	}
 
 	public void ButtonClick(UnityEngine.UI.Button button)
@@ -384,10 +384,10 @@ public class AutoPositionScrollRectVertrial : MonoBehaviour, IBeginDragHandler, 
 		}
 		if (this._onClickChangeIndex)
 		{
-			int num = this._listGO.IndexOf(button.gameObject);
-			if (num != this.currentIndex)
+			int index = this._listGO.IndexOf(button.gameObject);
+			if (index != this.currentIndex)
 			{
-				this.UpdateContent((float)(this._spacing * (num - this.currentIndex)));
+				this.UpdateContent((float)(this._spacing * (index - this.currentIndex)));
 				if (this._onStopCallback != null)
 				{
 					this._onStopCallback(this.currentIndex + 1);
