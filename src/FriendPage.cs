@@ -344,7 +344,7 @@ public class FriendPage : SolneNo.UI_Page.SubPage, Dorretra.Network.IRequestCall
             myRankObject.SetActive(true);
 
             bool setMyRank = false;
-            int num = 1;
+            int rank = 1;
             // Sort a copy so that the stored friend list keeps the order the server sent.
             List<FriendData> friends = new List<FriendData>(Singleton<GameDataManager>.Instance.userData.listFriend);
             friends.Sort(
@@ -362,27 +362,27 @@ public class FriendPage : SolneNo.UI_Page.SubPage, Dorretra.Network.IRequestCall
                 // friend 20 is rank 4.
                 if (myScore >= friendData.score && !setMyRank)
                 {
-                    UpdateMyProfile(myScore, num);
+                    UpdateMyProfile(myScore, rank);
                     setMyRank = true;
                     // Extra step so that the friend shown after the player does not reuse the
                     // player's rank number.
-                    num++;
+                    rank++;
                 }
 
                 FriendItem friendItem = Instantiate(friendItemGo).GetComponent<FriendItem>();
-                friendItem.UpdateContent(friendData, num, false);
+                friendItem.UpdateContent(friendData, rank, false);
                 friendItem.callback = OnFriendButtonClick;
                 friendItem.transform.SetParent(content, false);
                 listFriendItem.Add(friendItem);
 
-                num++;
+                rank++;
             }
 
             // The player's score is below every friend's, or the list is empty. The player goes
             // last: with three friends that is rank 4, and with no friends it is rank 1.
             if (!setMyRank)
             {
-                UpdateMyProfile(myScore, num);
+                UpdateMyProfile(myScore, rank);
             }
         }
 

@@ -72,27 +72,27 @@ public class Table : Decoration {
     public Node GetAvailableServeNode() {
         // Only the table's origin cell is used for neighbours, so cells beside other parts of a
         // larger table are never considered.
-        System.Collections.Generic.List<Node> list = this.mapController.GetNeighboursNode(new Node(this.posX, this.posY), null).FindAll(delegate (Node node) {
+        System.Collections.Generic.List<Node> neighbours = this.mapController.GetNeighboursNode(new Node(this.posX, this.posY), null).FindAll(delegate (Node node) {
             return node.walkable;
         });
-        System.Collections.Generic.List<StaffPosDecoration> list2 = this.mapController.GetStaffPosDecoList();
-        foreach (Node node2 in list) {
-            bool flag = false;
-            bool flag2 = true;
+        System.Collections.Generic.List<StaffPosDecoration> staffPosDecos = this.mapController.GetStaffPosDecoList();
+        foreach (Node serveNode in neighbours) {
+            bool reachesSupplier = false;
+            bool keepsStaffPositions = true;
             foreach (StaffPosition staffPosition in this.mapController.supplierDecoration.GetStaffPositionList()) {
-                if (this.mapController.CheckCanWalk(new Node(staffPosition.mapX, staffPosition.mapY), node2)) {
-                    flag = true;
+                if (this.mapController.CheckCanWalk(new Node(staffPosition.mapX, staffPosition.mapY), serveNode)) {
+                    reachesSupplier = true;
                 }
             }
-            foreach (StaffPosDecoration staffPosDecoration in list2) {
-                if (!this.mapController.CheckCanWalk(new Node(staffPosDecoration.staffPosition.mapX, staffPosDecoration.staffPosition.mapY), node2)) {
-                    flag2 = false;
+            foreach (StaffPosDecoration staffPosDecoration in staffPosDecos) {
+                if (!this.mapController.CheckCanWalk(new Node(staffPosDecoration.staffPosition.mapX, staffPosDecoration.staffPosition.mapY), serveNode)) {
+                    keepsStaffPositions = false;
                 }
             }
             // Both checks must pass: at least one supplier path exists, and no staff-position
             // decoration is cut off.
-            if (flag && flag2) {
-                return node2;
+            if (reachesSupplier && keepsStaffPositions) {
+                return serveNode;
             }
         }
         return null;

@@ -96,16 +96,16 @@ public class Unit : IsoGameObject {
         this.staffId = _headId;
     }
     protected override void SetSortingOrder(int newX, int newY) {
-        int num = newX + newY;
+        int cellSum = newX + newY;
         // Order falls by 4 for each diagonal step: with maxSize 100 at cell (3,4) the order is 400
         // - 28 = 372.
-        int num2 = this.mapController.maxSize * 4 - num * 4;
+        int sortingOrder = this.mapController.maxSize * 4 - cellSum * 4;
         // Sitting or eating units use a fixed order of 1 and ignore their position.
         if (this.aStatus == AnimationStatus.Sit || this.aStatus == AnimationStatus.Eat) {
             this.sortingGroup.sortingOrder = 1;
             return;
         }
-        this.sortingGroup.sortingOrder = num2;
+        this.sortingGroup.sortingOrder = sortingOrder;
     }
     public void StartWalk(Node targetNode) {
         // Stops any walk in progress so two coroutines never move the same unit at once.
@@ -124,80 +124,80 @@ public class Unit : IsoGameObject {
     /// map nodes.
     /// </summary>
     private Waypoint[] PathFinding(Node startNode, Node targetNode) {
-        Node[,] array = new Node[this.mapController.maxX, this.mapController.maxY];
+        Node[,] grid = new Node[this.mapController.maxX, this.mapController.maxY];
         for (int i = 0; i < this.mapController.maxX; i++) {
             for (int j = 0; j < this.mapController.maxY; j++) {
-                array[i, j] = new Node(this.mapController.GetGridMapNode(i, j));
+                grid[i, j] = new Node(this.mapController.GetGridMapNode(i, j));
             }
         }
-        bool flag = false;
+        bool found = false;
         // The start and target are swapped for their copies, because comparisons and path walking
         // use the copied nodes.
-        startNode = array[startNode.x, startNode.y];
-        targetNode = array[targetNode.x, targetNode.y];
-        Waypoint[] array2 = new Waypoint[0];
+        startNode = grid[startNode.x, startNode.y];
+        targetNode = grid[targetNode.x, targetNode.y];
+        Waypoint[] path = new Waypoint[0];
         Heap<Node> heap = new Heap<Node>(this.mapController.maxSize);
-        System.Collections.Generic.HashSet<Node> hashSet = new System.Collections.Generic.HashSet<Node>();
+        System.Collections.Generic.HashSet<Node> closedSet = new System.Collections.Generic.HashSet<Node>();
         heap.Add(startNode);
         while (heap.Count > 0) {
             Node node = heap.RemoveFirst();
-            hashSet.Add(node);
+            closedSet.Add(node);
             if (node == targetNode) {
-                flag = true;
+                found = true;
                 break;
             }
-            foreach (Node node2 in this.mapController.GetNeighboursNode(node, array)) {
-                if (!node2.walkable || hashSet.Contains(node2)) {
+            foreach (Node neighbour in this.mapController.GetNeighboursNode(node, grid)) {
+                if (!neighbour.walkable || closedSet.Contains(neighbour)) {
                     continue;
                 }
-                int num = node.gCost + this.mapController.GetDistance(node, node2);
-                if (num < node2.gCost || !heap.Contains(node2)) {
-                    node2.gCost = num;
-                    node2.hCost = this.mapController.GetDistance(node2, targetNode);
-                    node2.parent = node;
-                    if (!heap.Contains(node2)) {
-                        heap.Add(node2);
+                int newCost = node.gCost + this.mapController.GetDistance(node, neighbour);
+                if (newCost < neighbour.gCost || !heap.Contains(neighbour)) {
+                    neighbour.gCost = newCost;
+                    neighbour.hCost = this.mapController.GetDistance(neighbour, targetNode);
+                    neighbour.parent = node;
+                    if (!heap.Contains(neighbour)) {
+                        heap.Add(neighbour);
                     } else {
-                        heap.UpdateItem(node2);
+                        heap.UpdateItem(neighbour);
                     }
                 }
             }
         }
         // When no walkable route exists the search runs again ignoring walkability, so the unit
         // still gets a path, even through blocked cells.
-        if (flag) {
-            array2 = this.RetracePath(startNode, targetNode);
+        if (found) {
+            path = this.RetracePath(startNode, targetNode);
         } else {
             heap = new Heap<Node>(this.mapController.maxSize);
-            hashSet = new System.Collections.Generic.HashSet<Node>();
+            closedSet = new System.Collections.Generic.HashSet<Node>();
             heap.Add(startNode);
             while (heap.Count > 0) {
-                Node node3 = heap.RemoveFirst();
-                hashSet.Add(node3);
-                if (node3 == targetNode) {
-                    flag = true;
+                Node node = heap.RemoveFirst();
+                closedSet.Add(node);
+                if (node == targetNode) {
+                    found = true;
                     break;
                 }
-                foreach (Node node4 in this.mapController.GetNeighboursNode(node3, array)) {
-                    if (hashSet.Contains(node4)) {
+                foreach (Node neighbour in this.mapController.GetNeighboursNode(node, grid)) {
+                    if (closedSet.Contains(neighbour)) {
                         continue;
                     }
-                    int num2 = node3.gCost + this.mapController.GetDistance(node3, node4);
-                    if (num2 < node4.gCost || !heap.Contains(node4)) {
-                        node4.gCost = num2;
-                        node4.hCost = this.mapController.GetDistance(node4, targetNode);
-                        node4.parent = node3;
-                        if (!heap.Contains(node4)) {
-                            heap.Add(node4);
+                    int newCost = node.gCost + this.mapController.GetDistance(node, neighbour);
+                    if (newCost < neighbour.gCost || !heap.Contains(neighbour)) {
+                        neighbour.gCost = newCost;
+                        neighbour.hCost = this.mapController.GetDistance(neighbour, targetNode);
+                        neighbour.parent = node;
+                        if (!heap.Contains(neighbour)) {
+                            heap.Add(neighbour);
                         } else {
-                            heap.UpdateItem(node4);
+                            heap.UpdateItem(neighbour);
                         }
                     }
                 }
             }
-            array2 = this.RetracePath(startNode, targetNode);
+            path = this.RetracePath(startNode, targetNode);
         }
-        return array2;
+        return path;
     }
     private Waypoint[] RetracePath(Node startNode, Node endNode) {
         System.Collections.Generic.List<Node> list = new System.Collections.Generic.List<Node>();
@@ -206,10 +206,10 @@ public class Unit : IsoGameObject {
         for (Node node = endNode; node != startNode; node = node.parent) {
             list.Add(node);
         }
-        Waypoint[] array = this.SimplifyPath(list);
+        Waypoint[] waypoints = this.SimplifyPath(list);
         // The path is built from target back to start, so it is reversed into walking order.
-        System.Array.Reverse(array);
-        return array;
+        System.Array.Reverse(waypoints);
+        return waypoints;
     }
     /// <summary>
     /// Despite the name no points are removed: each cell gets its facing toward the next entry. The
@@ -218,11 +218,11 @@ public class Unit : IsoGameObject {
     private Waypoint[] SimplifyPath(System.Collections.Generic.List<Node> path) {
         System.Collections.Generic.List<Waypoint> list = new System.Collections.Generic.List<Waypoint>();
         for (int i = 0; i < path.Count; i++) {
-            int num = i + 1;
-            if (num < path.Count) {
+            int next = i + 1;
+            if (next < path.Count) {
                 // The arguments are (next, current), so the direction is current minus next, the
                 // way of travel once the list is reversed.
-                list.Add(new Waypoint(new UnityEngine.Vector3((float)path[i].x, (float)path[i].y, 0f), this.GetDirection(new UnityEngine.Vector3((float)path[num].x, (float)path[num].y, 0f), new UnityEngine.Vector3((float)path[i].x, (float)path[i].y, 0f))));
+                list.Add(new Waypoint(new UnityEngine.Vector3((float)path[i].x, (float)path[i].y, 0f), this.GetDirection(new UnityEngine.Vector3((float)path[next].x, (float)path[next].y, 0f), new UnityEngine.Vector3((float)path[i].x, (float)path[i].y, 0f))));
             } else {
                 list.Add(new Waypoint(new UnityEngine.Vector3((float)path[i].x, (float)path[i].y, 0f), this.GetDirection(this.mainIsoObj.position, new UnityEngine.Vector3((float)path[i].x, (float)path[i].y, 0f))));
             }

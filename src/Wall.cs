@@ -29,11 +29,11 @@ public class Wall : IsoGameObject {
             foreach (CoordinateNode coordinateNode in this.dictCoordinates[isoObj]) {
                 // Walls on the last row or column get a one-step offset so their order matches the
                 // outer edge.
-                int num = newX + coordinateNode.x + ((newX == this.mapController.maxX - 1) ? 1 : 0);
-                int num2 = newY + coordinateNode.y + ((newY == this.mapController.maxY - 1) ? 1 : 0);
+                int cellX = newX + coordinateNode.x + ((newX == this.mapController.maxX - 1) ? 1 : 0);
+                int cellY = newY + coordinateNode.y + ((newY == this.mapController.maxY - 1) ? 1 : 0);
                 // Order falls by 4 for each diagonal step. With maxSize 100 and cell sum 10 the
                 // order is 400 - 40 - 3 = 357, 3 below a unit standing on the same diagonal.
-                int isoBoxColliderSortingOrder = this.mapController.maxSize * 4 - (num + num2) * 4 - 3;
+                int isoBoxColliderSortingOrder = this.mapController.maxSize * 4 - (cellX + cellY) * 4 - 3;
                 coordinateNode.SetSpriteSortingOrder(isoBoxColliderSortingOrder);
                 coordinateNode.SetSortingLayer(SortingLayerName.Wall);
             }
