@@ -29,7 +29,7 @@ public class CrewTests
     [Fact]
     public void AVisitorIsHiredPutOnDutyAndThreeStaffAreCombined()
     {
-        Player p = Returning("{\"coin\": 6000, \"staff_instance_arr\": [{\"id\": 6, \"staff_id\": 1, \"unlock_skill1\": 1, \"unlock_skill2\": 0}," +
+        Player p = Returning("{\"coin\": 6000, \"unlock_cloth_arr\": [101], \"staff_instance_arr\": [{\"id\": 6, \"staff_id\": 1, \"unlock_skill1\": 1, \"unlock_skill2\": 0}," +
             "{\"id\": 7001, \"staff_id\": 3, \"unlock_skill1\": 1}, {\"id\": 7002, \"staff_id\": 3, \"unlock_skill1\": 1}, {\"id\": 7003, \"staff_id\": 4, \"unlock_skill1\": 1}]}");
         string log = p.Run("wait 61\ncall RandomStaff.OnClick\nwait 1\ntexts\ncall PopupHireStaff.ButtonClick ButtonHire\nwait 2");
         Assert.Contains("PopupHireStaff(Clone)/textName:", log);
@@ -44,6 +44,10 @@ public class CrewTests
         p.Run("call StaffPage.PageBtnClick ButtonBack\nwait 2");
         Assert.Equal(2, Object.FindObjectsOfType<Staff>().Length);
         p.Run("call MainScene.PageBtnClick ButtonStaff\nwait 2");
+
+        // Mia, in her own outfit, opens the cloth page and confirms it unscrolled: she now wears the cloth shown first, the Maid Dress.
+        p.Run("call StaffPage.PageBtnClick ButtonChangeCloth\nwait 1\ncall ClothPage.PageBtnClick ButtonConfirm\nwait 2");
+        Assert.Equal(101, (int?)Harness.ServerUser()["staff_instance_arr"][0]["cloth_id"]);
 
         // Two of the three D staff a combine needs: the page counts 2/3 and keeps its button off.
         log = p.Run("call StaffPage.PageBtnClick ButtonCombine\nwait 2\ncall StaffCombineItem#2.OnClick\ncall StaffCombineItem#3.OnClick\ntexts");
