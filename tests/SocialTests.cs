@@ -112,6 +112,8 @@ public class SocialTests
         p.Run("call MainScene.PageBtnClick ButtonFriends\nwait 1\ncall FriendPage.PageBtnClick ButtonInvite\nwait 1\ncall FriendPage.PageBtnClick ButtonInvite\nwait 1");
         Environment.SetEnvironmentVariable("FB_FRIENDS", null);
         lock (GameServer.Store.Lock) Assert.Equal(2, GameServer.Store.FindPlayer(bId).Extra["fb_invites"].AsArray().Count);
+        // The Global tab lists other players only: the default friend stays with the Friends tab.
+        Assert.DoesNotContain("Chef Helper", p.Run("call FriendPage.PageToggleClick ToggleGlobal\nwait 1\ntexts"));
     }
 
     [Fact]
@@ -123,7 +125,13 @@ public class SocialTests
         Player p = Harness.InMain();
         string b = Prefs();
         int bId = Id();
+        // A pick dropped by a change of tab hides the price and asks for an item again; the set button greys out.
         string log = p.Run("call MainScene.PageBtnClick ButtonTransaction\nwait 1\ncall TransactionPage.OnTransactionItemClick 1 x\nwait 1\ncall InventoryItem.OnButtonClick\n"
+            + "call PopupTransactionSetItem.ToggleClick ToggleInventory\nfind textPleaseSelect\nfind sellPriceObj");
+        Assert.Contains("textPleaseSelect", log);
+        Assert.DoesNotContain("sellPriceObj", log);
+        Assert.False(UnityEngine.Object.FindObjectOfType<PopupTransactionSetItem>().buttonSetItem.interactable);
+        log = p.Run("call PopupTransactionSetItem.ToggleClick ToggleFridge\ncall InventoryItem.OnButtonClick\n"
             + "call PopupTransactionSetItem.ButtonClick ButtonItemPlus\ncall PopupTransactionSetItem.ButtonClick ButtonItemPlus\ncall PopupTransactionSetItem.ButtonClick ButtonPricePlus\ntexts\n"
             + "call PopupTransactionSetItem.OutputButtonClick ButtonSetItem\nwait 1");
         Assert.Contains("PopupTransactionSetItem(Clone)/textAmount: 3/10", log);
