@@ -252,7 +252,7 @@ public class AutoPositionScrollRectVertrial : MonoBehaviour, IBeginDragHandler, 
 			RectTransform itemRT = go.GetComponent<RectTransform>();
 			// The delta is cast to int, so fractional drag movement is dropped each call; a delta
 			// of 0.7 moves nothing.
-			itemRT.anchoredPosition = new Vector2(itemRT.anchoredPosition.x, itemRT.anchoredPosition.y + (float)((int)deltaY));
+			itemRT.anchoredPosition = new Vector2(itemRT.anchoredPosition.x, itemRT.anchoredPosition.y + (int)deltaY);
 			float tempY = Math.Abs(itemRT.anchoredPosition.y);
 			float scale = 0f;
 			float colorF = 0f;

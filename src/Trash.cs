@@ -6,7 +6,7 @@ public class Trash : IsoGameObject {
     private CollectItem collectItem;
     public void Init(int _x, int _y) {
         base.Init(_x, _y);
-        this.collectItem = ((UnityEngine.GameObject)UnityEngine.Object.Instantiate((UnityEngine.GameObject)((UnityEngine.GameObject)Singleton<AssetManager>.Instance.GetObjectByName("CollectItem")))).GetComponent<CollectItem>();
+        this.collectItem = ((UnityEngine.GameObject)UnityEngine.Object.Instantiate((UnityEngine.GameObject)Singleton<AssetManager>.Instance.GetObjectByName("CollectItem"))).GetComponent<CollectItem>();
         this.collectItem.UpdateContent(CurrencyData.GetSpriteByType(CurrencyData.Type.kFriendPoint), null);
         this.collectItem.amount = 1;
         // The marker goes into the friend scene's item container and follows this object's

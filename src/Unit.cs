@@ -486,7 +486,7 @@ public class Unit : IsoGameObject {
             // Random.Range with integers excludes the upper bound, so the index stays inside the
             // list.
             int index = UnityEngine.Random.Range(0, list.Count);
-            this.talkDialogItem = ((UnityEngine.GameObject)UnityEngine.Object.Instantiate((UnityEngine.GameObject)((UnityEngine.GameObject)Singleton<AssetManager>.Instance.GetObjectByName("TalkDialogItem")))).GetComponent<TalkDialogItem>();
+            this.talkDialogItem = ((UnityEngine.GameObject)UnityEngine.Object.Instantiate((UnityEngine.GameObject)Singleton<AssetManager>.Instance.GetObjectByName("TalkDialogItem"))).GetComponent<TalkDialogItem>();
             this.talkDialogItem.transform.SetParent(this.mapController.mainScene.inGameItemContainer, false);
             this.talkDialogItem.parentTransform = this.mainIsoObj.transform;
             this.talkDialogItem.SetText(list[index]);
