@@ -174,7 +174,12 @@ public class SocialTests
         Harness.LogIn(a).Run("call MainScene.PageBtnClick ButtonFriendMission\nwait 1\ncall FriendMissionItem.OnButtonClick ButtonDropMission\nwait 1");
         Assert.Equal("reject", (string)User(bId)["friend_mission"][0]["status"]);
         p = Harness.LogIn(b);
-        string log = p.Run("call MainScene.PageBtnClick ButtonMail\nwait 1\ntexts");
+        // Two taps in one frame, the friends then the mail: the mail page takes the friend page's place.
+        MainScene main = UnityEngine.Object.FindObjectOfType<MainScene>();
+        main.OpenPage(SolneNo.UI_Page.PageManager.pageResourcesPath + "FriendPage");
+        main.OpenPage(SolneNo.UI_Page.PageManager.pageResourcesPath + "MailPage");
+        string log = p.Run("wait 1\nscene\ntexts");
+        Assert.DoesNotContain("page: FriendPage", log);
         Assert.Contains("accepted your friend request", log);
         Assert.Contains("textTitle: Gems X10", log);
         Assert.Contains("cancelled the friend mission", log);

@@ -310,8 +310,7 @@ namespace SolneNo.UI_Page {
         }
 
         /// <summary>
-        /// Ignores completions of transitions that a newer one has already replaced, but clears
-        /// _currTransition either way.
+        /// Ignores completions of transitions that a newer one has already replaced.
         /// </summary>
         private void OnPageOpenComplete(PageTransitionData transitionData)
         {
@@ -326,11 +325,9 @@ namespace SolneNo.UI_Page {
                 if (_willDestroyPage != null) {
                     Object.Destroy(_willDestroyPage.gameObject);
                 }
-            }
 
-            // Unlike close completion, this also clears a newer transition when an older one
-            // completes.
-            _currTransition = null;
+                _currTransition = null;
+            }
         }
 
         /// <summary>
