@@ -676,11 +676,9 @@ public class UserData : UserBaseData
             baseShopScore = new ShopScoreData(jsonNode["basic_shop_score_instance"]);
         }
 
-        // Cleared on every update, so any partial update that lacks event_shop_score wipes the
-        // event scores.
-        eventShopScoreList.Clear();
         if (jsonNode["event_shop_score"] != null)
         {
+            eventShopScoreList.Clear();
             foreach (JSONNode eventShopScore in jsonNode["event_shop_score"].AsArray)
             {
                 eventShopScoreList.Add(new ShopScoreData(eventShopScore));

@@ -85,6 +85,7 @@ public class CafeTests
         Player p = Harness.InMain(change: u =>
         {
             u["coin"] = 600;
+            u["event_shop_score"] = JsonNode.Parse("[{\"shop_score_id\":5,\"level\":1,\"score\":3,\"require_score\":10}]");
             u["facility_instance_arr"].AsArray().Add(JsonNode.Parse("{\"id\":91,\"facility_id\":3,\"x\":5,\"y\":0,\"rotation\":1,\"in_inventory\":0}"));
         });
         string log = p.Run("call MainScene.PageBtnClick ButtonFurniture\nwait 2\ncall FurnitureShopPage.PageBtnClick ButtonClaimReward\nwait 1\ntexts");
@@ -99,5 +100,7 @@ public class CafeTests
         p.Run("call PopupRedirect.OutputButtonClick ButtonClose\ncall FurnitureShopPage.OnScrollRectStopCallback 10\nwait 2\ncall FurnitureShopItem#1.ButtonClicked ButtonBuy\nwait 5");
         Assert.Equal((9, 5), ((int)Harness.ServerUser()["room_data"]["size_y"], (int)Harness.ServerUser()["real_coin"]));
         Assert.Contains("scene: Main", p.Run("scene"));
+        // The event score, absent from each of those updates, is still there on its tab.
+        Assert.Contains("scoreProgressText: 3/10", p.Run("call MainScene.PageBtnClick ButtonFurniture\nwait 2\ncall FurnitureShopPage.OnScrollRectStopCallback 9\nwait 1\ntexts"));
     }
 }
