@@ -386,8 +386,8 @@ public class GameDataManager : Singleton<GameDataManager> {
     }
 
     /// <summary>
-    /// Facilities are scanned twice, so each unlocked facility icon is added twice. Every facility
-    /// or decoration match also raises newFurnitures.
+    /// Facilities, recipes, then decorations. Every facility or decoration match also raises
+    /// newFurnitures.
     /// </summary>
     public List<Sprite> GetUnlockItemSpriteByLevelUpData(List<LevelUpData> _listLevelup) {
         List<Sprite> list = new List<Sprite> ();
@@ -403,14 +403,6 @@ public class GameDataManager : Singleton<GameDataManager> {
             foreach (RecipeData data in GlobalData.dictRecipe.Values) {
                 if (levelup.level == data.unlockLv) {
                     list.Add (data.produceItem.spriteIcon);
-                }
-            }
-        }
-        foreach (LevelUpData levelup in _listLevelup) {
-            foreach (FacilityData data in GlobalData.dictFacility.Values) {
-                if (levelup.level == data.unlockLv) {
-                    list.Add (data.spriteIcon);
-                    newFurnitures = true;
                 }
             }
         }

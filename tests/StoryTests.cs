@@ -49,7 +49,11 @@ public class StoryTests
         Assert.Equal((3, 11, 15, 18), ((int)u["tutorial_step"], Held(1003), Held(1002), (int)u["real_coin"]));
         p.Run("call FacilityDecoration.OnClick\nwait 2\ncall TutorialFacility.TutorialNext\nwait 1\ncall FacilityItem.OnButtonClick ButtonOrder\nwait 2\n"
             + "call FacilityDecoration.OnClick\nwait 2\ncall FacilityPage.OnInstantCompleteClick\nwait 1\ncall PopupYesNo.OutputButtonClick ButtonConfirm\nwait 2\n"
-            + "call TutorialFacility.TutorialNext\nwait 2\ncall CollectItem.OnClick\nwait 2\ncall TutorialFacility.TutorialNext\nwait 1\ncall PopupLevelUp.OutputButtonClick ButtonClose\nwait 2");
+            + "call TutorialFacility.TutorialNext\nwait 2\ncall CollectItem.OnClick\nwait 2\ncall TutorialFacility.TutorialNext\nwait 1");
+        // Level 2 unlocks the coffee machine: its icon shows once among the unlocks.
+        Sprite coffeeMachine = GameDataManager.Instance.GlobalData.dictFacility[2].spriteIcon;
+        Assert.Single(Object.FindObjectOfType<PopupLevelUp>().unlockContent.GetComponentsInChildren<UnityEngine.UI.Image>(), i => i.sprite == coffeeMachine);
+        p.Run("call PopupLevelUp.OutputButtonClick ButtonClose\nwait 2");
         u = Harness.ServerUser();
         // The Sponge Cake ordered was cooked (its recipe's exp grew by the 5 made), a dish staff can serve.
         Assert.Equal((4, 2, 5, 0), ((int)u["tutorial_step"], (int)u["level"], (int)u["recipe_instance_arr"][0]["exp"], Held(20001)));
