@@ -82,25 +82,6 @@ public class DessertRequest : Request<DessertRequest>
             }
         }
 
-        // Sales are sent with the next request of any kind and the local list is then emptied, so
-        // each sale is reported once. If this call is later dropped as a duplicate, those sales
-        // are not re-sent.
-        if (Singleton<GameDataManager>.Instance.userData != null && Singleton<GameDataManager>.Instance.userData.listRealTimeSoldItem.Count > 0)
-        {
-            // One key per item id with its amount, e.g. items 12 (3 sold) and 40 (1 sold) give
-            // {"12":3,"40":1}. A repeated item id keeps only its last amount.
-            JSONNode jsonNode = JSON.Parse("{}");
-            foreach (ProductionData item in Singleton<GameDataManager>.Instance.userData.listRealTimeSoldItem)
-            {
-                jsonNode[item.itemId.ToString()].AsInt = item.amount;
-            }
-
-            // Add throws if the caller already passed "sold_item_arr".
-            parameters.Add("sold_item_arr", jsonNode.ToString());
-
-            Singleton<GameDataManager>.Instance.userData.listRealTimeSoldItem.Clear();
-        }
-
         switch (url)
         {
             // Login and friend-data calls return null instead of queueing when the request in
@@ -120,6 +101,24 @@ public class DessertRequest : Request<DessertRequest>
                 break;
             default:
                 break;
+        }
+
+        // Sales are sent with the next request of any kind and the local list is then emptied, so
+        // each sale is reported once. A call dropped as a duplicate above leaves them for the next.
+        if (Singleton<GameDataManager>.Instance.userData != null && Singleton<GameDataManager>.Instance.userData.listRealTimeSoldItem.Count > 0)
+        {
+            // One key per item id with its amount, e.g. items 12 (3 sold) and 40 (1 sold) give
+            // {"12":3,"40":1}. A repeated item id keeps only its last amount.
+            JSONNode jsonNode = JSON.Parse("{}");
+            foreach (ProductionData item in Singleton<GameDataManager>.Instance.userData.listRealTimeSoldItem)
+            {
+                jsonNode[item.itemId.ToString()].AsInt = item.amount;
+            }
+
+            // Add throws if the caller already passed "sold_item_arr".
+            parameters.Add("sold_item_arr", jsonNode.ToString());
+
+            Singleton<GameDataManager>.Instance.userData.listRealTimeSoldItem.Clear();
         }
 
         RequestQueueItem requestItem = new RequestQueueItem(url, parameters, callbackListener, showLoadingPopup, showErrorPopup, autoCloseLoadingPopup);
