@@ -84,8 +84,9 @@ public class MailPage : SubPage, IRequestCallBack
                         postDict.Add("gift_id", strGiftId);
                         Singleton<DessertRequest>.Instance.CallAPI(DessertURL.GIFT_CLAIM_API, postDict, this);
 
-                        // _tempMailItem is not set here, so the claim reply takes the rebuild
+                        // _tempMailItem is cleared here, so the claim reply takes the rebuild
                         // branch instead of animating a single row.
+                        _tempMailItem = null;
                         claimAll = true;
                     }
                     else
