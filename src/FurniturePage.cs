@@ -285,6 +285,16 @@ public class FurniturePage : SolneNo.UI_Page.SubPage, Dorretra.Network.IRequestC
                 }
             }
         }
+        else if(_furnitureSubType == FurnitureSubType.kWallDecoration) {
+            foreach(var deco in listDeco) {
+                if(deco.type == DecorationData.DecorationType.kWallDecoration) {
+                    var temp = Singleton<GameDataManager>.Instance.userData.listDecorationInstance.Find(d => d.decorationId == deco.id && d.isInventory);
+                    if(temp != null) {
+                        listData.Add(temp);
+                    }
+                }
+            }
+        }
         else if(_furnitureSubType == FurnitureSubType.kDecoration) {
             foreach(var deco in listDeco) {
                 if(deco.type == DecorationData.DecorationType.kDecoration) {
