@@ -47,7 +47,7 @@ namespace Dorretra.Network
                 if(_wwwAsset == null)
                 {
                     string urlAsset = Singleton<DorretraConfigManager>.Instance.config.assetBundleUrl;
-                    urlAsset += ".android.unity3d";
+                    urlAsset += (Application.platform == RuntimePlatform.IPhonePlayer) ? ".ios.unity3d" : ".android.unity3d";
                     _wwwAsset = WWW.LoadFromCacheOrDownload(urlAsset, 0);
                 }
                 return _wwwAsset;
